@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ExternalCallData
+{
+	public string functionName;
+	public object[] args;
+
+
+	public ExternalCallData()
+	{
+	}
+}

@@ -1,0 +1,21 @@
+/*
+ * Gives debug text for a character controller through its transform, plus a per-frame move that
+ * uses a blended point.
+ */
+using UnityEngine;
+using Galnenix;
+
+public static class CharacterControllerExtension 
+{
+	public static string DebugLog(this CharacterController character)
+	{
+		return character.transform.DebugLog();
+	}
+	
+	public static void LerpPosition(this CharacterController character, Vector3 positionFrom, Vector3 positionTo, float time)
+	{
+		Debug.Log("lerping: (" + (positionFrom - positionTo) + "): " + Galnenix.Math.Vector3Lerp(positionFrom, positionTo, time).DebugLog());
+		// SimpleMove reads its argument as a speed, not as a destination.
+		character.SimpleMove(Galnenix.Math.Vector3Lerp(positionFrom, positionTo, time) * Time.deltaTime);
+	}
+}
