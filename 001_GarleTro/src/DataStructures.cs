@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public delegate void CollectionSetRetrievedFunc(int setID);
+
 /// <summary>
 /// Catalogue entry for one item or one of its variants; it pairs item and variant fields, so a
 /// variant record carries both its own and its item's names, URL keys and images.

@@ -3,6 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Globalization;
+
+public delegate void ClientCritterDelegate(int variantId, int ownedId);
+public delegate void VariantIsNowInSceneDelegate(int variantId);
+public delegate void VariantIsNowNotInSceneDelegate(int variantId);
 public class DatabaseManager
 {
     private static Log log = Log.GetLog(typeof (DatabaseManager).FullName);
@@ -739,7 +743,7 @@ public class DatabaseManager
     /// request, since it is assumed to be in flight. from_get_or_load stops GetOrLoadItemObject
     /// from recursing.
     /// </summary>
-    public static bool IsItemLocalForVariant(int variant_id, bool load_object_too, bool from_get_or_load)
+    public static bool IsItemLocalForVariant(int variant_id, bool load_object_too = false, bool from_get_or_load = false)
     {
         bool needToCreateData = true;
         foreach (ItemData data in itemData)

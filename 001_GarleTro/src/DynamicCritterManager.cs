@@ -1,5 +1,4 @@
 using UnityEngine;
-using Belvevo.Logging;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -67,7 +67,7 @@ public class Facebook {
 		form.AddField( "description", "ElneDex is the ocean on the web!" );	// a description or tag line
 		form.AddField( "message", message );		// message from the user who is posting/sharing the post, sort of a preface to the description/caption
 		
-		HTTP.Request facebookPostRequest = new HTTP.Request( "POST", "https://graph.facebook.com/me/feed?access_token=" + UserManager.MyUser.facebooktoken, form );
+		HTTP.Request facebookPostRequest = new HTTP.Request( "POST", StartupObject.SetStringFromEnvironment("BLU_FACEBOOK_GRAPH_URL", "Facebook Graph URL", "https://graph.facebook.com/") + "me/feed?access_token=" + UserManager.MyUser.facebooktoken, form );
 		// The caller's callback runs before the success check, so it also sees failed requests and
 		// must check them itself.
 		facebookPostRequest.Send((HTTP.Request request) => 
@@ -105,7 +105,7 @@ public class Facebook {
 		form.AddField( "message", message );
 		form.AddBinaryData( "source", photoData, "ElneDex.png" );
 		
-		HTTP.Request facebookPostRequest = new HTTP.Request( "POST", "https://graph.facebook.com/me/photos?access_token=" + UserManager.MyUser.facebooktoken, form );
+		HTTP.Request facebookPostRequest = new HTTP.Request( "POST", StartupObject.SetStringFromEnvironment("BLU_FACEBOOK_GRAPH_URL", "Facebook Graph URL", "https://graph.facebook.com/") + "me/photos?access_token=" + UserManager.MyUser.facebooktoken, form );
 		facebookPostRequest.Send((HTTP.Request request) =>
 			{
 				if (callback != null)

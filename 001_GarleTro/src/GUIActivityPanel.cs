@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Pelrano;
-using Pelrano.Galnenix.Side;
 
 public class GUIActivityPanel : GUIManagerBase
 {

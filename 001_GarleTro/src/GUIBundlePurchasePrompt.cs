@@ -238,7 +238,7 @@ public class GUIBundlePurchasePrompt : GUIManagerBase {
 
 		// The whale habitat goes through the donation callback, not the habitat purchase callback,
 		// matching the subscription made by the unlock button.
-		if(GUITravelWidget.singleton.selectedSphere.ID == SphereID.WHALE) {
+		if(GUITravelWidget.singleton.selectedSphere.ID == (int)SphereIndex.WHALE) {
 			JSBridge.WhaleDonationCallback -= HabitatPurchaseFromPrompt;
 		} else {
 			JSBridge.HabitatPurchaseCallback -= HabitatPurchaseFromPrompt;			
@@ -363,7 +363,7 @@ public class GUIBundlePurchasePrompt : GUIManagerBase {
 
 		//Unlock Button
 		if(GUI.Button( new Rect(unlockXPos, unlockYPos, unlockWidth, unlockHeight), "", unlockStyle)) {
-			if(GUITravelWidget.singleton.selectedSphere.ID == SphereID.WHALE) {
+			if(GUITravelWidget.singleton.selectedSphere.ID == (int)SphereIndex.WHALE) {
 				GUIStateManager.OpenStoreToDonate();
 				JSBridge.WhaleDonationCallback += HabitatPurchaseFromPrompt;
 			} else {

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 public delegate void GUIClickPromptDestroyedDelegate();
+public delegate void GUIClickPromptForTutorialDestroyedDelegate();
 
 /// <summary>
 /// Tutorial prompt asking the user to click a fish. Awake stores the instance as the static

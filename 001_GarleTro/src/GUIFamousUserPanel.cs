@@ -1,6 +1,9 @@
 using UnityEngine;
 using System.Collections;
 
+public delegate void FamousUserPanelStartedDelegate();
+public delegate void FamousUserPanelDestroyedDelegate();
+
 /**
  * Panel to explain how to follow users and then to advance to history
  **/

@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void FeedPanelDestroyedDelegate();
+
 #endregion
 
 public class GUIFeedPanel : GUIManagerBase {

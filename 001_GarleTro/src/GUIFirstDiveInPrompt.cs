@@ -2,6 +2,12 @@ using System;
 using System.Collections;
 using UnityEngine;
 
+public delegate void StartTutorialGuestDelegate();
+public delegate void StartTutorialSignupDelegate();
+public delegate void StartTutorialLoginDelegate();
+public delegate void StartTutorialSequenceDelegate();
+public delegate void GUIFirstDiveInPromptDestroyedDelegate();
+
 /// <summary>
 /// Guest email-login panel shown at the start of the tutorial. It draws through
 /// GUIMasterManager.Render, owns a click-blocking area the size of the panel, and tears everything

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
+public delegate void OwnershipMomentStartedDelegate();
+public delegate void OwnershipMomentCompleteDelegate();
+
 
 /// <summary>
 /// Singleton IMGUI manager for the main game interface. Awake stores the last created instance in a

@@ -1,5 +1,7 @@
 using System.Collections;
 
+public delegate void InvitePanelDestroyedDelegate();
+
 public class GUIInvitePanel : GUIManagerBase 
 {
 	private static GUIInvitePanel singleton;

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 
+public delegate void LevelUpDelegate(int level);
+
 public class GUIPersonalPanel : GUIManagerBase
 {
 	private static GUIPersonalPanel singleton;

@@ -1,6 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public delegate void InfoPanelOpenedDelegate();
+public delegate void InfoPanelClosedDelegate();
+public delegate void TravelToCinematicDelegate();
+
 /// <summary>
 /// Manages the logic of what can and can't be seen on the GUI and who is able to 'claim' an event that raises an action. 
 /// </summary>

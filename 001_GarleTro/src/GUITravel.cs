@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Blu.Dates;
 
 /// <summary>
 /// Centred banner shown while travelling, holding the habitat image and a message.

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+public delegate void GUITutorialDonePromptDestroyedDelegate();
+public delegate void GUITutorialDonePromptForTutorialDestroyedDelegate();
+
 public class GUITutorialDonePrompt : GUIManagerBase 
 {
     static GUITutorialDonePrompt singleton;

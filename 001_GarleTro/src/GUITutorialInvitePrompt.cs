@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void GUITutorialInvitePromptDestroyedDelegate();
+public delegate void GUITutorialInvitePromptForTutorialDestroyedDelegate();
+
 public class GUITutorialInvitePrompt : GUIManagerBase
 {
 	private static GUITutorialInvitePrompt singleton;

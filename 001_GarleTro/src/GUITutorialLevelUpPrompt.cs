@@ -3,6 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void GUITutorialLevelUpPromptDestroyedDelegate();
+public delegate void GUITutorialLevelUpPromptForTutorialDestroyedDelegate();
+public delegate void SignUpDelegate();
+
 /// <summary>
 /// Level-up prompt that offers guests registration; it is shown only when the local user is a guest
 /// and draws the invite reward image when one has loaded.

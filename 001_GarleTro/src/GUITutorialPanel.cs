@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void TutorialPanelLoadedDelegate();
+public delegate void TutorialPanelDestroyedDelegate();
+
 /// <summary>
 /// Paged tutorial whose page images come from the server; it cannot open until every page texture
 /// has loaded.

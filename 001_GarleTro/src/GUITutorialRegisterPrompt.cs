@@ -3,6 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void GUITutorialRegisterPromptDestroyedDelegate();
+public delegate void GUITutorialRegisterPromptForTutorialDestroyedDelegate();
+public delegate void GUITutorialRegisterPromptGuestChosenDelegate();
+public delegate void GUITutorialRegisterPromptSignupChosenDelegate();
+
 /// <summary>
 /// Register prompt showing a fish picture with guest and sign-up choices; the outcome is reported
 /// through delegates after the fade-out.

@@ -9,6 +9,8 @@
  */
 using UnityEngine;
 
+public delegate void WhaleDonationPanelDestroyedDelegate();
+
 
 public class GUIWhaleDonationPanel : GUIManagerBase
 {

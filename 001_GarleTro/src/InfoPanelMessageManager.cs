@@ -3,6 +3,8 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 
+public delegate void ConnectionPointsRewardMessageCreatedDelegate();
+
 /// <summary>
 /// Lazily created singleton that owns the side notice queues and draws them with IMGUI. A notice is
 /// a Hashtable copied from the server list, with "id", "remove", "xpos" and "setToRemove" added

@@ -6,6 +6,11 @@ using UnityEngine;
 
 using UWK;
 
+public delegate void HabitatPurchaseCallbackDelegate();
+public delegate void WhaleDonationCallbackDelegate();
+public delegate void ProUpgradeCallbackDelegate();
+public delegate void FacebookMergedAccountDelegate();
+
 
 public class JSBridge
 {
@@ -68,9 +73,9 @@ public class JSBridge
         if (!success) { return; }
 
         UserManager.Singleton.authenticated = false;
-        UserManager.Singleton.UpdateMyUserData(user_data_hashtable, logged_in_from_webview: true);
+        UserManager.Singleton.UpdateMyUserData(user_data_hashtable, httpAuth: true);
 
-        if (UserManager.Singleton.LoggedInWithinUWK != null) { UserManager.Singleton.LoggedInWithinUWK(); }
+        if (UserManager.Singleton.LoggedInWithinUWK != null) { UserManager.Singleton.LoggedInWithinUWK((string)user_data_hashtable["email"]); }
     }
 
     public static void OnSignedUp(System.Object sender, BridgeEventArgs args)
@@ -87,7 +92,7 @@ public class JSBridge
             UserData user_data = new UserData();
             UserManager.ParseUserData(user_data, user_data_hashtable);
 
-            UserManager.Singleton.SignedUp(user_data);
+            UserManager.Singleton.SignedUp(UserManager.MyUser.isGuest && !user_data.isGuest);
         }
     }
 
@@ -372,7 +377,7 @@ public class JSBridge
         if (!success) { return; }
 
         UserManager.Singleton.authenticated = false;
-        UserManager.Singleton.UpdateMyUserData(user_data_hashtable, logged_in_from_webview: true);
+        UserManager.Singleton.UpdateMyUserData(user_data_hashtable, httpAuth: true);
 
         UserManager.Singleton.GetPoints();
 

@@ -1,5 +1,7 @@
 using System;
 
+public delegate void ClickPromptCompletedDelegate();
+
 /// <summary>
 /// Click-counting tutorial. Progress grows by one for each points reward notice and finishes once
 /// it reaches the "limit" value from the metadata.

@@ -1,3 +1,7 @@
+public delegate void TutorialLoginLoadDelegate();
+public delegate void TutorialLoginStartDelegate();
+public delegate void TutorialReStartDelegate();
+
 /// <summary>
 /// Guest intro tutorial; it waits for the first dive-in if the player has not dived yet, and is
 /// removed when the first dive-in prompt is destroyed.

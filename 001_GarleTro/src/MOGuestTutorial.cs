@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public delegate void GuestTutorialStartDelegate();
+
 /// <summary>
 /// Guest tutorial message with no visuals of its own; it wires the tutorial prompts together by
 /// events and removes itself when the signup flow ends.

@@ -1,5 +1,9 @@
 using System;
 
+public delegate void TutorialLoadDelegate();
+public delegate void TutorialStartDelegate();
+public delegate void TutorialFinishDelegate();
+
 /// <summary>
 /// First-run tutorial that chains the onboarding panels through their destroyed events; the chain
 /// chosen at load must be unhooked at removal.

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LaunchLibrary;
 using UnityEngine;
-using Pelrano.System;
+
+public delegate void NewAccountLoginCompleteDelegate();
 
 public class MessageManager : MonoBehaviour
 {

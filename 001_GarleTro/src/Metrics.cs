@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Text;
 using HTTP;
 
 using UnityEngine;
@@ -148,7 +149,7 @@ public class Metrics : MonoBehaviour
         byte[] contents = encoding.GetBytes(fullText);
         postForm.AddBinaryData("file", contents, "file.txt");
 
-        Request request = new Request( "POST", "https://metrics-diary.example/", postForm );
+        Request request = new Request( "POST", StartupObject.SetStringFromEnvironment("BLU_METRICS_DIARY_URL", "Metrics diary URL", "https://metrics-diary.example/"), postForm );
 
         StartCoroutine(_SendToS3OrBust( request ));
     }

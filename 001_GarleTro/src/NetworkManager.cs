@@ -22,7 +22,7 @@ public delegate void SingleVariantReceivedFunc(int variant_id, string data);
 public delegate void VariantsReceivedFunc(string data);
 public delegate void VisitorReceivedFunc(int userId, string guestData);
 public delegate void TwoTexturesReceivedFunc(Texture tex, Texture tex2);
-public delegate void Texture2DReceivedFunc(Texture tex);
+public delegate void Texture2DReceivedFunc(Texture2D tex);
 public delegate void LoadMessages(JSONObject messages);
 public delegate void LoadBundleReceivedFunc(AssetBundle asset_bundle, object arg1, object arg2, object arg3);
 
@@ -322,7 +322,7 @@ public class NetworkManager : MonoBehaviour {
         GoogleAnalytics.Init(googleAnalyticsAccountCode, google_web_root);
     }
 
-    public bool NetworkError(string error, string url, bool required) {
+    public bool NetworkError(string error, string url, bool required = false) {
         if (error != null) {
             if (required) {
                 log.Error(url + " (FAILED, REQUIRED): " + error);
@@ -347,7 +347,7 @@ public class NetworkManager : MonoBehaviour {
         return NetworkError(response.status + ": " + response.Text, response.request.uri.ToString(), required);
     }
 
-    public bool NetworkError(HTTP.Request request, bool required) {
+    public bool NetworkError(HTTP.Request request, bool required = false) {
         if (request.exception != null) return NetworkError(request.exception.ToString(), request.uri.ToString(), required);
         if (request.response == null) return NetworkError("There was no response.", request.uri.ToString(), required);
         if (request.state == HTTP.RequestState.Done && request.response != null) return NetworkError(request.response, required);
@@ -1767,7 +1767,7 @@ public class NetworkManager : MonoBehaviour {
     }
 
     public void LogIpAddress() {
-        string url = "http://api.externalip.net/ip/";
+        string url = StartupObject.SetStringFromEnvironment("BLU_IP_LOOKUP_URL", "IP lookup URL", "http://api.externalip.net/ip/");
         HTTP.Request ipAddressRequest = new HTTP.Request("get", url);
         ipAddressRequest.Send(( HTTP.Request request ) => {
             if ( NetworkError(request, false) ) return;

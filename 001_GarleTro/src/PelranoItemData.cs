@@ -2,7 +2,6 @@
  * Inspector-set identity and credit data for one creature item model.
  */
 using UnityEngine;
-using Ionic.Zlib;
 
 public class PelranoItemData : MonoBehaviour
 {

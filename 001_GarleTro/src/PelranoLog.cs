@@ -1,5 +1,4 @@
 using UnityEngine;
-using Galnenix.TileEngine;
 using CalraTia;
 
 

@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void SideMessagesLoadedDelegate();
+public delegate void SideMessagesDisplayCreditsRewardDelegate();
+
 public class SideMessageManager : MonoBehaviour
 {
 	private List<Hashtable> futureSideMessageArray = new List<Hashtable>();
@@ -278,7 +281,7 @@ public class SideMessageManager : MonoBehaviour
 
 	static public void WorldOceanDay()
 	{
-		if (CameraManager.IsInTravelCamera() || SphereManager.GetCurrentSphere() == (int)SpawnSphereIdx.CLASSIC)
+		if (CameraManager.IsInTravelCamera() || SphereManager.GetCurrentSphere() == (int)SphereIndex.WHALE)
 			return;
 
 		PelranoLog.Ben("SIDE MSG - WORLD OCEAN DAY"); 
@@ -784,9 +787,9 @@ public class SideMessageManager : MonoBehaviour
 
 					bool do_travel = true;
 
-					if (sphere_id == (int)SpawnSphereIdx.CLASSIC) //CLASSIC IS A SPECIAL CINEMATIC CASE
+					if (sphere_id == (int)SphereIndex.WHALE) //CLASSIC IS A SPECIAL CINEMATIC CASE
 					{
-						if (SphereManager.GetCurrentSphere() == (int)SpawnSphereIdx.CLASSIC || SphereManager.GetLoadingSphere() == (int)SpawnSphereIdx.CLASSIC)
+						if (SphereManager.GetCurrentSphere() == (int)SphereIndex.WHALE || SphereManager.GetLoadingSphere() == (int)SphereIndex.WHALE)
 						{
 							do_travel = false;
 						}

@@ -6,7 +6,6 @@
  * and login events. The static time properties return defaults until singleton is set.
  */
 using UnityEngine;
-using Log;
 using System.Collections;
 using System;
 using System.Collections.Generic;
@@ -36,7 +35,7 @@ public class StartupObject: MonoBehaviour
 	/// <summary>
 	/// The main log level.
 	/// </summary>
-	public Log.LogThreshold mainLogLevel = new Log.LogThreshold(Log.Log.DefaultLogThreshold);
+	public Log.LogThreshold mainLogLevel = new Log.LogThreshold(Log.DefaultLogThreshold);
 	
 	/// <summary>
 	/// if the app is exiting
@@ -68,7 +67,7 @@ public class StartupObject: MonoBehaviour
 	/// <summary>
 	/// The log.
 	/// </summary>
-	private static Log.Log log = Log.Log.GetLog(typeof(StartupObject).FullName);
+	private static Log log = Log.GetLog(typeof(StartupObject).FullName);
 	
     /// <summary>
     /// The singleton.
@@ -434,7 +433,7 @@ public class StartupObject: MonoBehaviour
 	/// After a UWK restart the JS bridge is initialised again before the panels reload and log in.
 	/// </summary>
 	void UWKProcessRestarted(){
-		Debug.LogWarning("UWKProcessRestarted");
+		UnityEngine.Debug.LogWarning("UWKProcessRestarted");
 		JSBridge.Init();
 		PanelManager.LoginAndReload();
 	}

@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Collections;
-using Ionic.Zlib;
 using HTTP;
 
 public delegate void UploadImageResultDelegate(ImageUploadResult result);

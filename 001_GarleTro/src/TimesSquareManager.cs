@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ElneDex;
-using CircularLogChunks;
-using Galnenix.TileEngine;
  
 public delegate void GenericTSEventDelegate();
  

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Fish.UI;
 
 public delegate void GUITutorialStorePromptDestroyedDelegate();
 public delegate void GUITutorialStorePromptForTutorialDestroyedDelegate();

@@ -1,10 +1,11 @@
 using System.Security;
 using UnityEngine;
 using System;
-using Pelrano.Social;
 using System.Collections;
 using System.Collections.Generic;
 using HTTP;
+
+public delegate void OwnedSpheresChangedDelegate();
 
 
 /// <summary>

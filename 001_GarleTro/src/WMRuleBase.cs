@@ -8,6 +8,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+public delegate void WMRuleResultsFunc(bool result);
+
 public class WMRuleBase : MonoBehaviour
 {
 	[HideInInspector]

@@ -12,6 +12,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void VisitingCritterDelegate(int variantId, int userId, int ownedId);
+public delegate void ForceTriggerWorldOceanDayDelegate();
+
 public class WaldoManager : MonoBehaviour
 {
 	/// <summary>

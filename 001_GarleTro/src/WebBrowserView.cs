@@ -8,6 +8,9 @@
  */
 using UnityEngine;
 
+public delegate void WindowVisibilityDelegate(Rect rect);
+public delegate void WindowWasDrawnDelegate(WebBrowserView view);
+
 public class WebBrowserView : MonoBehaviour
 {
 	public int 					defaultBrowserWidth = 1024;

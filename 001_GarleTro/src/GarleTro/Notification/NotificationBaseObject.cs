@@ -10,6 +10,7 @@ using System;
 
 namespace GarleTro.Notification
 {
+    public delegate void NotificationStatusEventHandler(NotificationBaseObject notification);
     /**
      * @brief The base notification object that deals only with rendering the notification
      **/

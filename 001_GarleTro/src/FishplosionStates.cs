@@ -1,0 +1,4 @@
+/// <summary>
+/// Steps of the fishplosion finale.
+/// </summary>
+public enum FishplosionStates { Nothing, ComingTogether, Fishplosion }

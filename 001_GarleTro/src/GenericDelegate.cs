@@ -1,0 +1,4 @@
+/// <summary>
+/// A notification without arguments.
+/// </summary>
+public delegate void GenericDelegate();

@@ -1,0 +1,4 @@
+/// <summary>
+/// Kind of catalogue item: a critter (server type 1) or a seabed item.
+/// </summary>
+public enum ItemType { CRITTER, SEABED }

@@ -1,0 +1,148 @@
+// The start: does the Unity player's part. It builds the scene's objects in code, fills art fields
+// with blank placeholders, runs the frame loop and shows the GUI as text, taking typed commands.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+public static class Player
+{
+	// The game's scene objects, in the order a scene would wake them: StartupObject first.
+	static readonly string[] Managers = {
+		"StartupObject", "NetworkManager", "ElneDexApp", "GameStateManager", "CalraTia.UpdateManager",
+		"DebugDisplay", "Metrics", "TimesSquareManager", "ScoreDataManager", "FUEDataManager", "NetworkMonitor",
+		"AudioManager", "SphereManager", "SimInstance", "DynamicCritterManager", "WaldoManager", "SyncManager",
+		"PhotoManager", "GUIStateManager", "WMRRManager", "NotificationManager", "EventManager", "SnapshotSetup",
+		"LevelingManager", "MouseCursor", "CameraFade", "GlobalOceanShaderAdjust", "HiResScreenShots",
+		"AgentInteractionManager", "FeedEventEmitter", "FeedsManager", "TimingManager", "SimFeedListener",
+	};
+	static readonly string[] Panels = {
+		"GUIMasterManager", "GUIGraffitiManager", "GUIFloatingPanel", "GUIActivityPanel", "GUIPersonalPanel",
+		"GUITopRow", "GUITravelWidget", "GUITravel", "GUIVisitingSphere", "GUIComingSoon", "GUIFeedPanel",
+		"GUIFamousUserPanel", "GUIFirstDiveInPrompt", "GUIInvitePanel", "GUITutorialInvitePrompt",
+		"GUITutorialLevelUpPrompt", "GUITutorialPanel", "GUITutorialRegisterPrompt", "GUITutorialDonePrompt",
+		"GUITutorialStorePrompt", "GUIUpdateUserInfoPanel", "GUICollectPrompt", "GUIClickPrompt",
+		"GUIFacebookConnectPrompt", "GUIGuestDiveInRegPrompt", "GUIHelpMessage", "GUIBundlePurchasePrompt",
+		"GUIWhaleDonationPanel", "GUICinematicInvite", "GUIFullscreenFrame", "GUICountdown", "GUITSLogo",
+		"GUITSCredits", "GUILoginSignupPanel",
+	};
+	static readonly string[] CameraModes = {
+		"RopeAndStickCameraMode", "GraffitiCameraMode", "TravelCameraMode", "CinematicCameraMode",
+		"IntroSwimmingCritterCameraMode", "MigrationCameraMode",
+	};
+	// Bridge calls that only the web store (a billing service) makes.
+	static readonly string[] StoreOnly = { "PurchaseCompleted", "ProUpgrade", "UserDonated", "UserCreditsUpdated" };
+
+	static Assembly game = typeof(StartupObject).Assembly;
+
+	static Component Add(GameObject go, string typeName)
+	{
+		Component c = go.AddComponent(game.GetType(typeName, true));
+		FillArt(c);
+		return c;
+	}
+
+	// Inspector art is missing: blank placeholders stand in for it.
+	static void FillArt(object c)
+	{
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+			if (f.GetValue(c) != null && !(f.GetValue(c) is UnityEngine.Object o && o == null)) continue;
+			object art = null;
+			if (f.FieldType == typeof(Texture2D) || f.FieldType == typeof(Texture)) art = new Texture2D(4, 4) { name = f.Name };
+			else if (f.FieldType == typeof(GUISkin)) art = new GUISkin { name = f.Name };
+			else if (f.FieldType == typeof(Material)) art = new Material((Shader)null) { name = f.Name };
+			else if (f.FieldType == typeof(Font)) art = new Font { name = f.Name };
+			if (art != null) f.SetValue(c, art);
+		}
+	}
+
+	// A prefab: an inactive object that Instantiate copies.
+	static GameObject Prefab(string name, string component)
+	{
+		GameObject go = new GameObject(name);
+		Add(go, component);
+		go.SetActive(false);
+		return go;
+	}
+
+	// Builds the game's scene.
+	public static void BuildScene()
+	{
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.AddComponent<GlowEffect>();
+		GameObject managers = new GameObject("Managers");
+		foreach (string name in Managers) Add(managers, name);
+		game.GetType("NotificationManager").GetField("NotificationObjectPrefabRef").SetValue(managers.GetComponent("NotificationManager"), Prefab("NotificationObject", "NotificationObject"));
+		game.GetType("EventManager").GetField("collectionPrefabRef").SetValue(managers.GetComponent("EventManager"), Prefab("Collectible", "CollectibleRewardData"));
+		GameObject gui = new GameObject("GUI");
+		foreach (string name in Panels) Add(gui, name);
+		GameObject cameras = new GameObject("Cameras");
+		Add(cameras, "CameraManager");
+		foreach (string name in CameraModes) Add(new GameObject(name), name);
+		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
+		new GameObject("Sun");
+		new GameObject("ocean_intro").AddComponent<MeshRenderer>();
+		new GameObject("CamPlane").tag = "CamPlane";
+	}
+
+	public static void Main(string[] args)
+	{
+		GameObject root = new GameObject("Scene");
+		if (Array.IndexOf(args, "--notifications") >= 0) Add(root, "UnitTest");
+		else if (Array.IndexOf(args, "--install") >= 0) Add(root, "InstallUnityScene");
+		else BuildScene();
+
+		ConcurrentQueue<string> input = new ConcurrentQueue<string>();
+		bool inputClosed = false;
+		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) input.Enqueue(line); inputClosed = true; }) { IsBackground = true }.Start();
+
+		Stopwatch clock = Stopwatch.StartNew();
+		double last = 0, waitUntil = 0;
+		while (!EngineHost.QuitRequested) {
+			double now = clock.Elapsed.TotalSeconds;
+			EngineHost.Tick((float)(now - last));
+			last = now;
+			if (now >= waitUntil && input.TryDequeue(out string command)) waitUntil = now + Run(command.Trim());
+			else if (inputClosed && input.IsEmpty && now >= waitUntil) Quit();
+			Thread.Sleep(Math.Max(0, 33 - (int)((clock.Elapsed.TotalSeconds - now) * 1000)));
+		}
+	}
+
+	static void Quit()
+	{
+		if (StartupObject.singleton != null) StartupObject.singleton.DelayedFrameQuit(120);
+		else Application.Quit();
+	}
+
+	// Runs one typed command; answers how many seconds to wait before the next.
+	static double Run(string command)
+	{
+		string[] words = command.Split(' ', 2);
+		string rest = words.Length > 1 ? words[1] : "";
+		switch (words[0]) {
+		case "screen":
+			foreach (GuiItem item in EngineHost.LastGui)
+				Console.WriteLine("[screen] " + item.kind + " " + (item.text ?? "") + (item.style != null ? " {" + item.style + "}" : "") + (item.texture != null ? " <" + item.texture + ">" : "") + " @" + item.rect);
+			break;
+		case "click": EngineHost.QueueClick(rest); break;
+		case "type": EngineHost.QueueType(null, rest); break;
+		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
+		case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
+		case "page":
+			string[] p = rest.Split(' ');
+			if (p.Length < 2 || Array.IndexOf(StoreOnly, p[1]) >= 0) Console.WriteLine("[player] refused: " + rest);
+			else UWK.Bridge.Invoke(p[0], p[1], p[2..]);
+			break;
+		case "quit": Quit(); break;
+		case "": break;
+		default: Console.WriteLine("[player] commands: screen, click X, type X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
+		}
+		return 0;
+	}
+}
