@@ -15,7 +15,7 @@ public static class Player
 	static readonly string[] Managers = {
 		"StartupObject", "NetworkManager", "ElneDexApp", "GameStateManager", "CalraTia.UpdateManager",
 		"DebugDisplay", "Metrics", "TimesSquareManager", "ScoreDataManager", "FUEDataManager", "NetworkMonitor",
-		"AudioManager", "SphereManager", "SimInstance", "DynamicCritterManager", "WaldoManager", "SyncManager",
+		"AudioManager", "SphereManager", "DynamicCritterManager", "SimInstance", "WaldoManager", "SyncManager",
 		"PhotoManager", "GUIStateManager", "WMRRManager", "NotificationManager", "EventManager", "SnapshotSetup",
 		"LevelingManager", "MouseCursor", "CameraFade", "GlobalOceanShaderAdjust", "HiResScreenShots",
 		"AgentInteractionManager", "FeedEventEmitter", "FeedsManager", "TimingManager", "SimFeedListener",
@@ -60,6 +60,12 @@ public static class Player
 		}
 	}
 
+	static void Set(string component, string field, object value)
+	{
+		Type t = game.GetType(component);
+		t.GetField(field).SetValue(GameObject.Find(component).GetComponent(t), value);
+	}
+
 	// A prefab: an inactive object that Instantiate copies.
 	static GameObject Prefab(string name, string component)
 	{
@@ -76,15 +82,16 @@ public static class Player
 		main.tag = "MainCamera";
 		main.AddComponent<Camera>();
 		main.AddComponent<GlowEffect>();
-		GameObject managers = new GameObject("Managers");
-		foreach (string name in Managers) Add(managers, name);
-		game.GetType("NotificationManager").GetField("NotificationObjectPrefabRef").SetValue(managers.GetComponent("NotificationManager"), Prefab("NotificationObject", "NotificationObject"));
-		game.GetType("EventManager").GetField("collectionPrefabRef").SetValue(managers.GetComponent("EventManager"), Prefab("Collectible", "CollectibleRewardData"));
-		GameObject gui = new GameObject("GUI");
-		foreach (string name in Panels) Add(gui, name);
-		GameObject cameras = new GameObject("Cameras");
-		Add(cameras, "CameraManager");
+		new GameObject("MouseCursor").AddComponent<GUITexture>();
+		foreach (string name in Managers) Add(GameObject.Find(name) ?? new GameObject(name), name);
+		Set("NotificationManager", "NotificationObjectPrefabRef", Prefab("NotificationObject", "NotificationObject"));
+		Set("EventManager", "collectionPrefabRef", Prefab("Collectible", "CollectibleRewardData"));
+		foreach (string name in Panels) Add(new GameObject(name), name);
+		Add(new GameObject("CameraManager"), "CameraManager");
 		foreach (string name in CameraModes) Add(new GameObject(name), name);
+		GameObject view = new GameObject("StaticView");
+		Add(view, "CinematicCameraMode");
+		new GameObject("Level").AddComponent<LevelCameraData>().cameraOrder = new[] { view };
 		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
 		new GameObject("Sun");
 		new GameObject("ocean_intro").AddComponent<MeshRenderer>();

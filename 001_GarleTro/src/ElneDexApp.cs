@@ -3,8 +3,9 @@ using UnityEngine;
 public delegate void FirstDiveInStartDelegate();
 
 /// <summary>
-/// The product's app. Once the basic data is in and the starting habitat has loaded, it sets
-/// AppBase.doveIn and raises FirstDiveInStart, once per run.
+/// The product's app. Awake initialises the static managers and Update drives the input and the
+/// event stream each frame. Once the basic data is in and the starting habitat has loaded, it sets
+/// AppBase.doveIn, starts the server polling and raises FirstDiveInStart, once per run.
 /// </summary>
 public class ElneDexApp : AppBase
 {
@@ -12,9 +13,21 @@ public class ElneDexApp : AppBase
 
 	private static Log log = Log.GetLog(typeof(ElneDexApp).FullName);
 
+	protected override void Awake()
+	{
+		base.Awake();
+		DatabaseManager.Init();
+		MessageDisplayManager.InitOnAwake();
+		SmallMessageDisplayManager.InitOnAwake();
+		EventStreamManager.InitOnAwake();
+		InputManager.InitInput();
+	}
+
 	protected override void Update()
 	{
 		base.Update();
+		InputManager.UpdateInput(Time.deltaTime);
+		EventStreamManager.UpdateStreamState();
 		if (doveIn || RunningAsPreview()) return;
 
 		NetworkManager network = NetworkManager.Singleton;
@@ -25,6 +38,7 @@ public class ElneDexApp : AppBase
 
 		doveIn = true;
 		log.Info("First dive-in, sphere " + SphereManager.GetCurrentSphere());
+		network.StartPolling();
 		if (FirstDiveInStart != null) FirstDiveInStart();
 	}
 }

@@ -66,6 +66,9 @@ namespace UnityEngine
 			Input.Reset();
 			GUI.ResetState();
 			Application.quitting = false;
+			PlayerPrefs.values = null;
+			Screen.width = 1024;
+			Screen.height = 768;
 		}
 
 		// Runs one frame: main-thread actions, Start, FixedUpdate, Update, coroutines, LateUpdate, OnGUI, end of frame, destroys.
@@ -87,6 +90,8 @@ namespace UnityEngine
 
 			fixedAccumulator += Time.deltaTime;
 			int steps = 0;
+			float frameDelta = Time.deltaTime;
+			Time.deltaTime = Time.fixedDeltaTime;
 			while (fixedAccumulator >= Time.fixedDeltaTime && steps < 50)
 			{
 				fixedAccumulator -= Time.fixedDeltaTime;
@@ -96,6 +101,7 @@ namespace UnityEngine
 				RunCoroutines(c => c.wait is WaitForFixedUpdate && c.fixedStep < fixedSteps);
 			}
 			if (steps == 50) fixedAccumulator = 0;
+			Time.deltaTime = frameDelta;
 
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started) CallMessage(mb, "Update");
 			RunCoroutines(Ready);

@@ -22,18 +22,19 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
 		public static implicit operator bool(Object exists) { return !IsNull(exists); }
-		public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && IsNull(this); }
+		public override bool Equals(object o) { return ReferenceEquals(this, o) || o == null && IsNull(this); }
 		public override int GetHashCode() { return GetInstanceID(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static Object Instantiate(Object original)
 		{
-			if (original is GameObject) return GameObject.Clone((GameObject)original, null);
+			if (original is GameObject) return GameObject.Clone((GameObject)original, new Dictionary<Object, Object>());
 			Component c = original as Component;
 			if (c != null)
 			{
-				GameObject copy = GameObject.Clone(c.gameObject, null);
-				return copy.components[c.gameObject.components.IndexOf(c)];
+				Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+				GameObject.Clone(c.gameObject, map);
+				return map[c];
 			}
 			Object o = (Object)original.MemberwiseClone();
 			o.name = original.name + "(Clone)";
@@ -276,9 +277,8 @@ namespace UnityEngine
 		}
 
 		// Copies a game object (active, as from a prefab) with its children and components; references inside the copy are remapped to the copy.
-		internal static GameObject Clone(GameObject original, Transform parent)
+		internal static GameObject Clone(GameObject original, Dictionary<Object, Object> map)
 		{
-			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy = CloneTree(original, map);
 			copy.name = original.name + "(Clone)";
 			copy.activeSelf = true;

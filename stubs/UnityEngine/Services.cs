@@ -10,7 +10,7 @@ namespace UnityEngine
 	public sealed class Time
 	{
 		static readonly Stopwatch clock = Stopwatch.StartNew();
-		public static float deltaTime { get; private set; }
+		public static float deltaTime { get; internal set; }
 		public static float time { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
@@ -103,7 +103,7 @@ namespace UnityEngine
 	public sealed class PlayerPrefs
 	{
 		const string FileName = "PlayerPrefs.txt";
-		static Dictionary<string, object> values;
+		internal static Dictionary<string, object> values;
 
 		static Dictionary<string, object> Values
 		{
