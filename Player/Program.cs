@@ -46,16 +46,24 @@ public static class Player
 		return c;
 	}
 
-	// Inspector art is missing: blank placeholders stand in for it.
+	// Fills the fields an inspector would: art is missing, so blank placeholders stand in for it;
+	// strings, arrays, lists and serializable classes start empty, as Unity's serializer makes them.
 	static void FillArt(object c)
 	{
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-			if (f.GetValue(c) != null && !(f.GetValue(c) is UnityEngine.Object o && o == null)) continue;
+			if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.IsNotSerialized) continue;
+			object value = f.GetValue(c);
+			if (value != null && !(value is UnityEngine.Object o && o == null)) continue;
+			Type t = f.FieldType;
 			object art = null;
-			if (f.FieldType == typeof(Texture2D) || f.FieldType == typeof(Texture)) art = new Texture2D(4, 4) { name = f.Name };
-			else if (f.FieldType == typeof(GUISkin)) art = new GUISkin { name = f.Name };
-			else if (f.FieldType == typeof(Material)) art = new Material((Shader)null) { name = f.Name };
-			else if (f.FieldType == typeof(Font)) art = new Font { name = f.Name };
+			if (t == typeof(Texture2D) || t == typeof(Texture)) art = new Texture2D(4, 4) { name = f.Name };
+			else if (t == typeof(GUISkin)) art = new GUISkin { name = f.Name };
+			else if (t == typeof(Material)) art = new Material((Shader)null) { name = f.Name };
+			else if (t == typeof(Font)) art = new Font { name = f.Name };
+			else if (t == typeof(string)) art = "";
+			else if (t.IsArray) art = Array.CreateInstance(t.GetElementType(), 0);
+			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) art = Activator.CreateInstance(t);
+			else if (t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) art = Activator.CreateInstance(t);
 			if (art != null) f.SetValue(c, art);
 		}
 	}

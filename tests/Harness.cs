@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The game as the Player starts it: the stand-in server on a loopback port, settings.txt beside
+// the program pointing at it, the scene built in code and frames ticked until the first dive-in.
+public class GameFixture
+{
+	public static int Port;
+
+	public GameFixture()
+	{
+		if (Port == 0) {
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			Port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			new Thread(() => typeof(State).Assembly.EntryPoint.Invoke(null, new object[] { new[] { Port.ToString() } })) { IsBackground = true }.Start();
+			string dir = Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]);
+			string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.txt")).Replace(":5099", ":" + Port);
+			File.WriteAllText(Path.Combine(dir, "settings.txt"), settings);
+			Thread.Sleep(1500);
+		}
+		EngineHost.Reset();
+		Player.BuildScene();
+		Game.RunUntil(() => AppBase.doveIn, 60);
+	}
+}
+
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<GameFixture>
+{
+}
+
+public static class Game
+{
+	// Ticks frames of 1/30 s game time until the condition holds; false after the real-time limit.
+	public static bool RunUntil(Func<bool> condition, double seconds)
+	{
+		DateTime end = DateTime.Now.AddSeconds(seconds);
+		while (!condition()) {
+			if (DateTime.Now > end) return false;
+			EngineHost.Tick(1f / 30f);
+			Thread.Sleep(1);
+		}
+		return true;
+	}
+
+	// Ticks for a span of game time.
+	public static void Run(float seconds)
+	{
+		for (float t = 0; t < seconds; t += 1f / 30f) {
+			EngineHost.Tick(1f / 30f);
+			Thread.Sleep(1);
+		}
+	}
+
+	// True when the last GUI pass drew something with this text or style name.
+	public static bool Shows(string textOrStyle)
+	{
+		return EngineHost.LastGui.Any(g => g.text == textOrStyle || g.style == textOrStyle);
+	}
+}
