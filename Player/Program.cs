@@ -146,7 +146,10 @@ public static class Player
 				Console.WriteLine("[screen] " + item.kind + " " + (item.text ?? "") + (item.style != null ? " {" + item.style + "}" : "") + (item.texture != null ? " <" + item.texture + ">" : "") + " @" + item.rect);
 			break;
 		case "click": EngineHost.QueueClick(rest); break;
-		case "type": EngineHost.QueueType(null, rest); break;
+		case "type":
+			if (rest.StartsWith("@")) EngineHost.QueueType(rest.Split(' ', 2)[0].Substring(1), rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
+			else EngineHost.QueueType(null, rest);
+			break;
 		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
 		case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
 		case "page":
@@ -156,7 +159,7 @@ public static class Player
 			break;
 		case "quit": Quit(); break;
 		case "": break;
-		default: Console.WriteLine("[player] commands: screen, click X, type X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
+		default: Console.WriteLine("[player] commands: screen, click X, type [@FIELD] X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
 		}
 		return 0;
 	}
