@@ -91,24 +91,38 @@ public static class Player
 		main.AddComponent<Camera>();
 		main.AddComponent<GlowEffect>();
 		new GameObject("MouseCursor").AddComponent<GUITexture>();
-		foreach (string name in Managers) Add(GameObject.Find(name) ?? new GameObject(name), name);
+		// A manager that an earlier Awake made on demand is kept, not added twice.
+		foreach (string name in Managers) if (GameObject.Find(name)?.GetComponent(name) == null) Add(GameObject.Find(name) ?? new GameObject(name), name);
+		GameObject.Find("SyncManager").AddComponent<FileWindow>();
 		Set("NotificationManager", "NotificationObjectPrefabRef", Prefab("NotificationObject", "NotificationObject"));
 		Set("EventManager", "collectionPrefabRef", Prefab("Collectible", "CollectibleRewardData"));
 		foreach (string name in Panels) Add(new GameObject(name), name);
+		Set("GUIActivityPanel", "maxFeedLength", 60);
+		Set("TimesSquareManager", "snapShotFiles", new[] { "sphere-16", "sphere-6", "sphere-2" });
+		foreach (string hold in new[] { "timeHoldWebsiteText", "timeHoldThankYouText", "timeHoldFacebook" }) Set("GUITSCredits", hold, 5f);
+		Set("GUITSCredits", "timeHoldTickerAndFacebook", 15f);
+		Set("GUITSCredits", "facebookRowCount", 5);
 		Add(new GameObject("CameraManager"), "CameraManager");
 		foreach (string name in CameraModes) Add(new GameObject(name), name);
-		GameObject view = new GameObject("StaticView");
-		Add(view, "CinematicCameraMode");
-		new GameObject("Level").AddComponent<LevelCameraData>().cameraOrder = new[] { view };
+		// The level's own views, in the order the user cycles them: a static one, then cinematic ones.
+		GameObject[] views = { new GameObject("View1"), new GameObject("View2"), new GameObject("View3") };
+		foreach (GameObject view in views) Add(view, "CinematicCameraMode");
+		((BaseCameraMode)views[0].GetComponent("CinematicCameraMode")).cameraType = CameraType.StaticCamera;
+		new GameObject("Level").AddComponent<LevelCameraData>().cameraOrder = views;
 		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
 		new GameObject("Sun");
 		new GameObject("ocean_intro").AddComponent<MeshRenderer>();
 		new GameObject("CamPlane").tag = "CamPlane";
+		GameObject wod = new GameObject("WorldOceanDay");
+		foreach (string part in new[] { "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay" }) Add(wod, part);
+		wod.GetComponent<WMRDateCheck>().dateName = "worldOceanDayDate";
 	}
 
 	public static void Main(string[] args)
 	{
 		GameObject root = new GameObject("Scene");
+		int avatar = Array.IndexOf(args, "--avatar");
+		if (avatar >= 0 && avatar + 1 < args.Length) FileWindow.ChosenFile = args[avatar + 1];
 		if (Array.IndexOf(args, "--notifications") >= 0) Add(root, "UnitTest");
 		else if (Array.IndexOf(args, "--install") >= 0) Add(root, "InstallUnityScene");
 		else BuildScene();

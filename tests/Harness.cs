@@ -24,13 +24,19 @@ public class GameFixture
 			free.Stop();
 			new Thread(() => typeof(State).Assembly.EntryPoint.Invoke(null, new object[] { new[] { Port.ToString() } })) { IsBackground = true }.Start();
 			string dir = Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]);
-			string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.txt")).Replace(":5099", ":" + Port);
+			string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.txt"));
+			settings = System.Text.RegularExpressions.Regex.Replace(settings, @"127\.0\.0\.1:\d+", "127.0.0.1:" + Port);
 			File.WriteAllText(Path.Combine(dir, "settings.txt"), settings);
-			Thread.Sleep(1500);
+			for (int i = 0; i < 300 && !Listening(); i++) Thread.Sleep(100);
 		}
 		EngineHost.Reset();
 		Player.BuildScene();
 		Game.RunUntil(() => AppBase.doveIn, 60);
+	}
+
+	static bool Listening()
+	{
+		try { using (new TcpClient("127.0.0.1", Port)) return true; } catch (SocketException) { return false; }
 	}
 }
 

@@ -15,5 +15,6 @@ public enum CameraType
     TravelCamera,
     DynamicDriftCamera,
     StaticCamera,
-    StaticFollowCamera
+    StaticFollowCamera,
+    CinematicCamera
 }

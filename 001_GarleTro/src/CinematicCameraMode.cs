@@ -20,7 +20,7 @@ public class CinematicCameraMode : BaseCameraMode
 
     void Awake()
     {
-        cameraType = CameraType.StaticCamera;
+        cameraType = CameraType.CinematicCamera;
         myTransform = transform;
         cameraName = "Cinematic Camera";
     }

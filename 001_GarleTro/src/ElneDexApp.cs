@@ -39,6 +39,8 @@ public class ElneDexApp : AppBase
 		doveIn = true;
 		log.Info("First dive-in, sphere " + SphereManager.GetCurrentSphere());
 		network.StartPolling();
+		MessageDisplayManager.ActivateMessageDisplayManager();
+		SmallMessageDisplayManager.ActivateSmallMessageDisplayManager();
 		if (FirstDiveInStart != null) FirstDiveInStart();
 	}
 }

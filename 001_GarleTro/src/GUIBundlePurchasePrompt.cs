@@ -181,7 +181,7 @@ public class GUIBundlePurchasePrompt : GUIManagerBase {
 	/// </summary>
 	private IEnumerator LoadHabitatImages() {
 		// A new table replaces the old one, so while a reload is running, lookups for spheres not
-		// yet processed find no entry.
+		// yet processed find no entry; a load still running from before writes into it too.
 		habitatImageTable = new Dictionary<int, Texture2D>();
 
 		foreach(SphereData sphere_data in SphereDataManager.sphereData) {
@@ -211,9 +211,9 @@ public class GUIBundlePurchasePrompt : GUIManagerBase {
 			}
 			
 			if(temp != null) {
-				habitatImageTable.Add(current_id, temp);
+				habitatImageTable[current_id] = temp;
 			} else {
-				habitatImageTable.Add(current_id, GUIMasterManager.singleton.defaultSphereThumb);
+				habitatImageTable[current_id] = GUIMasterManager.singleton.defaultSphereThumb;
 			}
 		}
 	}

@@ -256,6 +256,7 @@ public class GUIFamousUserPanel : GUIManagerBase
         if (ClientSettingsDataManager.JSEval("_StartDrawingFamousUserPanel")) return;
 
         PelranoLog.Ben("StartDrawingFamousUserPanel - START");
+        LoadUserData();
 
         Metrics.Report("Tutorial", "FamousUserPanel", "Shown");
 

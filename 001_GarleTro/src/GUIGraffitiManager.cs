@@ -1887,7 +1887,14 @@ public class GUIGraffitiManager :
         }
         }
 
-        UpdateInfoPanel(targetCritter.dbVariantID, ownedUserID, ownedOwnedID, false);
+        // Following another player's fish tags it socially and reports the click; only the first tag gives points.
+        bool first_click = false;
+        if (ownedOwnedID != 0 && ownedUserID != UserManager.MyUser.userID)
+        {
+            first_click = UserManager.Singleton.SocialTagOwnedID(ownedOwnedID);
+            NetworkManager.Singleton.PostClickOnOwnedVariant(ownedUserID, ownedOwnedID, first_click);
+        }
+        UpdateInfoPanel(targetCritter.dbVariantID, ownedUserID, ownedOwnedID, first_click);
     }
 
     public static void DrawFirstSightingMessage()

@@ -30,6 +30,7 @@ public class GUIMasterManager : MonoBehaviour {
 	public GUIContent emptyContent = new GUIContent(string.Empty);
 
 	public bool fadeFeedOut = false;
+	private float feedAlpha = 1.0f;
 
 	// Height kept free at the bottom of the screen below the menubar.
 	public float menuHeight = 0.0f;
@@ -64,6 +65,16 @@ public class GUIMasterManager : MonoBehaviour {
 			foreach(GUIManagerBase panel in FindObjectsOfType(typeof(GUIManagerBase))) {
 				panel.PelranoOnGUI();
 			}
+		}
+
+		// The show's feed and countdown bar draw also while the panels are hidden; the feed fades
+		// out once fadeFeedOut is set.
+		if(TimesSquareManager.isTimesSquare) {
+			if(fadeFeedOut && Event.current.type == EventType.Repaint) feedAlpha = Mathf.Max(0.0f, feedAlpha - Time.deltaTime);
+			GUI.color = new Color(1.0f, 1.0f, 1.0f, feedAlpha);
+			if(isEntireUIHidden && feedAlpha > 0.0f) GUIActivityPanel.DrawActivityPanel();
+			if(TimesSquareManager.hasCountdownPanel) GUICountdown.DrawCountdown(feedAlpha);
+			else if(TimesSquareManager.hasFeedsPanel) GUICountdown.DrawTickerOnly(feedAlpha);
 		}
 
 		if(Render != null) {
@@ -155,6 +166,7 @@ public class GUIMasterManager : MonoBehaviour {
 
 	public static void TravelToSphere(int sphereId) {
 		log.Trace("Travel to sphere " + sphereId);
+		GUITravel.SetupDestinationPanel(sphereId);
 		SphereManager.TravelToSphere(sphereId);
 	}
 

@@ -551,6 +551,7 @@ public class JSBridge
 		UWK.Bridge.BindCallback( "Unity", "ClickedPanelAvatar", ClickedPanelAvatar );
 
         UWK.Bridge.BindCallback("Unity", "UpdateUserPoints", UpdateUserPoints);
+        UWK.Bridge.BindCallback("Unity", "UserGotPoints", UserGotPoints);
 
 		UWK.Bridge.BindCallback( "Unity", "UserDonated", OnUserDonated );
 

@@ -102,7 +102,12 @@ public class MOGiftReceived : MessageObjectBase
 		
 		// The sender lookup starts only after the gift image step finishes. Each step in this
 		// chain runs inside the previous step's callback.
-		NetworkManager.Singleton.GetSingleUserData( ((int)gift["fromuserid"]).ToString(), UserDataReceived );
+		UserManager.Singleton.GetUserInfo( (int)gift["fromuserid"], (user_hash) =>
+		{
+			UserData user = null;
+			if (user_hash != null) { user = new UserData(); UserManager.ParseUserData(user, user_hash); }
+			UserDataReceived(null, user);
+		});
 		
     }
 	

@@ -717,7 +717,9 @@ public class NetworkManager : MonoBehaviour {
     }
     
     IEnumerator _GetOwnedVariantsForUserId(int user_id, string user_guid) {
-        string base_url = GetAPIURL("user", "ownedVariants");
+        Hashtable insert_user_items = new Hashtable();
+        insert_user_items.Add("userid", user_id.ToString());
+        string base_url = GetAPIURL("user", "ownedVariants", null, insert_user_items);
         while (!UserManager.Singleton.authenticated) {
             yield return null;
         }

@@ -168,6 +168,7 @@ public class ScoreDataManager : MonoBehaviour
     #region Daily Reward Functions
     void StartDailyRewardCheck(int not_used)
     {
+        StartCoroutine(DailyRewardCheck());
     }
 
     IEnumerator DailyRewardCheck()

@@ -241,7 +241,7 @@ public class TimesSquareManager : MonoBehaviour
 			countdownSphereTimeouts.Add(runTime + 3600);
 		}
 
-		UpdateFeedFilters();
+		NetworkManager.LoadedAPI += UpdateFeedFilters;
 		NetworkManager.shortCircuitedStartingSphere = sphereLoop[0];
 
 		FeedsManager.Instance.FeedsChanged += OnFeedsChanged;

@@ -69,6 +69,8 @@ public class TravelCameraMode : BaseCameraMode
     public override void EndCameraMode()
     {
         GUIGraffitiManager.StopLoadingIcon();
+        GUITravel.CloseTravelUI();
+        GUIGraffitiManager.ExternalFadeEntireGUIIn();
         if (TravelFinished != null) TravelFinished();
     }
 }

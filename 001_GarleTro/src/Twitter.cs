@@ -50,7 +50,7 @@ public class Twitter {
 			
 			popup.View.ResizeToContents = false;
 			// The message is wrapped in double quotes and then escaped, so hi becomes %22hi%22.
-			popup.LoadURL("http://twitter.com/home?status=" + Uri.EscapeDataString("\"" + message + "\""));
+			popup.LoadURL(StartupObject.SetStringFromEnvironment("BLU_TWITTER_URL", "Twitter URL", "http://twitter.com/") + "home?status=" + Uri.EscapeDataString("\"" + message + "\""));
 		};
 	}
 }

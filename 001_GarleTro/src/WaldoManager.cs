@@ -630,6 +630,7 @@ public class WaldoManager : MonoBehaviour
 
 						leSpawnCnt++;
 						DebugDisplay.AddDebugText("spawned limited edition :: " + spawn_request.response.Text);
+						NotificationManager.CreateLESpawnedNotification();
 					}
 				}
 			}

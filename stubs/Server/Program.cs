@@ -539,6 +539,13 @@ app.MapGet("/api/track", () => Json(new JsonObject { ["total"] = S.Metrics.Count
 app.MapGet("/web/panels/{name}", (string name) => Html("ElneDex " + name + " panel", "<p>Panel page of the stand-in server.</p>"));
 app.MapGet("/web/facebook/invite", () => Html("Invite your friends", "<p>Facebook invite page of the stand-in server.</p>"));
 app.MapGet("/web/facebook/auth", () => Html("Connect with Facebook", "<p>Facebook sign-in page of the stand-in server.</p>"));
+app.MapPost("/web/facebook/auth", (HttpContext ctx) => {
+    User me = Me(ctx);
+    if (me == null) return Error(403, "Not logged in", "No session for this device.");
+    if (me.FacebookToken.Length == 0) { me.FacebookToken = State.NewToken(); me.FacebookUserId = 100000 + me.Id; }
+    return Json(S.UserJson(me, true));
+});
+app.MapGet("/twitter/home", (HttpContext ctx) => Html("Share on Twitter", "<p>Tweet page of the stand-in server: " + System.Net.WebUtility.HtmlEncode(ctx.Request.Query["status"]) + "</p>"));
 app.MapGet("/web/update", () => Html("Update ElneDex", "<p>Update page of the stand-in server.</p>"));
 app.MapPost("/web/store/checkout", () => Json(new JsonObject { ["paid"] = false, ["status"] = "unpaid", ["title"] = "Payment not taken", ["content"] = "The store takes no payments here." }, 402));
 

@@ -69,8 +69,12 @@ namespace UnityEngine
 			Debug.Log("Application.ExternalCall " + functionName + "(" + string.Join(", ", args) + ")");
 		}
 		public static void ExternalEval(string script) { Debug.Log("Application.ExternalEval " + script); }
-		public static void CaptureScreenshot(string filename) { }
-		public static void CaptureScreenshot(string filename, int superSize) { }
+		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
+		// Writes the screen, blank here, as a PNG of superSize times its size.
+		public static void CaptureScreenshot(string filename, int superSize)
+		{
+			System.IO.File.WriteAllBytes(filename, new Texture2D(Screen.width * Math.Max(1, superSize), Screen.height * Math.Max(1, superSize)).EncodeToPNG());
+		}
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 	}
 

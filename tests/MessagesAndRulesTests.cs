@@ -1,0 +1,145 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Missions and messages, side messages, event-stream notices, world rules, and the GUI-framework
+// rules they rest on.
+[Collection("Game")]
+public class MessagesAndRulesTests
+{
+	// A prompt drawn through GUIMasterManager.Render shows, owns its click area while it shows, and
+	// both are gone after its stop.
+	[Fact]
+	public void HelpMessageShowsThroughRenderAndOwnsItsClickAreaUntilStopped()
+	{
+		GUIHelpMessage help = GUIHelpMessage.Singleton;
+		help.titleTxt = "Click a fish!";
+		help.bgWidth = 200;
+		help.bgHeight = 60;
+		GUIHelpMessage.StartDrawingHelpMessage();
+		Game.Run(0.2f);
+		Assert.True(Game.Shows("Click a fish!"));
+		Rect area = EngineHost.LastGui.First(g => g.text == "Click a fish!").rect;
+		Vector2 inside = new Vector2(area.x + 10, area.y + 10);
+		Assert.False(AgentInteractionManager.Singleton.clickValidator.IsValidClick(inside));
+		Assert.True(AgentInteractionManager.Singleton.clickValidator.IsValidClick(new Vector2(area.x - 5, area.y - 5)));
+
+		GUIHelpMessage.StopDrawingHelpMessage();
+		Game.Run(0.5f);
+		Assert.False(Game.Shows("Click a fish!"));
+		Assert.True(AgentInteractionManager.Singleton.clickValidator.IsValidClick(inside));
+	}
+
+	[Fact]
+	public void FaderAlphaRisesAndFallsOverFixedUpdatesAndReportsEachEndOnce()
+	{
+		int fadedIn = 0, fadedOut = 0;
+		GUIFader fader = new GUIFader { alpha = 0f, fadeInTime = 1f };
+		fader.FadedIn = () => fadedIn++;
+		fader.FadedOut = () => fadedOut++;
+		for (int i = 0; i < 5; i++) { EngineHost.Tick(1f / 30f); fader.FixedUpdate(); }
+		Assert.InRange(fader.alpha, 0.01f, 0.99f);
+		// A fade-out asked for during a fade-in waits for it to finish.
+		fader.fadeOutTime = 0.5f;
+		for (int i = 0; i < 300 && fadedIn == 0; i++) { EngineHost.Tick(1f / 30f); fader.FixedUpdate(); }
+		Assert.Equal(1f, fader.alpha);
+		for (int i = 0; i < 300 && fadedOut == 0; i++) { EngineHost.Tick(1f / 30f); fader.FixedUpdate(); }
+		for (int i = 0; i < 5; i++) fader.FixedUpdate();
+		Assert.Equal(0f, fader.alpha);
+		Assert.Equal(1, fadedIn);
+		Assert.Equal(1, fadedOut);
+	}
+
+	// The first SetupToolTip for the hovered control's tooltip wins until a draw clears it.
+	[Fact]
+	public void FirstTooltipSetWinsUntilDrawn()
+	{
+		EngineHost.MousePosition = new Vector3(105, Screen.height - 105, 0);
+		bool setAfterDraw = true;
+		RenderDelegate draw = () => {
+			GUI.Button(new Rect(100, 100, 20, 20), new GUIContent("", "Travel"), GUIStyle.none);
+			GUIMasterManager.SetupToolTip(100, 120, 20, "Travel");
+			GUIMasterManager.SetupToolTip(300, 320, 20, "Travel");
+			GUIMasterManager.SetupToolTip(400, 420, 20, "Other");
+			GUIMasterManager.DrawTooltipAfterGroup(0, 0, 0, 0);
+			setAfterDraw = GUIMasterManager.IsTooltipSetup();
+		};
+		GUIMasterManager.Render += draw;
+		Game.Run(0.1f);
+		GUIMasterManager.Render -= draw;
+		EngineHost.MousePosition = Vector3.zero;
+		GuiItem tip = EngineHost.LastGui.Single(g => g.style == "tooltip");
+		Assert.Equal("Travel", tip.text);
+		Assert.Equal(120f, tip.rect.y);
+		Assert.False(setAfterDraw);
+	}
+
+	[Fact]
+	public void CameraFadeRunsItsCallbackOnceWithItsArgument()
+	{
+		System.Collections.Generic.List<object> calls = new System.Collections.Generic.List<object>();
+		GUIMasterManager.StartCameraFadeToBlack(0.5f, arg => calls.Add(arg), "whale");
+		Game.Run(0.1f);
+		Assert.True(GUIMasterManager.IsCameraFadeActive());
+		Game.RunUntil(() => calls.Count > 0, 10);
+		Game.Run(0.5f);
+		Assert.Equal(new object[] { "whale" }, calls);
+		GUIMasterManager.StartCameraFadeFromBlack(0.1f);
+		Game.Run(0.5f);
+		Assert.False(GUIMasterManager.IsCameraFadeActive());
+	}
+
+	// A mission from the server shows as a centred message, fades out on a click, runs its callback
+	// and is completed, so it is not shown again.
+	[Fact]
+	public void TextMessageShowsFadesOutOnClickAndIsCompleted()
+	{
+		using HudShown hud = new HudShown();
+		bool called = false;
+		Assert.True(Game.RunUntil(() => !MessageManager.Singleton.messagesLoading && MessageDisplayManager.currentUserMessageObject == null, 30));
+		MessageManager.TextMessageGeneric("whalehabitat", () => called = true);
+		Assert.True(Game.RunUntil(() => Game.Shows("Whale waters"), 20));
+		Assert.True(Game.Shows("Welcome to Big Blu's waters."));
+		EngineHost.QueueClick("NO HOVER");
+		Assert.True(Game.RunUntil(() => !Game.Shows("Whale waters") && MessageDisplayManager.currentUserMessageObject == null, 10));
+		Assert.True(called);
+		Assert.False(MessageManager.IsMessageCurrent(21));
+		MessageManager.TextMessageGeneric("whalehabitat", null);
+		Game.Run(1.5f);
+		Assert.False(Game.Shows("Whale waters"));
+	}
+
+	// The whale-migration notice fills its template with the zone's country and shows at the side.
+	[Fact]
+	public void WhaleMigrationSideMessageShowsTheCountry()
+	{
+		using HudShown hud = new HudShown();
+		SideMessageManager.WhaleMigration("Mexico");
+		Assert.True(Game.RunUntil(() => Game.Shows("Big Blu is near Mexico."), 10));
+	}
+
+	// World Ocean Day, forced as WaldoManager's trigger does: the scene's rule object unlocks the
+	// whale habitat locally and shows the World Ocean Day message.
+	[Fact]
+	public void WorldOceanDayUnlocksTheWhaleHabitatAndShowsItsMessage()
+	{
+		using HudShown hud = new HudShown();
+		Assert.NotNull(Object.FindObjectOfType(typeof(WMWorldOceanDay)));
+		float owned = GUITravelWidget.singleton.spheresOwned;
+		WaldoManager.ForceTriggerWorldOceanDay();
+		Assert.True(Game.RunUntil(() => Game.Shows("World Ocean Day"), 20));
+		Assert.Equal(owned + 1, GUITravelWidget.singleton.spheresOwned);
+		EngineHost.QueueClick("close");
+		Assert.True(Game.RunUntil(() => MessageDisplayManager.currentUserMessageObject == null, 10));
+		GUITravelWidget.LocalLockSphere(15);
+	}
+
+	// The guest intro holds the HUD (and the messages drawn in it) back while it runs; these tests
+	// look at the HUD as it is once the intro is over, and put the intro's hold back after.
+	sealed class HudShown : System.IDisposable
+	{
+		readonly bool tutorial = GUIStateManager.isTutorialActive, firstTime = UserManager.firstTimeGuest;
+		public HudShown() { GUIStateManager.isTutorialActive = false; UserManager.firstTimeGuest = false; }
+		public void Dispose() { GUIStateManager.isTutorialActive = tutorial; UserManager.firstTimeGuest = firstTime; }
+	}
+}
