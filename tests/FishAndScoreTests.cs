@@ -140,12 +140,12 @@ public class FishAndScoreTests
 		start.Environment["BLU_FORCE_LOGIN_EMAIL"] = "diver@example.com";
 		start.Environment["BLU_FORCE_LOGIN_PASSWORD"] = "ocean";
 		Process player = Process.Start(start);
-		player.StandardInput.Write("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick done\nwait 3\nclick done\nwait 35\nscreen\nclick NO HOVER\nwait 3\nquit\n");
+		player.StandardInput.Write("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 35\nscreen\nclick NO HOVER\nwait 3\nquit\n");
 		player.StandardInput.Close();
 		string output = player.StandardOutput.ReadToEnd();
 		player.WaitForExit();
 		Assert.Contains("Label Your daily reward is waiting.", output);
 		Assert.Contains("DailyReward / Claimed", output);
-		Assert.Equal((int)score["points"] + ScoreDataManager.GetRewardForAction("daily_reward"), (int)Server("GET", "/api/users/1/score")["user"]["points"]);
+		Assert.Equal((int)score["points"] + ScoreDataManager.GetRewardForAction("purchased_fish") + ScoreDataManager.GetRewardForAction("daily_reward"), (int)Server("GET", "/api/users/1/score")["user"]["points"]);
 	}
 }

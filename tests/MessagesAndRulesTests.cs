@@ -134,6 +134,28 @@ public class MessagesAndRulesTests
 		GUITravelWidget.LocalLockSphere(15);
 	}
 
+	// A species the user has not clicked (tagged) swimming in brings up the new-variant notice, and
+	// a click on it follows that species; a species already clicked brings none.
+	[Fact]
+	public void UnclickedSpeciesEnteringShowsTheNewVariantNoticeAndItsClickFollowsIt()
+	{
+		const string notice = "A fish you have not clicked-on has entered the Sphere! Click here to find it!";
+		Assert.True(Game.RunUntil(() => EventStreamManager.isEventStreamStarted && EventStreamManager.isNewVariantEventOpen && EventStreamManager.GetEventStreamArrayCount() == 0
+			&& !MessageManager.Singleton.messagesLoading && SimInstance.Instance.critters.Count > 0, 30));
+		using HudShown hud = new HudShown();
+		UserManager.MyUser.taggedVariantIDs.Add(101);
+		SimInstance.Instance.AddCrittersToPopulation(null, 1, 101);
+		Game.Run(1f);
+		UserManager.MyUser.taggedVariantIDs.Remove(101);
+		Assert.False(Game.Shows(notice));
+		UserManager.MyUser.taggedVariantIDs.Remove(103);
+		SimInstance.Instance.AddCrittersToPopulation(null, 1, 103);
+		Assert.True(Game.RunUntil(() => Game.Shows(notice), 10));
+		EngineHost.QueueClick("eventStreamButton");
+		Assert.True(Game.RunUntil(() => CameraManager.currentTarget != null && CameraManager.currentTarget.name.StartsWith("Critter 103"), 5));
+		Assert.True(Game.RunUntil(() => EventStreamManager.GetEventStreamArrayCount() == 0, 20));
+	}
+
 	// The guest intro holds the HUD (and the messages drawn in it) back while it runs; these tests
 	// look at the HUD as it is once the intro is over, and put the intro's hold back after.
 	sealed class HudShown : System.IDisposable

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +15,27 @@ public class StartTests
 		Assert.True(UserManager.MyUser.isGuest);
 		Assert.Equal(NetworkManager.Singleton.GetStartingSphereId(), SphereManager.GetCurrentSphere());
 		Assert.True(Game.RunUntil(() => SimInstance.Instance.crittersInPopulation > 0, 30));
+	}
+
+	// A member logs in from the first-dive-in prompt, goes through the tutorial by its own buttons
+	// (the store's buy brings the ownership moment, then the done prompt) and reaches the HUD.
+	[Fact]
+	public void AMemberLogsInFinishesTheTutorialAndQuitsFromTheTopRow()
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll")) {
+			RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Directory.CreateTempSubdirectory().FullName };
+		Process player = Process.Start(start);
+		player.StandardInput.Write("wait 15\ntype @email diver@example.com\ntype @password ocean\nclick login\nwait 5\nclick nothanks\nwait 3\nclick skip\n" +
+			"wait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 4\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n");
+		player.StandardInput.Close();
+		string output = player.StandardOutput.ReadToEnd();
+		player.WaitForExit();
+		Assert.Contains("MOTutorial - COMPLETE", output);
+		Assert.Contains("{travel-owned}", output);
+		Assert.Contains("{txt-activityfeed-", output);
+		Assert.Contains("[screen] Label 1 {txt-camnum}", output);
+		Assert.DoesNotContain("No control matched", output);
+		Assert.Contains("ElneDex is quiting now.", output);
 	}
 
 	// The missions come page by page until a page answers total 0.

@@ -1288,11 +1288,12 @@ public class DatabaseManager
 
     public static void VariantEnteredScene(int variant_id)
     {
-        // Only records the variant while a new-variant event window is open; later,
-        // CheckNewVariantClickedStatus reads it.
+        // Only records the variant while a new-variant event window is open; the user's tagged
+        // (clicked) variants stand for the clicked-status cookie CheckNewVariantClickedStatus reads.
         if (EventStreamManager.isEventStreamStarted && EventStreamManager.isNewVariantEventOpen)
         {
             variantIDEnteredScene = variant_id;
+            CheckNewVariantClickedStatus(UserManager.MyUser.taggedVariantIDs.Contains(variant_id) ? variant_id.ToString() : null);
         }
         else 
         {

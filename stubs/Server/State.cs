@@ -66,7 +66,7 @@ public class State {
             u.FacebookUserId = a["facebookuserid"] != null ? (long)a["facebookuserid"] : 0;
             foreach (JsonNode s in a["spheres"].AsArray()) u.Spheres.Add((int)s);
             foreach (JsonNode p in a["packages"].AsArray()) u.Packages.Add((string)p);
-            foreach (JsonNode v in a["owned"].AsArray()) AddOwned(u, (int)v, "Birth place", null);
+            foreach (JsonNode v in a["owned"].AsArray()) AddOwned(u, (int)v, "Birth place", null).OwnedMomentAt = Stamp(Started);
             foreach (JsonNode f in a["follows"].AsArray()) u.Follows.Add((int)f);
         }
         foreach (JsonNode f in World["famousUsers"].AsArray()) {
