@@ -535,37 +535,21 @@ public class SimInstance : MonoBehaviour
     public CritterInfo GetCritterInfoForObject(GameObject go)
     {
         if (go == null) return null;
-        foreach (CritterInfo c in critters)
-        {
-            if (c.critterObject == go) return c;
-        }
-        return null;
+        return critters.Find(c => c.critterObject == go);
     }
 
     public CritterInfo GetCritterInfoFromIndex(int masterIndex)
     {
-        foreach (CritterInfo c in critters)
-        {
-            if (c.masterIndex == masterIndex) return c;
-        }
-        return null;
+        return critters.Find(c => c.masterIndex == masterIndex);
     }
 
     public CritterInfo GetCritterWithVariantId(int variantID)
     {
-        foreach (CritterInfo c in critters)
-        {
-            if (c.dbVariantID == variantID) return c;
-        }
-        return null;
+        return critters.Find(c => c.dbVariantID == variantID);
     }
 
     public CritterInfo GetOwnedCritterWithOwnedID(int ownedID)
     {
-        foreach (CritterInfo c in critters)
-        {
-            if (c.dbOwnedID == ownedID) return c;
-        }
-        return null;
+        return critters.Find(c => c.dbOwnedID == ownedID);
     }
 }
