@@ -1,4 +1,8 @@
+using System.Collections;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -154,6 +158,89 @@ public class MessagesAndRulesTests
 		EngineHost.QueueClick("eventStreamButton");
 		Assert.True(Game.RunUntil(() => CameraManager.currentTarget != null && CameraManager.currentTarget.name.StartsWith("Critter 103"), 5));
 		Assert.True(Game.RunUntil(() => EventStreamManager.GetEventStreamArrayCount() == 0, 20));
+	}
+
+	// A guest who closes the log-in panel gets the guest tutorial: the store prompt, the new fish's
+	// ownership moment, then the register prompt, whose "no thanks" ends the tutorial for good.
+	[Fact]
+	public void AGuestClosingTheLogInPanelWalksTheGuestTutorialToItsEnd()
+	{
+		Assert.True(Game.RunUntil(() => !MessageManager.Singleton.messagesLoading && MessageManager.IsGuestTutorialAvailable(), 30));
+		UWK.Bridge.Invoke("Global", "UserRequestedLogin");
+		Assert.True(Game.RunUntil(() => Game.Shows("Log in"), 10));
+		EngineHost.QueueClick("close");
+		Assert.True(Game.RunUntil(() => Game.Shows("buy") || Game.Shows("nothanks"), 20));
+		Assert.True(GUIStateManager.isTutorialActive);
+		if (Game.Shows("buy")) EngineHost.QueueClick("buy");
+		Assert.True(Game.RunUntil(() => Game.Shows("nothanks"), 60));
+		Assert.True(DatabaseManager.ownedItems.Count > 0);
+		EngineHost.QueueClick("nothanks");
+		Assert.True(Game.RunUntil(() => !GUIStateManager.isTutorialActive && !MessageManager.IsGuestTutorialAvailable(), 20));
+		Game.Run(3f);
+		Assert.False(Game.Shows("nothanks"));
+		MessageManager.StartGuestTutorial();
+		Game.Run(1f);
+		Assert.False(GUIStateManager.isTutorialActive);
+	}
+
+	// Another player following this one reaches it through the notification poll as a side
+	// message whose click opens the notifications page; with batching on, several arrive as one notice.
+	[Fact]
+	public void PolledUserNotificationsShowAtTheSideAndBatchIntoOneNotice()
+	{
+		// Once the guest intro's log-in prompt is up, the intro no longer holds the HUD back anew.
+		Assert.True(Game.RunUntil(() => Game.Shows("login"), 30));
+		using HudShown hud = new HudShown();
+		Assert.True(Game.RunUntil(() => !Game.Shows("notificationBorder1"), 60));
+		HttpClient pro = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+		Send(pro, HttpMethod.Post, "/api/session", "{\"email\":\"pro@example.com\",\"password\":\"ocean\"}");
+		string follow = "/api/users/2/connections/" + UserManager.MyUser.userID;
+		Send(pro, HttpMethod.Delete, follow);
+		Send(pro, HttpMethod.Post, follow);
+		// A new-species notice on screen would take the click first.
+		Assert.True(Game.RunUntil(() => Game.Shows("Kai now follows you.") && !Game.Shows("eventStreamButton"), 60));
+		EngineHost.QueueClick("NO HOVER");
+		Assert.True(Game.RunUntil(() => !Game.Shows("Kai now follows you."), 10));
+		Assert.Contains(Object.FindObjectsOfType(typeof(UWKView)).Cast<UWKView>(), v => v.Scripts.Contains("panel.showNotification()"));
+		Hashtable settings = ClientSettingsDataManager.Notifications();
+		settings["batchUserNotifications"] = true;
+		try {
+			for (int i = 0; i < 2; i++) { Send(pro, HttpMethod.Delete, follow); Send(pro, HttpMethod.Post, follow); }
+			Assert.True(Game.RunUntil(() => Game.Shows("You have new notifications"), 60));
+			Assert.False(Game.Shows("Kai now follows you."));
+		} finally {
+			settings["batchUserNotifications"] = false;
+		}
+	}
+
+	static void Send(HttpClient client, HttpMethod method, string path, string json = null)
+	{
+		HttpRequestMessage m = new HttpRequestMessage(method, "http://127.0.0.1:" + GameFixture.Port + path);
+		if (json != null) m.Content = new StringContent(json, Encoding.UTF8, "application/json");
+		Assert.True(client.SendAsync(m).Result.IsSuccessStatusCode);
+	}
+
+	// The pop-ups of NotificationManager come with their events: the first tag of a limited-edition
+	// species (not a second one) and points earned.
+	[Fact]
+	public void TaggingALimitedEditionFishAndEarningPointsCreateTheirPopUps()
+	{
+		Assert.True(Game.RunUntil(() => SimInstance.Instance.critters.Count > 0, 30));
+		System.Func<string, int> popUps = title => Object.FindObjectsOfType(typeof(NotificationObject)).Cast<NotificationObject>().Count(n => n.titleText == title);
+		UserManager.MyUser.taggedVariantIDs.Remove(110);
+		SimInstance.Instance.AddCrittersToPopulation(null, 1, 110);
+		Assert.True(Game.RunUntil(() => {
+			CameraManager.AutoSwitchToFollowVariant(110);
+			GUIGraffitiManager.StaticAutoUpdateGetInfoFromCurrentTarget();
+			return UserManager.MyUser.taggedVariantIDs.Contains(110);
+		}, 30));
+		Assert.True(Game.RunUntil(() => popUps("Congratulations!") == 1, 10));
+		UserManager.Singleton.TagVariantID(110);
+		Game.Run(1f);
+		Assert.Equal(1, popUps("Congratulations!"));
+		GUIStateManager.CloseInfoPanel();
+		UWK.Bridge.Invoke("Global", "UserGotPoints", "7");
+		Assert.True(Game.RunUntil(() => popUps("+7") == 1, 10));
 	}
 
 	// The guest intro holds the HUD (and the messages drawn in it) back while it runs; these tests

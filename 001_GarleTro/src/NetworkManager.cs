@@ -839,6 +839,7 @@ public class NetworkManager : MonoBehaviour {
         for (int i = 0; i < count; i++) {
             DatabaseManager.SingleVariantPurchased(variant_id);
         }
+        NotificationManager.CreateAgentCollectedNotInCurrentSetNotification(variant_id, true);
 
         int rewardPoints = ScoreDataManager.GetRewardForAction("purchased_fish");
         rewardPoints *= count;

@@ -223,6 +223,7 @@ public class UserManager : MonoBehaviour {
 		
 		
 		if(UserPointsUpdated != null) UserPointsUpdated(addedPoints);
+		NotificationManager.CreateScoreNotification(addedPoints);
 
 		// Local totals are only an estimate until the server score arrives.
 		Singleton.GetPoints(); //will make sure to get real new points from server
@@ -386,6 +387,7 @@ public class UserManager : MonoBehaviour {
 			MyUser.taggedVariantIDs.Add(var_id);
 			NetworkManager.Singleton.UserTaggedVariant(var_id);
 			AudioManager.PlayInGameAudio(SoundFXID.FoundWaldo);
+			if(DatabaseManager.IsVariantLimitedEdition(var_id)) NotificationManager.CreateLECollectedNotification(var_id);
 		} else { //Player has taggged this variant in the past and doesnt get point but needs to indicate to
 				  //to server that it was tagged again for think it knows stuff 
 				 // Account Text
