@@ -102,6 +102,7 @@ public static class Player
 		foreach (string hold in new[] { "timeHoldWebsiteText", "timeHoldThankYouText", "timeHoldFacebook" }) Set("GUITSCredits", hold, 5f);
 		Set("GUITSCredits", "timeHoldTickerAndFacebook", 15f);
 		Set("GUITSCredits", "facebookRowCount", 5);
+		new GameObject("ocean_intro").AddComponent<MeshRenderer>();
 		Add(new GameObject("CameraManager"), "CameraManager");
 		foreach (string name in CameraModes) Add(new GameObject(name), name);
 		// The level's own views, in the order the user cycles them: a static one, then cinematic ones.
@@ -111,11 +112,45 @@ public static class Player
 		new GameObject("Level").AddComponent<LevelCameraData>().cameraOrder = views;
 		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
 		new GameObject("Sun");
-		new GameObject("ocean_intro").AddComponent<MeshRenderer>();
 		new GameObject("CamPlane").tag = "CamPlane";
 		GameObject wod = new GameObject("WorldOceanDay");
 		foreach (string part in new[] { "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay" }) Add(wod, part);
 		wod.GetComponent<WMRDateCheck>().dateName = "worldOceanDayDate";
+		// Habitat 15's missing bundle: the whale cinematic's rule object, fired on arrival, with its intro and outro views.
+		GameObject whale = Rule("sphere-15", null, "WMRRTriggerOncePerSphereLoad", "WMRTrue", "WMWhaleMigrationCinematic");
+		whale.GetComponent<WMRRTriggerOncePerSphereLoad>().requiresInitialEvaluate = false;
+		WMWhaleMigrationCinematic cinematic = whale.GetComponent<WMWhaleMigrationCinematic>();
+		cinematic.introCamera = (BaseCameraMode)Rule("WhaleIntro", whale, "CinematicCameraMode").GetComponent("CinematicCameraMode");
+		cinematic.outroCamera = (BaseCameraMode)Rule("WhaleOutro", whale, "CinematicCameraMode").GetComponent("CinematicCameraMode");
+		cinematic.midSimChoice = 1f;
+		cinematic.simActiveTime = 20f;
+		// Habitat 6's: the manta rays' migration, announced a while after each arrival, and the level's own ocean shading.
+		GameObject migration = Rule("sphere-6", null, "WMRRTriggerOncePerSphereLoad", "WMRRandomTimeDelay", "WMMigrationResponse", "GlobalOceanShaderAdjust");
+		migration.GetComponent<WMRRTriggerOncePerSphereLoad>().requiresInitialEvaluate = false;
+		migration.GetComponent<WMMigrationResponse>().variantID = 109;
+		migration.GetComponent<WMMigrationResponse>().theMessage = "Manta rays are passing through the open ocean.";
+		// The migrating manta ray's bundle: its collision box, by which the migration camera spaces the school.
+		GameObject manta = new GameObject("manta-ray");
+		Rule("boxCollider", manta).AddComponent<BoxCollider>().size = new Vector3(10, 5, 20);
+		foreach (GameObject bundle in new[] { whale, migration, manta }) { bundle.SetActive(false); WWW.HostedMainAssets[bundle.name] = bundle; }
+		// The Times Square build's moments (elsewhere their rule removes them): the finale's fishplosion, and a followed fish a while after each arrival.
+		GameObject finale = Rule("Fishplosion", null, "WMRRTriggerOnce", "WMRUsingTimesSquareBuild", "WMFishplosion");
+		finale.GetComponent<WMRRTriggerOnce>().requiresInitialEvaluate = false;
+		finale.GetComponent<WMFishplosion>().pointOfTogetheredness = finale;
+		finale.GetComponent<WMFishplosion>().lockAtCamera = (BaseCameraMode)views[0].GetComponent("CinematicCameraMode");
+		GameObject follow = Rule("FollowFishMoment", null, "WMRRTriggerOncePerSphereLoad", "WMRAnd", "WMTimesSquareFollowFishMoment");
+		follow.GetComponent<WMRRTriggerOncePerSphereLoad>().requiresInitialEvaluate = false;
+		follow.GetComponent<WMRAnd>().leftExp = Rule("TimesSquareOnly", follow, "WMRUsingTimesSquareBuild");
+		follow.GetComponent<WMRAnd>().rightExp = Rule("AfterAWhile", follow, "WMRRandomTimeDelay");
+	}
+
+	// A scene object with these components, under parent when one is given.
+	static GameObject Rule(string name, GameObject parent, params string[] parts)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent.transform;
+		foreach (string part in parts) Add(go, part);
+		return go;
 	}
 
 	public static void Main(string[] args)

@@ -1,5 +1,10 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -141,5 +146,70 @@ public class SocialTests
 		Feed feed = (Feed)FeedsManager.Instance.feeds["Public"];
 		Assert.True(Game.RunUntil(() => feed.messages.Any(m => (string)m["type"] == "facebook_photo_share" && (int)m["userid"] == UserManager.MyUser.userID), 30));
 		GUIStateManager.CloseFloatingPanel();
+	}
+
+	// Lifts the guest intro's hold on the HUD while a test looks at it.
+	static void WithHud(System.Action body)
+	{
+		bool tutorial = GUIStateManager.isTutorialActive, firstTime = UserManager.firstTimeGuest;
+		GUIStateManager.isTutorialActive = false;
+		UserManager.firstTimeGuest = false;
+		try { body(); } finally { GUIStateManager.isTutorialActive = tutorial; UserManager.firstTimeGuest = firstTime; }
+	}
+
+	// Another account follows the diver through the server; the diver's connection poll (a member's
+	// only) brings the "new followers" side message once the member tutorial is done. On the same
+	// run (the diver's tutorial shows at the first log-in only), a ticker line's avatar opens that
+	// player's profile page and a fish's arrival line follows that fish.
+	[Fact]
+	public void AMemberSeesANewFollowerAndTickerLinesOpenTheProfileAndFollowTheFish()
+	{
+		string server = "http://127.0.0.1:" + GameFixture.Port;
+		HttpClient pro = new HttpClient();
+		FormUrlEncodedContent login = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "pro@example.com", ["password"] = "ocean" });
+		JsonNode kai = JsonNode.Parse(pro.PostAsync(server + "/api/session", login).Result.Content.ReadAsStringAsync().Result);
+		Assert.True(pro.PostAsync(server + "/api/users/" + kai["userid"] + "/connections/1", null).Result.IsSuccessStatusCode);
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll")) {
+			RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Directory.CreateTempSubdirectory().FullName };
+		start.Environment["BLU_FORCE_LOGIN_EMAIL"] = "diver@example.com";
+		start.Environment["BLU_FORCE_LOGIN_PASSWORD"] = "ocean";
+		Process player = Process.Start(start);
+		player.StandardInput.Write("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 6\nclick buy\nwait 16\nclick done\nwait 6\nscreen\n" +
+			"click Open Profile\nwait 2\nscreen\nclick close-small\nwait 2\nclick Follow Species\nwait 2\nquit\n");
+		player.StandardInput.Close();
+		string output = player.StandardOutput.ReadToEnd();
+		player.WaitForExit();
+		Assert.Contains("SEND NEW CONNECTION MESSAGE!", output);
+		Assert.Contains("Label You have 1 new followers.", output);
+		Assert.Matches(@"CLICK USER AVATAR = [1-9]", output);
+		Assert.Contains("[web view GlobalPanel:", output);
+		Assert.Contains("Feed message clicked: type: sim_arrived parsedMetadata: True", output);
+		Assert.DoesNotContain("is not in the sphere (feed)", output);
+		Assert.DoesNotContain("No control matched", output);
+	}
+
+	// A story-worthy event reported by a page gives a connected player the small notice; its click
+	// opens the full message, whose share button posts the story to the Graph.
+	[Fact]
+	public void AGiftSentStoryIsOfferedOpenedAndShared()
+	{
+		if (!UserManager.MyUser.FacebookConnected) {
+			Facebook.ShowAuth("publish_stream,offline_access");
+			Game.Run(0.5f);
+			GrantFacebook();
+		}
+		int posts = 0;
+		SharedPostDelegate before = Facebook.SharedPost;
+		Facebook.SharedPost = (result) => posts++;
+		WithHud(() => {
+			UWK.Bridge.Invoke("Global", "GiftSent", "2");
+			Assert.True(Game.RunUntil(() => Game.Shows("Share your gift"), 15));
+			EngineHost.QueueClick("NO HOVER");
+			Assert.True(Game.RunUntil(() => Game.Shows("Post Story to Facebook"), 10));
+			Assert.True(Game.Shows("You sent gifts to your friends. Share it?"));
+			EngineHost.QueueClick("ok");
+			Assert.True(Game.RunUntil(() => posts > 0 && !Game.Shows("Post Story to Facebook"), 10));
+		});
+		Facebook.SharedPost = before;
 	}
 }

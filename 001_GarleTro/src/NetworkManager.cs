@@ -616,6 +616,7 @@ public class NetworkManager : MonoBehaviour {
         }
 
         HTTP.Request get_owned_request = new HTTP.Request("get", GetAPIURL("user", "ownedVariants", null, null) + "?limit=1000&createdSince=" + singleton.lastOwnedTime.ToString("yyyy-MM-dd HH:mm:ss"));
+        DateTime requestTime = NetworkManager.ServerTimeAsDateTime;
     
         get_owned_request.Send((HTTP.Request request) => {
             TimingManager.setTimeout(30f, GetOwnedVariants);
@@ -635,7 +636,7 @@ public class NetworkManager : MonoBehaviour {
                 log.Error("Error retrieving all fish.");
             }
 
-            singleton.lastOwnedTime = NetworkManager.ServerTimeAsDateTime;
+            singleton.lastOwnedTime = requestTime;
 
             DatabaseManager.UpdateOwnedItems(updates);
         });

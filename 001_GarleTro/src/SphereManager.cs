@@ -53,6 +53,21 @@ public class SphereManager : MonoBehaviour
         singleton = this;
     }
 
+    void Start()
+    {
+        TravelCameraMode.Singleton.TravelFinished += ReloadSphereRules;
+    }
+
+    /// <summary>
+    /// After a travel the new sphere's rule objects have started: the rules are reloaded and
+    /// checked at once, so an arrival response runs before the later TravelFinished handlers.
+    /// </summary>
+    private void ReloadSphereRules()
+    {
+        WMRRManager.Instance.LoadInNewRules();
+        WMRRManager.Instance.EvaluateAllOnce();
+    }
+
     void Update()
     {
         if (loadingSphere == -1 && startLoadingSphereID > 0 && startLoadingSphereID != currentSphere

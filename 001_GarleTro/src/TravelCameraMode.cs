@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public delegate void TravelFinishedDelegate();
@@ -5,8 +6,8 @@ public delegate void TravelFinishedDelegate();
 /// <summary>
 /// The sphere-to-sphere travel. It fades to black and shows the traveling icon, drifts forward
 /// while SphereManager loads the new sphere, and once the load is done and minTravelTime has passed
-/// hands over to the graffiti director and fades back in. TravelFinished is raised when the mode
-/// ends.
+/// hands over to the graffiti director and fades back in. TravelFinished is raised the frame after
+/// the mode ends.
 /// </summary>
 public class TravelCameraMode : BaseCameraMode
 {
@@ -71,6 +72,13 @@ public class TravelCameraMode : BaseCameraMode
         GUIGraffitiManager.StopLoadingIcon();
         GUITravel.CloseTravelUI();
         GUIGraffitiManager.ExternalFadeEntireGUIIn();
+        StartCoroutine(RaiseTravelFinished());
+    }
+
+    // Raised a frame later, once the next mode has taken over, so handlers may switch cameras.
+    private IEnumerator RaiseTravelFinished()
+    {
+        yield return null;
         if (TravelFinished != null) TravelFinished();
     }
 }

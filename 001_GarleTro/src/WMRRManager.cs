@@ -168,9 +168,13 @@ public class WMRRManager : MonoBehaviour
 				continue;
 			}
 
-			// Cleaning up first keeps currentRuleIdx within range of the list after it shrinks. A
-			// reload resets the index to 0.
+			// Cleaning up can shrink the list, so an index past its end starts again at 0. A reload
+			// resets the index to 0.
 			CleanUp();
+			if (currentRuleIdx >= responseRules.Count)
+			{
+				currentRuleIdx = 0;
+			}
 			if (this.responseRules.Count > 0)
 			{
 				responseRules[currentRuleIdx].Evaluate();

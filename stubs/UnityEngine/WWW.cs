@@ -22,6 +22,9 @@ namespace UnityEngine
 		volatile bool done;
 		AssetBundle bundle;
 
+		// Main assets the host gives bundles by file name (the contents of a missing bundle).
+		public static readonly Dictionary<string, Object> HostedMainAssets = new Dictionary<string, Object>();
+
 		public WWW(string url)
 		{
 			this.url = url;
@@ -88,7 +91,7 @@ namespace UnityEngine
 			}
 		}
 
-		// A placeholder bundle whose main asset is a blank object, or null when the download failed.
+		// A placeholder bundle whose main asset is the hosted one or a blank object, or null when the download failed.
 		public AssetBundle assetBundle
 		{
 			get
@@ -97,7 +100,10 @@ namespace UnityEngine
 				if (bundle == null)
 				{
 					// The main asset stays out of the scene, as a prefab would.
-					GameObject asset = new GameObject(Path.GetFileNameWithoutExtension(url));
+					string name = Path.GetFileNameWithoutExtension(url);
+					Object hosted;
+					if (HostedMainAssets.TryGetValue(name, out hosted)) return bundle = new AssetBundle { mainAsset = hosted };
+					GameObject asset = new GameObject(name);
 					EngineHost.objects.Remove(asset);
 					bundle = new AssetBundle { mainAsset = asset };
 				}

@@ -1,0 +1,98 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// World rules in the habitats' own objects, and the whale cinematic with its donation.
+[Collection("Game")]
+public class WorldRulesTests
+{
+	static void TravelTo(int sphere)
+	{
+		UWK.Bridge.Invoke("Global", "TravelToSphere", sphere.ToString());
+		Assert.True(Game.RunUntil(() => SphereManager.GetCurrentSphere() == sphere && !CameraManager.IsInTravelCamera(), 30));
+		Game.Run(0.5f);
+	}
+
+	static bool GlobalPanelOpen()
+	{
+		return EngineHost.LastGui.Any(g => g.text != null && g.text.StartsWith("[web view GlobalPanel:"));
+	}
+
+	// Travelling to the unowned whale habitat: its rule object plays the cinematic, the divers' wall
+	// shows, its end brings the share invite, closing that brings the donation prompt, whose button
+	// opens the store (unpaid: nothing owned). The store's paid answer, simulated here, owns the
+	// habitat and queues the thank-you message (shown after the guest's intro prompt; the Facebook
+	// story follows it only for a connected user).
+	[Fact]
+	public void TheUnownedWhaleHabitatPlaysTheCinematicAndADonationOwnsIt()
+	{
+		TravelTo(15);
+		Assert.True(WMCritterSphereCinematic.isPlaying);
+		Assert.True(Game.RunUntil(() => Game.Shows("People across the globe following Big Blu as she roams around the world"), 10));
+		Assert.Contains(SimInstance.Instance.critters.Take(SimInstance.Instance.crittersInPopulation), c => c != null && c.dbVariantID == 176);
+
+		Assert.True(Game.RunUntil(() => Game.Shows("twitter"), 120));
+		EngineHost.QueueClick("Quit");
+		Assert.True(Game.RunUntil(() => Game.Shows("donate"), 10));
+		EngineHost.QueueClick("Donate");
+		Assert.True(Game.RunUntil(GlobalPanelOpen, 10));
+		Assert.False(SphereDataManager.GetOwned(15));
+
+		UWK.Bridge.Invoke("Global", "UserDonated");
+		Assert.True(SphereDataManager.GetOwned(15));
+		EngineHost.QueueClick("close-small");
+		Assert.True(Game.RunUntil(() => MessageManager.IsMessageCurrent(21), 10));
+		TravelTo(1);
+		Unown15();
+	}
+
+	// The whale rule belongs to habitat 15 alone: another habitat's arrival plays nothing. The paid
+	// answer coming outside it owns the habitat and goes there with the cinematic forced; later, the
+	// owned habitat gets the plain whale without the cinematic.
+	[Fact]
+	public void TheWhaleRuleFiresOnlyInItsHabitatAndOnlyUnownedOrForcedPlaysTheCinematic()
+	{
+		TravelTo(2);
+		Assert.False(WMCritterSphereCinematic.isPlaying);
+		UWK.Bridge.Invoke("Global", "UserDonated");
+		Assert.True(SphereDataManager.GetOwned(15));
+		Assert.True(Game.RunUntil(() => SphereManager.GetCurrentSphere() == 15 && !CameraManager.IsInTravelCamera(), 30));
+		Game.Run(0.5f);
+		Assert.True(WMCritterSphereCinematic.isPlaying);
+
+		TravelTo(1);
+		Assert.False(WMCritterSphereCinematic.isPlaying);
+		TravelTo(15);
+		Assert.False(WMCritterSphereCinematic.isPlaying);
+		Assert.True(Game.RunUntil(() => SimInstance.Instance.critters.Take(SimInstance.Instance.crittersInPopulation).Any(c => c != null && c.dbVariantID == 176), 10));
+		TravelTo(1);
+		Unown15();
+	}
+
+	// A habitat's own rule: the open ocean announces its manta migration a while after arrival, and a
+	// click starts the migration camera. The Times Square moments have removed themselves outside
+	// that build (the manager's round robin goes on past them) and have not run.
+	[Fact]
+	public void TheOpenOceanAnnouncesItsMigrationAndTheTimesSquareMomentsStayOut()
+	{
+		bool tutorial = GUIStateManager.isTutorialActive, firstTime = UserManager.firstTimeGuest;
+		TravelTo(6);
+		GUIStateManager.isTutorialActive = UserManager.firstTimeGuest = false;
+		// No director's cut meanwhile: its fade, while pending, would drop the migration's fade.
+		GraffitiCameraMode.blockSwitches = true;
+		Assert.True(Game.RunUntil(() => Game.Shows("A Global Migration is occurring!! Click to view the migration!!") && Game.Shows("eventStreamButton"), 60));
+		EngineHost.QueueClick("eventStreamButton");
+		Assert.True(Game.RunUntil(CameraManager.IsInMigrationCamMode, 10));
+		GUIStateManager.isTutorialActive = tutorial;
+		UserManager.firstTimeGuest = firstTime;
+		Assert.All(new[] { typeof(WMFishplosion), typeof(WMTimesSquareFollowFishMoment) },
+			t => Assert.True(((Component)Object.FindObjectOfType(t)).GetComponent<WMResponseRuleBase>().markedForRemove));
+		Assert.False(SwimFree.forceMe);
+		TravelTo(1);
+	}
+
+	static void Unown15()
+	{
+		UserManager.MyUser.OwnedSphereIds = UserManager.MyUser.OwnedSphereIds.Where(id => id != 15).ToList();
+	}
+}
