@@ -70,7 +70,7 @@ public class WorldRulesTests
 	}
 
 	// A habitat's own rule: the open ocean announces its manta migration a while after arrival, and a
-	// click starts the migration camera. The Times Square moments have removed themselves outside
+	// click starts the migration camera with its frame, both gone when it ends. The Times Square moments have removed themselves outside
 	// that build (the manager's round robin goes on past them) and have not run.
 	[Fact]
 	public void TheOpenOceanAnnouncesItsMigrationAndTheTimesSquareMomentsStayOut()
@@ -83,6 +83,9 @@ public class WorldRulesTests
 		Assert.True(Game.RunUntil(() => Game.Shows("A Global Migration is occurring!! Click to view the migration!!") && Game.Shows("eventStreamButton"), 60));
 		EngineHost.QueueClick("eventStreamButton");
 		Assert.True(Game.RunUntil(CameraManager.IsInMigrationCamMode, 10));
+		Game.Run(0.1f);
+		Assert.Contains(EngineHost.LastGui, g => g.texture == "migrationFrame");
+		Assert.True(Game.RunUntil(() => !CameraManager.IsInMigrationCamMode() && !EngineHost.LastGui.Any(g => g.texture == "migrationFrame"), 60));
 		GUIStateManager.isTutorialActive = tutorial;
 		UserManager.firstTimeGuest = firstTime;
 		Assert.All(new[] { typeof(WMFishplosion), typeof(WMTimesSquareFollowFishMoment) },

@@ -31,6 +31,7 @@ public class GUIGraffitiManager :
     public Texture2D loadingIcon;
     public Texture2D travelingIcon;
     private bool displayLoadingIcon = false;
+    private bool displayMigrationFrame = false;
     private float loadingIconAlpha;
     private bool LoadingIconIsFadingDown = false;
     private bool LoadingIconIsFadingUp = false;
@@ -417,6 +418,9 @@ public class GUIGraffitiManager :
         }
 
         GUI.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+        if(displayMigrationFrame) {
+            DrawMigrationFrame();
+        }
         if(is_in_travel) {
             GUITravel.DrawTravelUI();
         }
@@ -2647,10 +2651,12 @@ public class GUIGraffitiManager :
 
     public static void StartMigrationFrame()
     {
+        singleton.displayMigrationFrame = true;
     }
 
     public static void StopMigrationFrame()
     {
+        singleton.displayMigrationFrame = false;
     }
 
     private void DrawMigrationFrame()
