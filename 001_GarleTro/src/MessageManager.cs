@@ -975,27 +975,28 @@ public class MessageManager : MonoBehaviour
         MessageObjectBase tempMissionObj = null;
         while (!noMoreSmallMessages)
         {
-            tempMissionObj = null;
+            MessageObjectBase removedObj = null;
             foreach (KeyValuePair<GameObject, Type> kvp in currentMessageObjectArray)
             {
                 tempMissionObj = (MessageObjectBase)kvp.Key.GetComponent(kvp.Value);
-                // Objects whose handler component is present are skipped here.
-                if (tempMissionObj != null)
+                // Objects without their handler component are skipped here.
+                if (tempMissionObj == null)
                 {
                     continue;
                 }
-                if (tempMissionObj.MessageInfo.ID == messageID && tempMissionObj.MessageInfo.Status == MessageStatus.Loaded)
+                if (tempMissionObj.MessageInfo.ID == messageID && tempMissionObj.MessageInfo.Status == MessageStatus.Loaded && !tempMissionObj.isMessageBeingRemoved)
                 {
                     tempMissionObj.isMessageBeingRemoved = true;
+                    removedObj = tempMissionObj;
                     log.Trace("MESSAGE REMOVED!!!! = " + messageID);
                 }
             }
 
-            // The loop runs again only while the last object examined is flagged for removal.
-            // Otherwise it stops.
-            if (tempMissionObj != null && tempMissionObj.isMessageBeingRemoved)
+            // The loop runs again after each removal, until no Loaded object with this ID is left
+            // unflagged.
+            if (removedObj != null)
             {
-                tempMissionObj.OnRemoval();
+                removedObj.OnRemoval();
             }
             else
             {
