@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -57,6 +58,23 @@ public static class Game
 			Thread.Sleep(1);
 		}
 		return true;
+	}
+
+	// The Player as a child process in its own folder (its own PlayerPrefs), on the shared server,
+	// with the commands on its input; killed after the time limit. Returns what it printed.
+	public static string RunPlayer(string commands, int seconds, string args = "", params string[] env)
+	{
+		string dir = Directory.CreateTempSubdirectory("player").FullName;
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" " + args) {
+			WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		for (int i = 0; i < env.Length; i += 2) start.Environment[env[i]] = env[i + 1];
+		using (Process p = Process.Start(start)) {
+			var output = p.StandardOutput.ReadToEndAsync();
+			p.StandardInput.Write(commands);
+			p.StandardInput.Close();
+			if (!p.WaitForExit(seconds * 1000)) p.Kill(true);
+			return output.Result;
+		}
 	}
 
 	// Ticks for a span of game time.

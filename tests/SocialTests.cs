@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -169,16 +168,9 @@ public class SocialTests
 		FormUrlEncodedContent login = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "pro@example.com", ["password"] = "ocean" });
 		JsonNode kai = JsonNode.Parse(pro.PostAsync(server + "/api/session", login).Result.Content.ReadAsStringAsync().Result);
 		Assert.True(pro.PostAsync(server + "/api/users/" + kai["userid"] + "/connections/1", null).Result.IsSuccessStatusCode);
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll")) {
-			RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Directory.CreateTempSubdirectory().FullName };
-		start.Environment["BLU_FORCE_LOGIN_EMAIL"] = "diver@example.com";
-		start.Environment["BLU_FORCE_LOGIN_PASSWORD"] = "ocean";
-		Process player = Process.Start(start);
-		player.StandardInput.Write("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 6\nclick buy\nwait 16\nclick done\nwait 6\nscreen\n" +
-			"click Open Profile\nwait 2\nscreen\nclick close-small\nwait 2\nclick Follow Species\nwait 2\nquit\n");
-		player.StandardInput.Close();
-		string output = player.StandardOutput.ReadToEnd();
-		player.WaitForExit();
+		string output = Game.RunPlayer("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 6\nclick buy\nwait 16\nclick done\nwait 6\nscreen\n" +
+			"click Open Profile\nwait 2\nscreen\nclick close-small\nwait 2\nclick Follow Species\nwait 2\nquit\n", 240, "",
+			"BLU_FORCE_LOGIN_EMAIL", "diver@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("SEND NEW CONNECTION MESSAGE!", output);
 		Assert.Contains("Label You have 1 new followers.", output);
 		Assert.Matches(@"CLICK USER AVATAR = [1-9]", output);

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -22,14 +20,8 @@ public class StartTests
 	[Fact]
 	public void AMemberLogsInFinishesTheTutorialAndQuitsFromTheTopRow()
 	{
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(System.AppContext.BaseDirectory, "Player.dll")) {
-			RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Directory.CreateTempSubdirectory().FullName };
-		Process player = Process.Start(start);
-		player.StandardInput.Write("wait 15\ntype @email diver@example.com\ntype @password ocean\nclick login\nwait 5\nclick nothanks\nwait 3\nclick skip\n" +
-			"wait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 4\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n");
-		player.StandardInput.Close();
-		string output = player.StandardOutput.ReadToEnd();
-		player.WaitForExit();
+		string output = Game.RunPlayer("wait 15\ntype @email diver@example.com\ntype @password ocean\nclick login\nwait 5\nclick nothanks\nwait 3\nclick skip\n" +
+			"wait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 4\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n", 240);
 		Assert.Contains("MOTutorial - COMPLETE", output);
 		Assert.Contains("{travel-owned}", output);
 		Assert.Contains("{txt-activityfeed-", output);

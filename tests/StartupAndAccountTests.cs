@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using CalraTia;
@@ -168,28 +166,10 @@ public class StartupAndAccountTests
 		Assert.Same(GameStateManager.Instance, GameObject.Find("GameStateManager").GetComponent<GameStateManager>());
 	}
 
-	// The Player as a child process, in its own folder (its own PlayerPrefs), on the shared server.
-	static string RunPlayer(string input, string args, params string[] env)
-	{
-		string bin = AppContext.BaseDirectory;
-		string dir = Path.Combine(Path.GetTempPath(), "j9-player-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(bin, "Player.dll") + "\" " + args) {
-			WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-		for (int i = 0; i < env.Length; i += 2) start.Environment[env[i]] = env[i + 1];
-		Process p = Process.Start(start);
-		p.StandardInput.Write(input);
-		p.StandardInput.Close();
-		string output = p.StandardOutput.ReadToEnd();
-		p.WaitForExit(90000);
-		Directory.Delete(dir, true);
-		return output;
-	}
-
 	[Fact]
 	public void TheCommandLineQuitsAndReportsTheLaunchType()
 	{
-		string log = RunPlayer("", "-screensaver -quit");
+		string log = Game.RunPlayer("", 90, "-screensaver -quit");
 		Assert.Contains("LaunchType / Screensaver / WIN", log);
 		Assert.DoesNotContain("First dive-in", log);
 	}
@@ -197,7 +177,7 @@ public class StartupAndAccountTests
 	[Fact]
 	public void ARequiredUpdateHaltsThePlayerUntilItQuits()
 	{
-		string log = RunPlayer("wait 6\nscreen\nclick Quit\nwait 3\n", "", "BLU_VERSION_GROUP", "beta");
+		string log = Game.RunPlayer("wait 6\nscreen\nclick Quit\nwait 3\n", 90, "", "BLU_VERSION_GROUP", "beta");
 		Assert.Contains("Update Type: Required", log);
 		Assert.Contains("Dive in now halts", log);
 		Assert.DoesNotContain("First dive-in", log);

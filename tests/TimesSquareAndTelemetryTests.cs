@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -15,21 +13,6 @@ using Xunit;
 public class TimesSquareAndTelemetryTests
 {
 	// Runs the built Player in a folder of its own with these settings and typed commands; answers its output.
-	static string RunPlayer(string commands, int seconds, string args = "", params string[] env)
-	{
-		string dir = Directory.CreateTempSubdirectory("ts").FullName;
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" " + args) {
-			WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-		for (int i = 0; i < env.Length; i += 2) start.Environment[env[i]] = env[i + 1];
-		using (Process p = Process.Start(start)) {
-			var output = p.StandardOutput.ReadToEndAsync();
-			p.StandardInput.Write(commands.Replace("\\n", "\n"));
-			p.StandardInput.Close();
-			if (!p.WaitForExit(seconds * 1000)) p.Kill(true);
-			return output.Result;
-		}
-	}
-
 	static string Track()
 	{
 		return new HttpClient().GetStringAsync("http://127.0.0.1:" + GameFixture.Port + "/api/track").Result;
@@ -38,7 +21,7 @@ public class TimesSquareAndTelemetryTests
 	[Fact]
 	public void TimesSquareShowRegistersStartsItsScheduleAndDrawsTheCountdown()
 	{
-		string output = RunPlayer("wait 25\\nscreen\\nkey Tab\\nwait 1\\nscreen\\nquit\\n", 120, "",
+		string output = Game.RunPlayer("wait 25\nscreen\nkey Tab\nwait 1\nscreen\nquit\n", 120, "",
 			"BLU_TIMES_SQUARE", "1", "BLU_TS_DO_COUNTDOWN", "1", "BLU_EXPERIENCE_WEBSITE_TEXT", "reef.example/ts",
 			"BLU_FORCE_LOGIN_EMAIL", "diver@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("Using hardwired starting sphere (6)", output);
@@ -109,14 +92,14 @@ public class TimesSquareAndTelemetryTests
 	[Fact]
 	public void InstallSceneCallsThePageOnce()
 	{
-		string output = RunPlayer("wait 2\\n", 60, "--install");
+		string output = Game.RunPlayer("wait 2\n", 60, "--install");
 		Assert.Single(Regex.Matches(output, "Application.ExternalCall goToSphere\\(\\)"));
 	}
 
 	[Fact]
 	public void NotificationTestScreenShowsOnePriorityLevelAtATime()
 	{
-		string output = RunPlayer("wait 1\\nscreen\\nclick Connection: Active\\nwait 0.5\\nscreen\\nclick MissionAssigned: Active\\nwait 0.5\\nscreen\\n", 60, "--notifications");
+		string output = Game.RunPlayer("wait 1\nscreen\nclick Connection: Active\nwait 0.5\nscreen\nclick MissionAssigned: Active\nwait 0.5\nscreen\n", 60, "--notifications");
 		string[] screens = output.Split("[screen] Button Connection:").Skip(1).ToArray();
 		Assert.Equal(3, screens.Length);
 		Assert.Contains("MissionAssigned: Active", screens[0]);
