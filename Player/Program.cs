@@ -113,8 +113,7 @@ public static class Player
 		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
 		new GameObject("Sun");
 		new GameObject("CamPlane").tag = "CamPlane";
-		GameObject wod = new GameObject("WorldOceanDay");
-		foreach (string part in new[] { "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay" }) Add(wod, part);
+		GameObject wod = Rule("WorldOceanDay", null, "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay");
 		wod.GetComponent<WMRDateCheck>().dateName = "worldOceanDayDate";
 		// Habitat 15's missing bundle: the whale cinematic's rule object, fired on arrival, with its intro and outro views.
 		GameObject whale = Rule("sphere-15", null, "WMRRTriggerOncePerSphereLoad", "WMRTrue", "WMWhaleMigrationCinematic");
