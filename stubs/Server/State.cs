@@ -68,6 +68,7 @@ public class State {
             foreach (JsonNode p in a["packages"].AsArray()) u.Packages.Add((string)p);
             foreach (JsonNode v in a["owned"].AsArray()) AddOwned(u, (int)v, "Birth place", null).OwnedMomentAt = Stamp(Started);
             foreach (JsonNode f in a["follows"].AsArray()) u.Follows.Add((int)f);
+            if (a["missionsComplete"] != null) foreach (JsonNode m in a["missionsComplete"].AsArray()) u.Missions[(int)m] = new MissionProgress { Complete = true };
         }
         foreach (JsonNode f in World["famousUsers"].AsArray()) {
             User u = SeedUser(f);
