@@ -102,12 +102,7 @@ public class MOGiftReceived : MessageObjectBase
 		
 		// The sender lookup starts only after the gift image step finishes. Each step in this
 		// chain runs inside the previous step's callback.
-		UserManager.Singleton.GetUserInfo( (int)gift["fromuserid"], (user_hash) =>
-		{
-			UserData user = null;
-			if (user_hash != null) { user = new UserData(); UserManager.ParseUserData(user, user_hash); }
-			UserDataReceived(null, user);
-		});
+		NetworkManager.Singleton.GetSingleUserData( ((int)gift["fromuserid"]).ToString(), UserDataReceived );
 		
     }
 	
@@ -145,6 +140,8 @@ public class MOGiftReceived : MessageObjectBase
 			this.avatarImage = avatar;
 			PelranoLog.Ben("MOGiftReceived: got avatar");
 		}
+		// A later avatar only swaps the image: the message is already queued and may be showing.
+		if (messageLoaded) return;
 		
         messageInfo.Status = MessageStatus.Loaded;
         messageLoaded = true;

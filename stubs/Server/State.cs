@@ -250,7 +250,7 @@ public class State {
     public JsonObject MissionJson(JsonObject m, MissionProgress p) {
         string type = (string)m["type"];
         JsonObject meta = new JsonObject {
-            ["subtype"] = Get(m, "subtype", ""), ["complete"] = true, ["priority"] = 1, ["width"] = 400, ["height"] = 300,
+            ["subtype"] = Get(m, "subtype", ""), ["complete"] = Get(m, "complete", true), ["priority"] = 1, ["width"] = 400, ["height"] = 300,
             ["icon-url"] = "mission-" + type.ToLowerInvariant() + ".png", ["small-msg-text"] = Get(m, "small-msg-text", (string)m["name"]),
             ["small-msg-icon-url"] = "side-facebook.png"
         };
