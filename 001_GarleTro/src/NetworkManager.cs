@@ -823,6 +823,8 @@ public class NetworkManager : MonoBehaviour {
             if(NetworkError(request, false)) {
                 GameStateManager.SetErrorResolutionType(ErrorResolutionType.Continue);
                 GameStateManager.Fatal("Purchase request failed.", "Purchase request failed.");
+                // No fish comes, so the store step ends here, as its ownership moment would end it.
+                if (GUIGraffitiManager.Singleton.OwnershipMomentComplete != null) GUIGraffitiManager.Singleton.OwnershipMomentComplete();
                 return;
             }
 
