@@ -183,6 +183,20 @@ public static class Player
 		else Application.Quit();
 	}
 
+	// The critters in front of the camera and inside the screen, with their screen points (origin bottom left).
+	static List<KeyValuePair<CritterInfo, Vector3>> DrawnFish()
+	{
+		List<KeyValuePair<CritterInfo, Vector3>> drawn = new List<KeyValuePair<CritterInfo, Vector3>>();
+		Camera cam = CameraManager.GetCurrentCamera();
+		if (SimInstance.Instance == null) return drawn;
+		foreach (CritterInfo c in SimInstance.Instance.critters) {
+			if (c.critterObject == null || !c.critterObject.activeInHierarchy) continue;
+			Vector3 p = cam.WorldToScreenPoint(c.critterTransform.position);
+			if (p.z > cam.nearClipPlane && p.z < cam.farClipPlane && p.x >= 0 && p.x < Screen.width && p.y >= 0 && p.y < Screen.height) drawn.Add(new KeyValuePair<CritterInfo, Vector3>(c, p));
+		}
+		return drawn;
+	}
+
 	// Runs one typed command; answers how many seconds to wait before the next.
 	static double Run(string command)
 	{
@@ -192,6 +206,14 @@ public static class Player
 		case "screen":
 			foreach (GuiItem item in EngineHost.LastGui)
 				Console.WriteLine("[screen] " + item.kind + " " + (item.text ?? "") + (item.style != null ? " {" + item.style + "}" : "") + (item.texture != null ? " <" + item.texture + ">" : "") + " @" + item.rect);
+			foreach (KeyValuePair<CritterInfo, Vector3> fish in DrawnFish())
+				Console.WriteLine("[screen] Fish " + DatabaseManager.GetVariantName(fish.Key.dbVariantID) + " #" + fish.Key.masterIndex + " @(x:" + fish.Value.x.ToString("F2", CultureInfo.InvariantCulture) + ", y:" + (Screen.height - fish.Value.y).ToString("F2", CultureInfo.InvariantCulture) + ")");
+			break;
+		case "fish":
+			// Points the mouse at the fish and presses the button for a frame, as a user clicking it would.
+			KeyValuePair<CritterInfo, Vector3> target = DrawnFish().Find(f => rest == "#" + f.Key.masterIndex || string.Equals(rest, DatabaseManager.GetVariantName(f.Key.dbVariantID), StringComparison.OrdinalIgnoreCase));
+			if (target.Key == null) Console.WriteLine("[player] no fish drawn named " + rest);
+			else { EngineHost.MousePosition = target.Value; EngineHost.PressKey(KeyCode.Mouse0); }
 			break;
 		case "click": EngineHost.QueueClick(rest); break;
 		case "type":
@@ -207,7 +229,7 @@ public static class Player
 			break;
 		case "quit": Quit(); break;
 		case "": break;
-		default: Console.WriteLine("[player] commands: screen, click X, type [@FIELD] X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
+		default: Console.WriteLine("[player] commands: screen, click X, fish NAME|#N, type [@FIELD] X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
 		}
 		return 0;
 	}

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Tracks the player's mouse clicks on the scene. Clicks over an area registered in clickValidator
-/// belong to the GUI and are not counted as scene clicks.
+/// Tracks the player's mouse clicks on the scene and picks the critter clicked. Clicks over an area
+/// registered in clickValidator belong to the GUI and are not counted as scene clicks.
 /// </summary>
 public class AgentInteractionManager : MonoBehaviour {
 
@@ -25,8 +25,27 @@ public class AgentInteractionManager : MonoBehaviour {
 			Vector3 mouse = CameraManager.MousePosition;
 			// Mouse positions have a bottom-left origin; GUI rectangles a top-left one.
 			playerClickedMouse = clickValidator.IsValidClick(new Vector2(mouse.x, CameraManager.ScreenHeight - mouse.y));
+			if(playerClickedMouse) {
+				PickCritter();
+			}
 		} else if(!Input.GetMouseButton(0)) {
 			playerClickedMouse = false;
+		}
+	}
+
+	/// <summary>
+	/// A scene click on a critter follows it and opens its info (which tags it), as the Follow Fish button does.
+	/// </summary>
+	void PickCritter() {
+		Camera cam = CameraManager.GetCurrentCamera();
+		RaycastHit hit;
+		if(SimInstance.Instance == null || !Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, cam.farClipPlane)) {
+			return;
+		}
+		CritterInfo critter = SimInstance.Instance.critters.Find(c => c.critterCollider == hit.collider);
+		if(critter != null) {
+			CameraManager.SwitchToTarget(critter.critterObject, CameraType.FollowBehindCamera);
+			GUIGraffitiManager.StaticAutoUpdateGetInfoFromCurrentTarget();
 		}
 	}
 

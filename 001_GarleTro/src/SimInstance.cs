@@ -204,6 +204,14 @@ public class SimInstance : MonoBehaviour
         {
             c.generalMotionData.critterBoxColliderRadius = c.critterBoxCollider.size.magnitude * 0.5f;
         }
+        // The collider a click on the critter hits; an item object without one gets a box of the critter's radius.
+        c.critterCollider = go.GetComponentInChildren<Collider>();
+        if (c.critterCollider == null)
+        {
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.size = Vector3.one * c.generalMotionData.critterBoxColliderRadius;
+            c.critterCollider = box;
+        }
 
         c.itemData = DatabaseManager.GetItemDataForVariant(variantID);
         if (c.itemData != null)

@@ -327,6 +327,7 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
+		public Collider collider { get; set; }
 	}
 
 	public struct Keyframe

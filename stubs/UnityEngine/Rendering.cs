@@ -282,7 +282,48 @@ namespace UnityEngine
 
 	public sealed class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
+		// The nearest enabled box collider of an active object that the ray enters within distance.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		{
+			hitInfo = new RaycastHit();
+			bool hit = false;
+			foreach (GameObject go in EngineHost.objects)
+			{
+				if (!go.activeInHierarchy) continue;
+				foreach (BoxCollider box in go.GetComponents<BoxCollider>())
+				{
+					float t;
+					if (box.enabled && HitBox(box, ray, out t) && t <= distance && (!hit || t < hitInfo.distance))
+					{
+						hit = true;
+						hitInfo = new RaycastHit { distance = t, point = ray.GetPoint(t), collider = box };
+					}
+				}
+			}
+			return hit;
+		}
+
+		// Slab test in the box's own space, where a step along the ray keeps its world length.
+		static bool HitBox(BoxCollider box, Ray ray, out float enter)
+		{
+			Vector3 origin = box.transform.InverseTransformPoint(ray.origin) - box.center;
+			Vector3 dir = box.transform.InverseTransformPoint(ray.origin + ray.direction) - box.transform.InverseTransformPoint(ray.origin);
+			float near = 0, far = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+			{
+				float half = box.size[i] / 2, o = origin[i], d = dir[i];
+				if (Math.Abs(d) < 1e-9f)
+				{
+					if (o < -half || o > half) { enter = 0; return false; }
+					continue;
+				}
+				float t1 = (-half - o) / d, t2 = (half - o) / d;
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+			}
+			enter = near;
+			return near <= far;
+		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
 	}
