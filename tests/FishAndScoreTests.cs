@@ -52,6 +52,48 @@ public class FishAndScoreTests
 	}
 
 	[Fact]
+	public void ClickingAFishInViewFollowsItAndTagsIt()
+	{
+		Camera cam = CameraManager.GetCurrentCamera();
+		CritterInfo aimed = null;
+		// The user points the mouse at a fish in view, off any panel, and presses the button; fish
+		// swim, so each try aims afresh, preferring a species not tagged yet.
+		Assert.True(Game.RunUntil(() => {
+			if (aimed != null && CameraManager.currentTarget == aimed.critterObject && UserManager.MyUser.taggedVariantIDs.Contains(aimed.dbVariantID)) return true;
+			aimed = SimInstance.Instance.critters.Where(c => c.critterObject != null).OrderBy(c => UserManager.MyUser.taggedVariantIDs.Contains(c.dbVariantID)).FirstOrDefault(c => {
+				Vector3 p = cam.WorldToScreenPoint(c.critterTransform.position);
+				return p.z > 0 && p.x >= 0 && p.x < Screen.width && p.y >= 0 && p.y < Screen.height && AgentInteractionManager.Singleton.clickValidator.IsValidClick(new Vector2(p.x, Screen.height - p.y));
+			});
+			if (aimed != null) {
+				EngineHost.MousePosition = cam.WorldToScreenPoint(aimed.critterTransform.position);
+				EngineHost.PressKey(KeyCode.Mouse0);
+			}
+			return false;
+		}, 60));
+		EngineHost.MousePosition = Vector3.zero;
+		Assert.True(Game.RunUntil(() => Server("GET", "/api/users/" + Me + "/tags").AsArray().Any(t => (int)t["itemvariantid"] == aimed.dbVariantID), 10));
+		if (!UserManager.firstTimeGuest || MessageManager.messagesCompleted > 0) Assert.True(Game.RunUntil(() => PanelGot("variantId:" + aimed.dbVariantID + ","), 10));
+		GUIStateManager.CloseInfoPanel();
+	}
+
+	[Fact]
+	public void ARefusedTutorialPurchaseEndsTheStoreStepAndTheHudComesBack()
+	{
+		HttpClient pro = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+		Server("POST", "/api/session", "{\"email\":\"pro@example.com\",\"password\":\"ocean\"}", pro);
+		// Gifts spend the pro player's credits down to 20-34, fewer than habitat 2's first starter fish costs (40).
+		int credits = (int)Server("GET", "/api/users/2/score", null, pro)["user"]["_credits"];
+		foreach (int[] gift in new[] { new[] { 109, 120 }, new[] { 106, 40 }, new[] { 108, 15 } })
+			for (; credits - gift[1] >= 20; credits -= gift[1]) Server("POST", "/api/users/2/gifts", "{\"touserid\":3,\"itemvariantid\":" + gift[0] + "}", pro);
+		// The pro player's tutorial, moved to habitat 2 by a page before its store opens.
+		string output = Game.RunPlayer("wait 12\nclick nothanks\nwait 3\npage Global TravelToSphere 2\nwait 20\nclick skip\nwait 3\nclick skip\nwait 8\nclick buy\nwait 4\nclick OK\nwait 4\nclick done\nwait 6\nscreen\nquit\n",
+			150, "", "BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		Assert.Contains("FATAL [GameStateManager] Purchase request failed.", output);
+		Assert.Equal(credits, (int)Server("GET", "/api/users/2/score", null, pro)["user"]["_credits"]);
+		Assert.Contains("{nextcam}", output);
+	}
+
+	[Fact]
 	public void TheTutorialStoreBuysAStarterFishThatGetsItsOwnershipMomentAndName()
 	{
 		int owned = Server("GET", "/api/users/" + Me + "/owned").AsArray().Count;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,30 @@ using Xunit;
 [Collection("Game")]
 public class MessagesAndRulesTests
 {
+	// Logs a client in as the account with this e-mail; its requests then carry that account's session.
+	static HttpClient LoggedIn(string email)
+	{
+		HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new System.Uri("http://127.0.0.1:" + GameFixture.Port) };
+		client.PostAsync("/api/session", new StringContent("{\"email\":\"" + email + "\",\"password\":\"ocean\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+		return client;
+	}
+
+	// Two gifts wait for a registered player; the poll shows one, OK claims it, then the next is shown and claimed.
+	[Fact]
+	public void ASecondGiftIsShownAndClaimedAfterTheFirst()
+	{
+		HttpClient diver = LoggedIn("diver@example.com"), pro = LoggedIn("pro@example.com");
+		foreach (JsonNode waiting in JsonNode.Parse(diver.GetStringAsync("/api/users/1/gifts?claimed=0").Result).AsArray())
+			diver.PostAsync((string)waiting["urls"]["claim"], null).Result.EnsureSuccessStatusCode();
+		int[] sent = new[] { 112, 105 }.Select(v => (int)JsonNode.Parse(pro.PostAsync("/api/users/2/gifts",
+			new StringContent("{\"touserid\":1,\"itemvariantid\":" + v + "}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["id"]).ToArray();
+		// OK is pressed every 15 seconds: a press while no gift notice is drawn matches nothing.
+		Game.RunPlayer("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 8\n" + string.Concat(Enumerable.Repeat("click ok\nwait 15\n", 6)) + "quit\n",
+			200, "", "BLU_FORCE_LOGIN_EMAIL", "diver@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		JsonArray claimed = JsonNode.Parse(diver.GetStringAsync("/api/users/1/gifts?claimed=1").Result).AsArray();
+		Assert.All(sent, id => Assert.Contains(claimed, g => (int)g["id"] == id));
+	}
+
 	// A prompt drawn through GUIMasterManager.Render shows, owns its click area while it shows, and
 	// both are gone after its stop.
 	[Fact]
