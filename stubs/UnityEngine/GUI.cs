@@ -4,11 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
-	public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-	public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
-	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+	public enum EventType { KeyDown = 4, KeyUp = 5, Repaint = 7, Used = 12 }
+	public enum ScaleMode { StretchToFill = 0 }
+	public enum TextAnchor { LowerCenter = 7 }
+	public enum TextAlignment { Center = 1 }
 
 	public sealed class Event
 	{
@@ -16,19 +15,15 @@ namespace UnityEngine
 		public EventType type;
 		public KeyCode keyCode;
 		public char character;
-		public Vector2 mousePosition;
-		public int button;
 		public Event() { }
 		public Event(EventType type) { this.type = type; }
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-		public bool isMouse { get { return type <= EventType.MouseDrag; } }
 		public void Use() { type = EventType.Used; }
 	}
 
 	public sealed class GUIUtility
 	{
 		public static int keyboardControl { get; set; }
-		public static int hotControl { get; set; }
 	}
 
 	public class GUIContent
@@ -42,39 +37,23 @@ namespace UnityEngine
 		public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip ?? ""; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(Texture image, string tooltip) { this.image = image; this.tooltip = tooltip ?? ""; }
-		public GUIContent(string text, Texture image) { this.text = text ?? ""; this.image = image; }
-		public GUIContent(string text, Texture image, string tooltip) { this.text = text ?? ""; this.image = image; this.tooltip = tooltip ?? ""; }
-		public GUIContent(GUIContent src) { text = src.text; image = src.image; tooltip = src.tooltip; }
 	}
 
 	public class GUIStyleState
 	{
 		public Texture2D background;
-		public Color textColor = Color.black;
 	}
 
 	public class GUIStyle
 	{
 		public static GUIStyle none { get { return new GUIStyle { name = "none" }; } }
 		public string name = "";
-		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
-		public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
+		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+		public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState();
 		public int fontSize;
-		public FontStyle fontStyle;
-		public Font font;
-		public TextAnchor alignment;
-		public bool wordWrap;
 		public float fixedWidth, fixedHeight;
 
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other)
-		{
-			name = other.name;
-			normal = other.normal; hover = other.hover; active = other.active; focused = other.focused;
-			onNormal = other.onNormal; onHover = other.onHover; onActive = other.onActive; onFocused = other.onFocused;
-			fontSize = other.fontSize; fontStyle = other.fontStyle; font = other.font; alignment = other.alignment;
-			wordWrap = other.wordWrap; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
-		}
 		public static implicit operator GUIStyle(string str) { return GUI.skin.FindStyle(str); }
 
 		float Size { get { return fontSize > 0 ? fontSize : 12; } }
@@ -89,21 +68,12 @@ namespace UnityEngine
 			if (content.image != null) { w += content.image.width; h = Math.Max(h, content.image.height); }
 			return new Vector2(fixedWidth > 0 ? fixedWidth : w + 4, fixedHeight > 0 ? fixedHeight : h + 4);
 		}
-		public float CalcHeight(GUIContent content, float width)
-		{
-			if (fixedHeight > 0) return fixedHeight;
-			int lines = 0;
-			float perLine = Math.Max(1, (width - 4) / (Size * 0.5f));
-			foreach (string l in (content.text ?? "").Split('\n')) lines += Math.Max(1, (int)Math.Ceiling(l.Length / perLine));
-			return lines * lineHeight + 4;
-		}
 	}
 
 	// A skin answers a blank style of the asked name when it has none.
 	public sealed class GUISkin : ScriptableObject
 	{
 		Dictionary<string, GUIStyle> styles = new Dictionary<string, GUIStyle>();
-		public Font font;
 		public GUIStyle FindStyle(string styleName)
 		{
 			styleName = styleName ?? "";
@@ -111,14 +81,9 @@ namespace UnityEngine
 			if (!styles.TryGetValue(styleName, out s)) styles[styleName] = s = new GUIStyle { name = styleName };
 			return s;
 		}
-		public GUIStyle GetStyle(string styleName) { return FindStyle(styleName); }
 		public GUIStyle label { get { return FindStyle("label"); } set { styles["label"] = value; } }
 		public GUIStyle button { get { return FindStyle("button"); } set { styles["button"] = value; } }
-		public GUIStyle box { get { return FindStyle("box"); } set { styles["box"] = value; } }
 		public GUIStyle textField { get { return FindStyle("textfield"); } set { styles["textfield"] = value; } }
-		public GUIStyle textArea { get { return FindStyle("textarea"); } set { styles["textarea"] = value; } }
-		public GUIStyle toggle { get { return FindStyle("toggle"); } set { styles["toggle"] = value; } }
-		public GUIStyle window { get { return FindStyle("window"); } set { styles["window"] = value; } }
 	}
 
 	public class GUI
@@ -254,45 +219,26 @@ namespace UnityEngine
 				if (ToScreen(position).Contains(new Vector2(m.x, Screen.height - m.y))) tooltip = content.tooltip;
 			}
 		}
-		public static void Box(Rect position, string text) { Box(position, new GUIContent(text), skin.box); }
-		public static void Box(Rect position, string text, GUIStyle style) { Box(position, new GUIContent(text), style); }
-		public static void Box(Rect position, GUIContent content, GUIStyle style) { Record("Box", position, content.text, style, content.image); }
 		public static void DrawTexture(Rect position, Texture image) { Record("Texture", position, "", null, image); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("Texture", position, "", null, image); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { Record("Texture", position, "", null, image); }
 
 		public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), skin.button); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }
-		public static bool Button(Rect position, Texture image) { return Button(position, new GUIContent(image), skin.button); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, new GUIContent(image), style); }
 		public static bool Button(Rect position, GUIContent content) { return Button(position, content, skin.button); }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Clickable("Button", position, content, style); }
-		public static bool RepeatButton(Rect position, string text) { return RepeatButton(position, new GUIContent(text), skin.button); }
-		public static bool RepeatButton(Rect position, string text, GUIStyle style) { return RepeatButton(position, new GUIContent(text), style); }
-		public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { return Clickable("RepeatButton", position, content, style); }
-		public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, new GUIContent(text), skin.toggle); }
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Toggle(position, value, new GUIContent(text), style); }
-		public static bool Toggle(Rect position, bool value, GUIContent content) { return Toggle(position, value, content, skin.toggle); }
 		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
 		{
 			return Clickable(value ? "Toggle(on)" : "Toggle(off)", position, content, style) ? !value : value;
 		}
 
-		public static string TextField(Rect position, string text) { return Field("TextField", position, text, -1, skin.textField, '\0'); }
 		public static string TextField(Rect position, string text, int maxLength) { return Field("TextField", position, text, maxLength, skin.textField, '\0'); }
-		public static string TextField(Rect position, string text, GUIStyle style) { return Field("TextField", position, text, -1, style, '\0'); }
 		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return Field("TextField", position, text, maxLength, style, '\0'); }
-		public static string TextArea(Rect position, string text) { return Field("TextArea", position, text, -1, skin.textArea, '\0'); }
-		public static string TextArea(Rect position, string text, int maxLength) { return Field("TextArea", position, text, maxLength, skin.textArea, '\0'); }
-		public static string TextArea(Rect position, string text, GUIStyle style) { return Field("TextArea", position, text, -1, style, '\0'); }
 		public static string TextArea(Rect position, string text, int maxLength, GUIStyle style) { return Field("TextArea", position, text, maxLength, style, '\0'); }
-		public static string PasswordField(Rect position, string password, char maskChar) { return Field("PasswordField", position, password, -1, skin.textField, maskChar); }
-		public static string PasswordField(Rect position, string password, char maskChar, int maxLength) { return Field("PasswordField", position, password, maxLength, skin.textField, maskChar); }
-		public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style) { return Field("PasswordField", position, password, -1, style, maskChar); }
 		public static string PasswordField(Rect position, string password, char maskChar, int maxLength, GUIStyle style) { return Field("PasswordField", position, password, maxLength, style, maskChar); }
 
 		public static void SetNextControlName(string name) { nextControlName = name; }
-		public static string GetNameOfFocusedControl() { return focusedControl ?? ""; }
 		public static void FocusControl(string name)
 		{
 			focusedControl = string.IsNullOrEmpty(name) ? null : name;
@@ -300,7 +246,6 @@ namespace UnityEngine
 		}
 
 		public static void BeginGroup(Rect position) { BeginGroup(position, GUIContent.none, GUIStyle.none); }
-		public static void BeginGroup(Rect position, GUIStyle style) { BeginGroup(position, GUIContent.none, style); }
 		public static void BeginGroup(Rect position, GUIContent content, GUIStyle style)
 		{
 			if (content.image != null || !string.IsNullOrEmpty(content.text)) Record("Group", position, content.text, style, content.image);
@@ -308,7 +253,6 @@ namespace UnityEngine
 		}
 		public static void EndGroup() { if (groups.Count > 0) groups.RemoveAt(groups.Count - 1); }
 
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return Window(id, clientRect, func, text, skin.window); }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style)
 		{
 			Record("Window", clientRect, text, style, null);
@@ -317,7 +261,5 @@ namespace UnityEngine
 			finally { groups.RemoveAt(groups.Count - 1); }
 			return clientRect;
 		}
-		public static void DragWindow() { }
-		public static void DragWindow(Rect position) { }
 	}
 }
