@@ -40,19 +40,11 @@ namespace UnityEngine
 		public static void QueueType(string fieldNameOrNull, string text) { typing.Add(new KeyValuePair<string, string>(fieldNameOrNull, text)); }
 		public static void PressKey(KeyCode key) { pressedKeys.Add(key); }
 
-		internal static void Delay(float seconds, Action action)
-		{
-			float at = Time.time + seconds;
-			delayed.Add(new KeyValuePair<float, Action>(at, action));
-		}
-		static List<KeyValuePair<float, Action>> delayed = new List<KeyValuePair<float, Action>>();
-
 		public static void Reset()
 		{
 			objects.Clear();
 			pendingDestroys.Clear();
 			coroutines.Clear();
-			delayed.Clear();
 			lock (mainThread) mainThread.Clear();
 			clicks.Clear();
 			typing.Clear();
@@ -82,8 +74,6 @@ namespace UnityEngine
 				lock (mainThread) { if (mainThread.Count == 0) break; a = mainThread.Dequeue(); }
 				try { a(); } catch (Exception e) { Debug.LogException(e); }
 			}
-			foreach (KeyValuePair<float, Action> d in delayed.ToArray())
-				if (Time.time >= d.Key) { delayed.Remove(d); d.Value(); }
 
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb.started && !mb.destroyed) { mb.started = true; CallMessage(mb, "Start"); }
@@ -185,28 +175,18 @@ namespace UnityEngine
 			try
 			{
 				IEnumerator routine = m.Invoke(mb, args) as IEnumerator;
-				if (routine != null) StartCoroutine(mb, routine, m.Name);
+				if (routine != null) StartCoroutine(mb, routine);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			catch (Exception e) { Debug.LogException(e); }
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			Coroutine c = new Coroutine { owner = owner, routine = routine };
 			coroutines.Add(c);
 			Step(c);
 			return c;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, string methodName, IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray())
-				if (c.owner == owner && (methodName == null || c.methodName == methodName) && (routine == null || c.routine == routine))
-				{
-					c.done = true;
-					coroutines.Remove(c);
-				}
 		}
 
 		static void Step(Coroutine c)

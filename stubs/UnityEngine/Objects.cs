@@ -48,11 +48,6 @@ namespace UnityEngine
 			return o;
 		}
 		public static void Destroy(Object obj) { if (!IsNull(obj)) EngineHost.pendingDestroys.Add(obj); }
-		public static void Destroy(Object obj, float t)
-		{
-			if (t <= 0) Destroy(obj);
-			else EngineHost.Delay(t, () => Destroy(obj));
-		}
 		public static void DestroyImmediate(Object obj)
 		{
 			if (IsNull(obj)) return;
@@ -73,7 +68,6 @@ namespace UnityEngine
 			if (comp != null && comp.gameObject != null) comp.gameObject.components.Remove(comp);
 			obj.destroyed = true;
 		}
-		public static void DontDestroyOnLoad(Object target) { }
 		public static Object FindObjectOfType(Type type)
 		{
 			Object[] all = FindObjectsOfType(type);
@@ -103,21 +97,10 @@ namespace UnityEngine
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
-		public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 	}
@@ -132,19 +115,7 @@ namespace UnityEngine
 		internal bool started;
 		public bool useGUILayout { get; set; }
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, value != null);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			IEnumerator routine = (IEnumerator)m.Invoke(this, value != null ? new object[] { value } : null);
-			return EngineHost.StartCoroutine(this, routine, methodName);
-		}
-		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName, null); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, null, routine); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null, null); }
-		public static void print(object message) { Debug.Log(message); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
 	}
 
 	public sealed class GameObject : Object
@@ -164,32 +135,17 @@ namespace UnityEngine
 			components.Add(myTransform);
 			EngineHost.objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		public Transform transform { get { return myTransform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool active { get { return activeInHierarchy; } set { activeSelf = value; } }
 		public bool activeInHierarchy { get { return activeSelf && !destroyed && (myTransform.parent == null || myTransform.parent.gameObject.activeInHierarchy); } }
 		public void SetActive(bool value) { activeSelf = value; }
-		public void SetActiveRecursively(bool state)
-		{
-			activeSelf = state;
-			foreach (Transform child in myTransform.children) child.gameObject.SetActiveRecursively(state);
-		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)
@@ -218,11 +174,6 @@ namespace UnityEngine
 			List<T> found = new List<T>();
 			foreach (Component c in components) if (c is T && !c.destroyed) found.Add((T)c);
 			return found.ToArray();
-		}
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
 		}
 		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
@@ -265,11 +216,6 @@ namespace UnityEngine
 				if (t != null) return t.gameObject;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
@@ -353,10 +299,6 @@ namespace UnityEngine
 				rotation = rot;
 			}
 		}
-		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
 
 		public Vector3 position
 		{
@@ -370,7 +312,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -388,18 +329,12 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
-		public void Translate(Vector3 translation) { position += rotation * translation; }
 
 		public Transform Find(string name)
 		{
@@ -422,7 +357,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal bool done;
 		internal object wait;
 		internal int frame, fixedStep;
@@ -440,10 +374,7 @@ namespace UnityEngine
 
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
-	}
+	public class ScriptableObject : Object { }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
