@@ -12,7 +12,7 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
 	public sealed class Texture2D : Texture
 	{
@@ -32,11 +32,8 @@ namespace UnityEngine
 		}
 		public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color; }
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length)); }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public bool Resize(int width, int height) { this.width = width; this.height = height; return true; }
 
 		// Reads the size from a PNG or JPEG header; the pixels stay blank.
 		public bool LoadImage(byte[] data)
@@ -136,7 +133,6 @@ namespace UnityEngine
 		public TextAsset() { data = new byte[0]; }
 		internal TextAsset(byte[] data) { this.data = data; }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return data; } }
 	}
 
 	public sealed class AssetBundle : Object
@@ -153,7 +149,6 @@ namespace UnityEngine
 
 	public sealed class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 		public static void SetGlobalColor(string propertyName, Color color) { }
 		public static void SetGlobalFloat(string propertyName, float value) { }
 		public static void SetGlobalMatrix(string propertyName, Matrix4x4 mat) { }
@@ -180,9 +175,6 @@ namespace UnityEngine
 		}
 		public void SetColor(string propertyName, Color color) { properties[propertyName] = color; }
 		public Color GetColor(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is Color ? (Color)v : Color.white; }
-		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is float ? (float)v : 0; }
-		public void SetTexture(string propertyName, Texture texture) { properties[propertyName] = texture; }
 	}
 
 	public class Renderer : Component
@@ -195,7 +187,6 @@ namespace UnityEngine
 			get { if (mat == null) mat = sharedMaterial != null ? new Material(sharedMaterial) : new Material((Shader)null); return mat; }
 			set { mat = value; }
 		}
-		public Material[] materials { get { return new[] { material }; } set { if (value != null && value.Length > 0) mat = value[0]; } }
 	}
 
 	public sealed class MeshRenderer : Renderer { }
@@ -203,23 +194,12 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		public Color[] colors { get; set; } = new Color[0];
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-	}
-
-	public sealed class MeshFilter : Component
-	{
-		public Mesh mesh { get; set; } = new Mesh();
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
 
 		// The enabled camera tagged MainCamera; one is created on first use when the scene has none.
 		public static Camera main
@@ -256,25 +236,19 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
-
 	public sealed class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f;
-		public float range = 10f;
-		public LightType type = LightType.Point;
 	}
 
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-	public enum LightmapsMode { Single = 0, Dual = 1, Directional = 2 }
+	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
+	public enum LightmapsMode { }
 
 	public sealed class RenderSettings : Object
 	{
 		public static bool fog;
 		public static FogMode fogMode = FogMode.ExponentialSquared;
 		public static Color fogColor;
-		public static float fogDensity;
 		public static float fogStartDistance;
 		public static float fogEndDistance = 300f;
 		public static Color ambientLight;
@@ -289,10 +263,6 @@ namespace UnityEngine
 
 	public sealed class Rigidbody : Component
 	{
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 	}
@@ -323,39 +293,24 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public sealed class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public sealed class ParticleEmitter : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool emit { get; set; } = true;
 	}
 
-	public sealed class AnimationClip : Object
-	{
-		public float length { get; set; }
-	}
+	public sealed class AnimationClip : Object { }
 
-	public sealed class Animation : Behaviour
-	{
-		public AnimationClip clip { get; set; }
-		public bool isPlaying { get; private set; }
-		public bool Play() { isPlaying = clip != null; return isPlaying; }
-		public void Stop() { isPlaying = false; }
-	}
+	public sealed class Animation : Behaviour { }
 
 	public class GUIElement : Behaviour { }
 
@@ -367,9 +322,6 @@ namespace UnityEngine
 		public Material material { get { if (mat == null) mat = new Material((Shader)null); return mat; } set { mat = value; } }
 		public TextAlignment alignment { get; set; }
 		public TextAnchor anchor { get; set; }
-		public Vector2 pixelOffset { get; set; }
-		public int fontSize { get; set; }
-		public Color color { get { return material.color; } set { material.color = value; } }
 	}
 
 	public sealed class GUITexture : GUIElement
