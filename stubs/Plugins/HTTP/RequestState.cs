@@ -1,5 +1,5 @@
 // Stands in for UnityHTTP's RequestState: where a request is in its round trip.
 namespace HTTP
 {
-	public enum RequestState { Waiting, Reading, Done }
+	public enum RequestState { Waiting, Done }
 }
