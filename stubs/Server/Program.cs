@@ -278,17 +278,7 @@ app.MapPost("/api/users/{userid:int}/purchases", (HttpContext ctx, int userid) =
     User me = Own(ctx, userid);
     if (me == null) return Error(403, "Forbidden", "Not logged in as this user.");
     Body b = B(ctx);
-    int sphereId, variantId, count;
-    if (int.TryParse(b.Get("sphereid"), out sphereId)) {
-        JsonObject s = S.Sphere(sphereId);
-        if (s == null) return Error(404, "Not found", "No habitat " + sphereId);
-        if (me.Spheres.Contains(sphereId)) return Error(409, "Already yours", "You already own this habitat.");
-        if (me.Credits < (int)s["price"]) return Error(402, "Not enough credits", "This habitat costs " + (int)s["price"] + " credits.");
-        me.Credits -= (int)s["price"];
-        me.Spheres.Add(sphereId);
-        S.AddPoints(me, S.ActionPoints("purchased_sphere"));
-        return Json(new JsonArray());
-    }
+    int variantId, count;
     if (!int.TryParse(b.Get("variantid"), out variantId)) return Error(400, "Bad request", "variantid is missing.");
     if (!int.TryParse(b.Get("count"), out count) || count < 1) count = 1;
     JsonObject v = S.Variant(variantId);
@@ -583,7 +573,6 @@ IResult Art(string path) {
 }
 app.MapGet("/unity/img/{**path}", (string path) => Results.Bytes(blankPng, "image/png"));
 app.MapGet("/localfiles/public/{**path}", (string path) => Art(path));
-app.MapGet("/assets/{**path}", (string path) => Art(path));
 app.MapFallback((HttpContext ctx) => ctx.Request.Method == "GET" && Path.HasExtension(ctx.Request.Path.Value) ? Art(ctx.Request.Path.Value)
     : Error(404, "Not found", ctx.Request.Method + " " + ctx.Request.Path + " is not served here."));
 
