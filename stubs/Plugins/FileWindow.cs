@@ -6,11 +6,9 @@ public class FileWindow : MonoBehaviour
 {
 	public static string ChosenFile;
 
-	public string path;
-
+	// The window has no folder to show here: the answer is the Player's file wherever it is.
 	void SetPath(string folder)
 	{
-		path = folder;
 	}
 
 	// The answer comes a frame later, as the user picks in a window.
