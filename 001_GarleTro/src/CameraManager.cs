@@ -12,7 +12,6 @@ using System.Collections.Generic;
 public class CameraManager : MonoBehaviour
 {
     private static CameraManager singleton;
-    public static CameraManager Singleton { get { return singleton; } }
 
     private static Log log = Log.GetLog(typeof(CameraManager).FullName);
 
