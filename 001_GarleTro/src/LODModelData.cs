@@ -5,5 +5,4 @@ using UnityEngine;
 /// </summary>
 public class LODModelData : MonoBehaviour
 {
-    public LODLevel[] lodLevels;
 }
