@@ -11,12 +11,11 @@ public class Log
 	public enum Level { Trivial, Trace, Debug, Info, Warning, Error, Fatal }
 
 	/// <summary>
-	/// A level for a named logger, as set in the inspector.
+	/// A logger level, as set in the inspector.
 	/// </summary>
 	[Serializable]
 	public class LogThreshold
 	{
-		public string name;
 		public Level threshold;
 
 		public LogThreshold(Level threshold)
