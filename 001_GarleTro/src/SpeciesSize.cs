@@ -1,4 +1,4 @@
 /// <summary>
 /// Size class of a species; UNKNOWN until set.
 /// </summary>
-public enum SpeciesSize { UNKNOWN, SMALL, MEDIUM, LARGE, HUGE }
+public enum SpeciesSize { UNKNOWN, LARGE, HUGE }
