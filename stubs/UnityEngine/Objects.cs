@@ -175,6 +175,11 @@ namespace UnityEngine
 			foreach (Component c in components) if (c is T && !c.destroyed) found.Add((T)c);
 			return found.ToArray();
 		}
+		public T GetComponentInChildren<T>() where T : Component
+		{
+			T[] all = GetComponentsInChildren<T>();
+			return all.Length > 0 ? all[0] : null;
+		}
 		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
 		{

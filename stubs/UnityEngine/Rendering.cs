@@ -199,6 +199,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
+		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 
 		// The enabled camera tagged MainCamera; one is created on first use when the scene has none.
