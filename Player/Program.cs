@@ -5,6 +5,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -38,6 +39,8 @@ public static class Player
 	static readonly string[] StoreOnly = { "PurchaseCompleted", "ProUpgrade", "UserDonated", "UserCreditsUpdated" };
 
 	static Assembly game = typeof(StartupObject).Assembly;
+	// What `waitfor` waits to see drawn (at most 120 s).
+	static string waitFor;
 
 	static Component Add(GameObject go, string typeName)
 	{
@@ -171,10 +174,21 @@ public static class Player
 			double now = clock.Elapsed.TotalSeconds;
 			EngineHost.Tick((float)(now - last));
 			last = now;
+			if (waitFor != null && (now >= waitUntil || Drawn(waitFor))) {
+				if (now >= waitUntil) Console.WriteLine("[player] not drawn: " + waitFor);
+				waitFor = null;
+				waitUntil = now;
+			}
 			if (now >= waitUntil && input.TryDequeue(out string command)) waitUntil = now + Run(command.Trim());
 			else if (inputClosed && input.IsEmpty && now >= waitUntil) Quit();
 			Thread.Sleep(Math.Max(0, 33 - (int)((clock.Elapsed.TotalSeconds - now) * 1000)));
 		}
+	}
+
+	// True when the last GUI pass drew a control that a click on X would press (or a label with text or style X).
+	static bool Drawn(string x)
+	{
+		return EngineHost.LastGui.Exists(g => new[] { g.text, g.style, g.texture, g.tooltip }.Any(s => string.Equals(s, x, StringComparison.OrdinalIgnoreCase)));
 	}
 
 	static void Quit()
@@ -200,6 +214,7 @@ public static class Player
 			break;
 		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
 		case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
+		case "waitfor": waitFor = rest; return 120;
 		case "page":
 			string[] p = rest.Split(' ');
 			if (p.Length < 2 || Array.IndexOf(StoreOnly, p[1]) >= 0) Console.WriteLine("[player] refused: " + rest);
@@ -207,7 +222,7 @@ public static class Player
 			break;
 		case "quit": Quit(); break;
 		case "": break;
-		default: Console.WriteLine("[player] commands: screen, click X, type [@FIELD] X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
+		default: Console.WriteLine("[player] commands: screen, click X, type [@FIELD] X, key K, wait S, waitfor X, page VIEW FUNCTION [ARGS], quit"); break;
 		}
 		return 0;
 	}

@@ -13,6 +13,7 @@ namespace UnityEngine
 		public string text;
 		public string style;
 		public string texture;
+		public string tooltip;
 		public override string ToString() { return kind + " " + rect + " \"" + text + "\" [" + style + "]" + (texture != null ? " <" + texture + ">" : ""); }
 	}
 

@@ -206,6 +206,7 @@ namespace UnityEngine
 			Record(kind, position, content.text, style, content.image);
 			nextControlName = null;
 			if (!recording) return false;
+			record[record.Count - 1].tooltip = content.tooltip;
 			Rect screen = ToScreen(position);
 			Vector3 m = EngineHost.MousePosition;
 			if (!string.IsNullOrEmpty(content.tooltip) && screen.Contains(new Vector2(m.x, Screen.height - m.y))) tooltip = content.tooltip;
