@@ -32,7 +32,7 @@ public class GameFixture
 		}
 		EngineHost.Reset();
 		Player.BuildScene();
-		Game.RunUntil(() => AppBase.doveIn, 60);
+		if (!Game.RunUntil(() => AppBase.doveIn, 120)) throw new TimeoutException("The game did not dive in.");
 	}
 
 	static bool Listening()
@@ -48,12 +48,13 @@ public class GameCollection : ICollectionFixture<GameFixture>
 
 public static class Game
 {
-	// Ticks frames of 1/30 s game time until the condition holds; false after the real-time limit.
+	// Ticks frames of 1/30 s game time until the condition holds; false once the limit has passed
+	// both in game time and in real time (a loaded machine ticks fewer frames a second).
 	public static bool RunUntil(Func<bool> condition, double seconds)
 	{
 		DateTime end = DateTime.Now.AddSeconds(seconds);
-		while (!condition()) {
-			if (DateTime.Now > end) return false;
+		for (double ticked = 0; !condition(); ticked += 1.0 / 30) {
+			if (DateTime.Now > end && ticked >= seconds) return false;
 			EngineHost.Tick(1f / 30f);
 			Thread.Sleep(1);
 		}
