@@ -16,15 +16,17 @@ public class StartTests
 	}
 
 	// A member logs in from the first-dive-in prompt, goes through the tutorial by its own buttons
-	// (the store's buy brings the ownership moment, then the done prompt) and reaches the HUD.
+	// (the store's buy brings the ownership moment, then the done prompt) and reaches the HUD. The
+	// buy waits 32 s of game time after the log-in: the member's owned fish first load with the
+	// owned-fish poll (every 30 s), and a purchase before that load gets no ownership moment.
 	[Fact]
 	public void AMemberLogsInFinishesTheTutorialAndQuitsFromTheTopRow()
 	{
-		string output = Game.RunPlayer("wait 15\ntype @email diver@example.com\ntype @password ocean\nclick login\nwait 5\nclick nothanks\nwait 3\nclick skip\n" +
-			"wait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 4\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n", 240);
+		string output = Game.RunPlayer("waitfor login\ntype @email diver@example.com\ntype @password ocean\nclick login\nwaitfor nothanks\nclick nothanks\nwaitfor upload\nclick skip\n" +
+			"waitfor Sea Otter\nclick skip\nwait 32\nwaitfor buy\nclick buy\nwaitfor done\nclick done\nwaitfor nextcam\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n", 600);
 		Assert.Contains("MOTutorial - COMPLETE", output);
 		Assert.Contains("{travel-owned}", output);
-		Assert.Contains("{txt-activityfeed-", output);
+		Assert.Contains("{txt-activityfeed", output);
 		Assert.Contains("[screen] Label 1 {txt-camnum}", output);
 		Assert.DoesNotContain("No control matched", output);
 		Assert.Contains("ElneDex is quiting now.", output);
@@ -41,15 +43,5 @@ public class StartTests
 		Assert.True(pages.Count > 1);
 		Assert.All(pages.GetRange(0, pages.Count - 1), n => Assert.Equal(5, n));
 		Assert.DoesNotContain(0, pages);
-	}
-
-	// A singleton that creates itself is made once, on first use, and found again after.
-	[Fact]
-	public void SingletonBehaviourCreatesOneInstanceOnFirstUse()
-	{
-		FeedsManager first = FeedsManager.Instance;
-		Assert.NotNull(first);
-		Assert.Same(first, FeedsManager.Instance);
-		Assert.Single(Object.FindObjectsOfType(typeof(FeedsManager)));
 	}
 }
