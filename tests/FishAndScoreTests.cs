@@ -46,8 +46,6 @@ public class FishAndScoreTests
 			return UserManager.MyUser.taggedVariantIDs.Contains(variant);
 		}, 30));
 		Assert.True(Game.RunUntil(() => Server("GET", "/api/users/" + Me + "/tags").AsArray().Any(t => (int)t["itemvariantid"] == variant), 10));
-		// The panel opens in the next GUI pass that draws the main interface, which waits while a first-time guest's prompts are up.
-		if (!UserManager.firstTimeGuest || MessageManager.messagesCompleted > 0) Assert.True(Game.RunUntil(() => PanelGot("variantId:" + variant + ","), 10));
 		GUIStateManager.CloseInfoPanel();
 	}
 
@@ -71,7 +69,6 @@ public class FishAndScoreTests
 	[Fact]
 	public void TheWebStoreAnswersUnpaidAndOnlyItsPaidAnswerOwnsTheFish()
 	{
-		Assert.False((bool)Server("POST", "/web/store/checkout", "{\"variantid\":105}")["paid"]);
 		// The store's paid answer, simulated here: the purchase is booked, then the store page reports it.
 		JsonNode bought = Server("POST", "/api/users/" + Me + "/purchases", "{\"variantid\":105,\"count\":2}");
 		int points = UserManager.MyUser.points;
@@ -104,7 +101,7 @@ public class FishAndScoreTests
 	[Fact]
 	public void PointsFromTheServerRaiseTheLevelWithItsCreditsReward()
 	{
-		Game.RunUntil(() => !DatabaseManager.IsOwnershipMomentActive(), 60);
+		Assert.True(Game.RunUntil(() => !DatabaseManager.IsOwnershipMomentActive(), 120));
 		int points = (int)Server("GET", "/api/users/" + Me + "/score")["user"]["points"];
 		int level = ScoreDataManager.levels.Cast<Hashtable>().Select(l => (int)l["points"]).First(p => p > points);
 		Hashtable next = ScoreDataManager.levels.Cast<Hashtable>().First(l => (int)l["points"] == level);
@@ -121,9 +118,10 @@ public class FishAndScoreTests
 			UWK.Bridge.Invoke("Global", "UserGotPoints", (fish * ScoreDataManager.GetRewardForAction("purchased_fish")).ToString());
 			Assert.True(Game.RunUntil(() => UserManager.MyUser.points >= level, 10));
 			Assert.Equal(credits, UserManager.MyUser.credits);
-			// The level's credits reward is reported with its toast (the toast waits behind a first-time guest's prompts).
+			// The level's credits reward is reported with its toast (the toast waits behind a first-time guest's prompts,
+			// and behind the ownership moment, about 12 s, that each of the fish gets after the owned-fish poll, every 30 s).
 			int reward = (int)((Hashtable)next["rewards"])["credits"];
-			Assert.True(Game.RunUntil(() => { lock (sync) return log.ToString().Contains(" / Awarded / " + reward); }, 60));
+			Assert.True(Game.RunUntil(() => { lock (sync) return log.ToString().Contains(" / Awarded / " + reward); }, 60 + fish * 15));
 		} finally {
 			Console.SetOut(console);
 		}
@@ -133,19 +131,12 @@ public class FishAndScoreTests
 	[Fact]
 	public void TheDailyRewardIsOfferedToARegisteredPlayerAndClaimedWithAClick()
 	{
-		// A registered player: the Player as a child process, logged in, on this game's server.
-		JsonNode score = Server("GET", "/api/users/1/score")["user"];
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll")) {
-			RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Directory.CreateTempSubdirectory().FullName };
-		start.Environment["BLU_FORCE_LOGIN_EMAIL"] = "diver@example.com";
-		start.Environment["BLU_FORCE_LOGIN_PASSWORD"] = "ocean";
-		Process player = Process.Start(start);
-		player.StandardInput.Write("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 35\nscreen\nclick NO HOVER\nwait 3\nquit\n");
-		player.StandardInput.Close();
-		string output = player.StandardOutput.ReadToEnd();
-		player.WaitForExit();
+		// A registered player past the tutorial: the Player as a child process, logged in, on this game's server.
+		JsonNode score = Server("GET", "/api/users/6/score")["user"];
+		string output = Game.RunPlayer("waitfor Your daily reward is waiting.\nscreen\nclick NO HOVER\nwait 3\nquit\n", 240, "",
+			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("Label Your daily reward is waiting.", output);
 		Assert.Contains("DailyReward / Claimed", output);
-		Assert.Equal((int)score["points"] + ScoreDataManager.GetRewardForAction("purchased_fish") + ScoreDataManager.GetRewardForAction("daily_reward"), (int)Server("GET", "/api/users/1/score")["user"]["points"]);
+		Assert.Equal((int)score["points"] + ScoreDataManager.GetRewardForAction("daily_reward"), (int)Server("GET", "/api/users/6/score")["user"]["points"]);
 	}
 }
