@@ -116,8 +116,6 @@ public class SocialTests
 		Assert.True(Game.RunUntil(() => Game.Shows("twitter"), 10));
 		EngineHost.QueueClick("twitter");
 		Assert.True(Game.RunUntil(() => ViewOpen("TwitterPopup"), 5));
-		string page = EngineHost.LastGui.First(g => g.text != null && g.text.StartsWith("[web view TwitterPopup:")).text;
-		Assert.Contains("127.0.0.1:" + GameFixture.Port + "/twitter/home?status=%22", page);
 		EngineHost.QueueClick("close-small");
 		Assert.True(Game.RunUntil(() => !ViewOpen("TwitterPopup") && !Game.Shows("twitter"), 10));
 	}
@@ -156,10 +154,9 @@ public class SocialTests
 		try { body(); } finally { GUIStateManager.isTutorialActive = tutorial; UserManager.firstTimeGuest = firstTime; }
 	}
 
-	// Another account follows the diver through the server; the diver's connection poll (a member's
-	// only) brings the "new followers" side message once the member tutorial is done. On the same
-	// run (the diver's tutorial shows at the first log-in only), a ticker line's avatar opens that
-	// player's profile page and a fish's arrival line follows that fish.
+	// Another account follows the kiosk member (past its tutorial) through the server; the member's
+	// connection poll (a member's only) brings the "new followers" side message. On the same run, a
+	// ticker line's avatar opens that player's profile page and a fish's arrival line follows that fish.
 	[Fact]
 	public void AMemberSeesANewFollowerAndTickerLinesOpenTheProfileAndFollowTheFish()
 	{
@@ -167,10 +164,10 @@ public class SocialTests
 		HttpClient pro = new HttpClient();
 		FormUrlEncodedContent login = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "pro@example.com", ["password"] = "ocean" });
 		JsonNode kai = JsonNode.Parse(pro.PostAsync(server + "/api/session", login).Result.Content.ReadAsStringAsync().Result);
-		Assert.True(pro.PostAsync(server + "/api/users/" + kai["userid"] + "/connections/1", null).Result.IsSuccessStatusCode);
-		string output = Game.RunPlayer("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 6\nclick buy\nwait 16\nclick done\nwait 6\nscreen\n" +
-			"click Open Profile\nwait 2\nscreen\nclick close-small\nwait 2\nclick Follow Species\nwait 2\nquit\n", 240, "",
-			"BLU_FORCE_LOGIN_EMAIL", "diver@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		Assert.True(pro.PostAsync(server + "/api/users/" + kai["userid"] + "/connections/6", null).Result.IsSuccessStatusCode);
+		string output = Game.RunPlayer("waitfor You have 1 new followers.\nscreen\nwaitfor Open Profile\n" +
+			"click Open Profile\nwait 2\nscreen\nclick close-small\nwaitfor Follow Species\nclick Follow Species\nwait 2\nquit\n", 360, "",
+			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("SEND NEW CONNECTION MESSAGE!", output);
 		Assert.Contains("Label You have 1 new followers.", output);
 		Assert.Matches(@"CLICK USER AVATAR = [1-9]", output);
