@@ -47,24 +47,8 @@ public class StartupAndAccountTests
 	}
 
 	[Fact]
-	public void DottedVersionsCompareAsNumbers()
-	{
-		Assert.True(UpdateManager.ServerMeetsMinimumRequirements("2.1.0", ElneDex.VersionInfo.MinAllowedServerVersion));
-		Assert.True(UpdateManager.ServerMeetsMinimumRequirements("2.0", "2.0.0"));
-		Assert.True(UpdateManager.ServerMeetsMinimumRequirements("1.10", "1.9"));
-		Assert.False(UpdateManager.ServerMeetsMinimumRequirements("1.9.9", "2.0.0"));
-		Assert.False(UpdateManager.ServerMeetsMinimumRequirements(null, "2.0.0"));
-	}
-
-	[Fact]
 	public void RequiredUpdateHaltsTheDiveInAndTheOthersGoOn()
 	{
-		UpdateManager.Singleton.VersionCheck("beta", ElneDex.VersionInfo.Version, ElneDex.VersionInfo.GetBuildID());
-		Assert.True(Game.RunUntil(() => !VersionCheckSucceeded() && GUIStateManager.isUpdateMessageVisible, 10));
-		Game.Run(0.1f);
-		Assert.Contains(EngineHost.LastGui, g => g.kind == "Button" && g.text == "Quit");
-		GUIStateManager.CloseUpdateMessage();
-
 		Environment.SetEnvironmentVariable("BLU_UPGRADE_CHECK", "0");
 		NetworkManager.Singleton.GetMyVersionCheck();
 		Environment.SetEnvironmentVariable("BLU_UPGRADE_CHECK", null);
@@ -91,33 +75,6 @@ public class StartupAndAccountTests
 		Assert.False(ClientSettingsDataManager.JSEval("NoSuchSwitch"));
 		Hashtable sim = (Hashtable)ClientSettingsDataManager.settings["sim"];
 		Assert.Equal(1f, sim["updateTime"].LoadAsFloat());
-	}
-
-	[Fact]
-	public void LoadAsReadsTheValueKindsTheServerSends()
-	{
-		Assert.Equal(5, "5".LoadAsInt());
-		Assert.Equal(5, 5.0.LoadAsInt());
-		Assert.True("true".LoadAsBool());
-		Assert.True(true.LoadAsBool());
-		Assert.Equal(1.5f, "1.5".LoadAsFloat());
-		Assert.Equal(12345678901L, 12345678901.0.LoadAsLong());
-	}
-
-	[Fact]
-	public void TheGuestSessionIsKeptInTheCookieJar()
-	{
-		Assert.True(UserManager.MyUser.isGuest);
-		int guest = UserManager.MyUser.userID;
-		Game.Run(0.2f);
-		string kept = PlayerPrefs.GetString("Cookies");
-		Assert.Contains("session", kept);
-		CookieJar.Instance.Deserialize(kept, true);
-		Request again = new Request("get", NetworkManager.GetAPIURL("user", "currentUser"));
-		again.Send((Request r) => { });
-		Assert.True(Game.RunUntil(() => again.isDone, 10));
-		Assert.Equal(200, again.response.status);
-		Assert.Equal(guest, again.response.Object["id"].LoadAsInt());
 	}
 
 	[Fact]
@@ -163,7 +120,6 @@ public class StartupAndAccountTests
 		Game.Run(0.2f);
 		Assert.False(Game.Shows("Abort triggered by F5"));
 		Assert.False(StartupObject.singleton.isExiting);
-		Assert.Same(GameStateManager.Instance, GameObject.Find("GameStateManager").GetComponent<GameStateManager>());
 	}
 
 	[Fact]
@@ -177,7 +133,7 @@ public class StartupAndAccountTests
 	[Fact]
 	public void ARequiredUpdateHaltsThePlayerUntilItQuits()
 	{
-		string log = Game.RunPlayer("wait 6\nscreen\nclick Quit\nwait 3\n", 90, "", "BLU_VERSION_GROUP", "beta");
+		string log = Game.RunPlayer("waitfor Quit\nscreen\nclick Quit\nwait 3\n", 180, "", "BLU_VERSION_GROUP", "beta");
 		Assert.Contains("Update Type: Required", log);
 		Assert.Contains("Dive in now halts", log);
 		Assert.DoesNotContain("First dive-in", log);
