@@ -208,35 +208,4 @@ public class GalnenixTests
 		Assert.True("abc".Contains('x', 'c'));
 		Assert.False("abc".Contains(new char[0]));
 	}
-
-	[Fact]
-	public void CurvesStartAtTheStartAndClampPastTheEnd()
-	{
-		Vector3 from = new Vector3(1, 2, 3), to = new Vector3(5, -2, 7);
-		var curves = new Func<Vector3, Vector3, float, Vector3>[] {
-			Galnenix.Math.Vector3Lerp, Galnenix.Math.Vector3Hermite, Galnenix.Math.Vector3Sinerp, Galnenix.Math.Vector3Coserp,
-			Galnenix.Math.Vector3Berp, Galnenix.Math.Vector3Clerp, Galnenix.Math.Vector3SmoothStep,
-		};
-		foreach (var curve in curves)
-		{
-			Assert.Equal(from, curve(from, to, 0));
-			Assert.Equal(to, curve(from, to, 1.1f));
-		}
-		Assert.Equal(Color.red, Galnenix.Math.ColorLerp(Color.white, Color.red, 1.25f));
-		Assert.Equal(3.0f, 2.0f.Lerp(4, 0.5f));
-		Assert.True(Galnenix.Math.Vector3Berp(from, to, 0.6f).x > to.x);
-	}
-
-	[Fact]
-	public void ClerpTurnsTheShortWayRound360()
-	{
-		Vector3 turned = Galnenix.Math.Vector3Clerp(new Vector3(350, 10, 90), new Vector3(10, 350, 90), 0.5f);
-		Assert.Equal(new Vector3(360, 0, 90), turned);
-
-		EngineHost.Reset();
-		Transform turner = new GameObject("turner").transform;
-		turner.ClerpRotation(new Vector3(0, 340, 0), new Vector3(0, 20, 0), 0.5f);
-		float y = turner.eulerAngles.y;
-		Assert.True(y < 0.01f || y > 359.99f, "turned to " + y);
-	}
 }

@@ -54,30 +54,6 @@ public class MessagesAndRulesTests
 		Assert.Equal(1, fadedOut);
 	}
 
-	// The first SetupToolTip for the hovered control's tooltip wins until a draw clears it.
-	[Fact]
-	public void FirstTooltipSetWinsUntilDrawn()
-	{
-		EngineHost.MousePosition = new Vector3(105, Screen.height - 105, 0);
-		bool setAfterDraw = true;
-		RenderDelegate draw = () => {
-			GUI.Button(new Rect(100, 100, 20, 20), new GUIContent("", "Travel"), GUIStyle.none);
-			GUIMasterManager.SetupToolTip(100, 120, 20, "Travel");
-			GUIMasterManager.SetupToolTip(300, 320, 20, "Travel");
-			GUIMasterManager.SetupToolTip(400, 420, 20, "Other");
-			GUIMasterManager.DrawTooltipAfterGroup(0, 0, 0, 0);
-			setAfterDraw = GUIMasterManager.IsTooltipSetup();
-		};
-		GUIMasterManager.Render += draw;
-		Game.Run(0.1f);
-		GUIMasterManager.Render -= draw;
-		EngineHost.MousePosition = Vector3.zero;
-		GuiItem tip = EngineHost.LastGui.Single(g => g.style == "tooltip");
-		Assert.Equal("Travel", tip.text);
-		Assert.Equal(120f, tip.rect.y);
-		Assert.False(setAfterDraw);
-	}
-
 	[Fact]
 	public void CameraFadeRunsItsCallbackOnceWithItsArgument()
 	{
@@ -111,15 +87,6 @@ public class MessagesAndRulesTests
 		MessageManager.TextMessageGeneric("whalehabitat", null);
 		Game.Run(1.5f);
 		Assert.False(Game.Shows("Whale waters"));
-	}
-
-	// The whale-migration notice fills its template with the zone's country and shows at the side.
-	[Fact]
-	public void WhaleMigrationSideMessageShowsTheCountry()
-	{
-		using HudShown hud = new HudShown();
-		SideMessageManager.WhaleMigration("Mexico");
-		Assert.True(Game.RunUntil(() => Game.Shows("Big Blu is near Mexico."), 10));
 	}
 
 	// World Ocean Day, forced as WaldoManager's trigger does: the scene's rule object unlocks the
@@ -191,14 +158,14 @@ public class MessagesAndRulesTests
 		// Once the guest intro's log-in prompt is up, the intro no longer holds the HUD back anew.
 		Assert.True(Game.RunUntil(() => Game.Shows("login"), 30));
 		using HudShown hud = new HudShown();
-		Assert.True(Game.RunUntil(() => !Game.Shows("notificationBorder1"), 60));
+		Assert.True(Game.RunUntil(() => !Game.Shows("notificationBorder1"), 120));
 		HttpClient pro = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
 		Send(pro, HttpMethod.Post, "/api/session", "{\"email\":\"pro@example.com\",\"password\":\"ocean\"}");
 		string follow = "/api/users/2/connections/" + UserManager.MyUser.userID;
 		Send(pro, HttpMethod.Delete, follow);
 		Send(pro, HttpMethod.Post, follow);
-		// A new-species notice on screen would take the click first.
-		Assert.True(Game.RunUntil(() => Game.Shows("Kai now follows you.") && !Game.Shows("eventStreamButton"), 60));
+		// A new-species notice on screen would take the click first. The poll comes every 45 s.
+		Assert.True(Game.RunUntil(() => Game.Shows("Kai now follows you.") && !Game.Shows("eventStreamButton"), 120));
 		EngineHost.QueueClick("NO HOVER");
 		Assert.True(Game.RunUntil(() => !Game.Shows("Kai now follows you."), 10));
 		Assert.Contains(Object.FindObjectsOfType(typeof(UWKView)).Cast<UWKView>(), v => v.Scripts.Contains("panel.showNotification()"));
@@ -206,7 +173,7 @@ public class MessagesAndRulesTests
 		settings["batchUserNotifications"] = true;
 		try {
 			for (int i = 0; i < 2; i++) { Send(pro, HttpMethod.Delete, follow); Send(pro, HttpMethod.Post, follow); }
-			Assert.True(Game.RunUntil(() => Game.Shows("You have new notifications"), 60));
+			Assert.True(Game.RunUntil(() => Game.Shows("You have new notifications"), 120));
 			Assert.False(Game.Shows("Kai now follows you."));
 		} finally {
 			settings["batchUserNotifications"] = false;

@@ -21,7 +21,7 @@ public class TimesSquareAndTelemetryTests
 	[Fact]
 	public void TimesSquareShowRegistersStartsItsScheduleAndDrawsTheCountdown()
 	{
-		string output = Game.RunPlayer("wait 25\nscreen\nkey Tab\nwait 1\nscreen\nquit\n", 120, "",
+		string output = Game.RunPlayer("waitfor txt-countdown-website\nwaitfor txt-activityfeed-sim-TS\nscreen\nkey Tab\nwait 1\nscreen\nquit\n", 300, "",
 			"BLU_TIMES_SQUARE", "1", "BLU_TS_DO_COUNTDOWN", "1", "BLU_EXPERIENCE_WEBSITE_TEXT", "reef.example/ts",
 			"BLU_FORCE_LOGIN_EMAIL", "diver@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("Using hardwired starting sphere (6)", output);

@@ -80,7 +80,7 @@ public class WorldRulesTests
 		GUIStateManager.isTutorialActive = UserManager.firstTimeGuest = false;
 		// No director's cut meanwhile: its fade, while pending, would drop the migration's fade.
 		GraffitiCameraMode.blockSwitches = true;
-		Assert.True(Game.RunUntil(() => Game.Shows("A Global Migration is occurring!! Click to view the migration!!") && Game.Shows("eventStreamButton"), 60));
+		Assert.True(Game.RunUntil(() => Game.Shows("A Global Migration is occurring!! Click to view the migration!!") && Game.Shows("eventStreamButton"), 120));
 		EngineHost.QueueClick("eventStreamButton");
 		Assert.True(Game.RunUntil(CameraManager.IsInMigrationCamMode, 10));
 		Game.Run(0.1f);

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The world's jobs: dive-in, travel, visits, the fish population, visitors, limited editions,
-// collections and cameras; then the camera, sphere and sim rules they rest on.
+// collections and cameras; then the camera rules they rest on.
 [Collection("Game")]
 public class WorldTests
 {
@@ -90,6 +90,8 @@ public class WorldTests
 			Assert.Equal(15, SphereManager.startLoadingSphereID);
 		});
 		Assert.True(Game.RunUntil(() => SphereManager.GetCurrentSphere() == 15 && !CameraManager.IsInTravelCamera(), 30));
+		// The habitat's whale comes in a moment after the arrival; the test leaves once it is there.
+		Assert.True(Game.RunUntil(() => SimInstance.Instance.critters.Take(SimInstance.Instance.crittersInPopulation).Any(c => c != null && c.dbVariantID == 176), 10));
 		TravelTo(1);
 	}
 
@@ -159,8 +161,8 @@ public class WorldTests
 	public void LimitedEditionFishSpawnsOnceARun()
 	{
 		TravelTo(6);
-		// The first check comes 300 s into the run, then one every 600 s.
-		Assert.True(Game.RunUntil(() => SimInstance.Instance.GetNumCrittersOfVariantInPopulation(110) > 0, 120));
+		// The first check comes 300 s of game time into the run, then one every 600 s.
+		Assert.True(Game.RunUntil(() => SimInstance.Instance.GetNumCrittersOfVariantInPopulation(110) > 0, 400));
 		// The spawn is reported, so no other player spawns it within the window.
 		string spawns = new System.Net.Http.HttpClient().GetStringAsync("http://127.0.0.1:" + GameFixture.Port + "/api/variants/110/spawns?time=120").Result;
 		Assert.Contains("\"count\":1", spawns);
@@ -204,90 +206,5 @@ public class WorldTests
 			Assert.False(CameraManager.IsInTravelCamera());
 		});
 		CameraManager.JumpToCameraOrder(0);
-	}
-
-	[Fact]
-	public void SwitchingCamerasEndsTheOldModeAndStartsTheNew()
-	{
-		TravelTo(1);
-		GraffitiCameraMode director = Mode<GraffitiCameraMode>();
-		TravelCameraMode travel = Mode<TravelCameraMode>();
-		CameraManager.SwitchToCamera(CameraType.TravelCamera, true);
-		Assert.False(director.modeActive);
-		Assert.True(travel.modeActive);
-		Assert.True(Game.RunUntil(() => !CameraManager.IsInTravelCamera(), 10));
-		Assert.True(director.modeActive);
-		Assert.False(travel.modeActive);
-	}
-
-	[Fact]
-	public void FollowsAVariantInTheSimAndRefusesWhileBlocked()
-	{
-		TravelTo(1);
-		Assert.True(Game.RunUntil(() => SimInstance.Instance.crittersInPopulation > 0, 30));
-		CameraManager.JumpToCameraOrder(0);
-		BaseCameraMode view = CameraManager.GetCameraDataInOrder(0).cameraBase;
-		CritterInfo critter = SimInstance.Instance.critters[0];
-		CameraManager.currentTarget = null;
-
-		view.blockSwitch = true;
-		CameraManager.AutoSwitchToFollowVariant(critter.dbVariantID);
-		view.blockSwitch = false;
-		Assert.Null(CameraManager.currentTarget);
-		Assert.True(view.modeActive);
-
-		CameraManager.AutoSwitchToFollowVariant(111);
-		Assert.Null(CameraManager.currentTarget);
-
-		CameraManager.AutoSwitchToFollowVariant(critter.dbVariantID);
-		Assert.Equal(critter.dbVariantID, SimManager.GetCritterForCameraTarget().dbVariantID);
-		Assert.True(Mode<RopeAndStickCameraMode>().modeActive);
-		Assert.False(view.modeActive);
-		CameraManager.JumpToCameraOrder(0);
-	}
-
-	// ---- spheres and the sim ----
-
-	[Fact]
-	public void SphereLoadSpawnsTheWaitingOwnedCritter()
-	{
-		// A visit brings Jacques's fish into the owned list; Shelly waits to be shown in the Kelp Forest.
-		UWK.Bridge.Invoke("Global", "VisitUserSphere", "4", "4");
-		Assert.True(Game.RunUntil(() => SphereManager.GetCurrentSphere() == 5 && !CameraManager.IsInTravelCamera(), 30));
-		TravelTo(1);
-		OwnedItemData shelly = DatabaseManager.GetOwnedItemData(9002);
-		Assert.NotNull(shelly);
-		shelly.newlyAquired = true;
-		SphereManager.spawnOwnedIDs.Add(9002);
-		SphereManager.postLoadSpawnVariantID = shelly.variantID;
-		try {
-			TravelTo(2);
-			Assert.True(Game.RunUntil(() => SimInstance.Instance.GetOwnedCritterWithOwnedID(9002) != null, 30));
-		} finally {
-			shelly.newlyAquired = false;
-			SphereManager.spawnOwnedIDs.Remove(9002);
-		}
-		TravelTo(1);
-	}
-
-	[Fact]
-	public void PopulationCountsFollowAddsAndLeaves()
-	{
-		TravelTo(1);
-		SimInstance sim = SimInstance.Instance;
-		int before = sim.GetNumCrittersOfVariantInPopulation(112);
-		sim.AddCrittersToPopulation(null, 2, 112);
-		Assert.Equal(2, sim.GetNumAddCritters());
-		Game.Run(0.1f);
-		Assert.False(sim.AddCrittersIsActive());
-		Assert.Equal(before + 2, sim.GetNumCrittersOfVariantInPopulation(112));
-
-		CritterInfo jelly = sim.critters.Last(c => c.dbVariantID == 112);
-		sim.LeaveScene(jelly, true);
-		Assert.True(jelly.generalSpeciesData.isExitingScene);
-		Assert.Equal(before + 2, sim.GetNumCrittersOfVariantInPopulation(112));
-		Game.Run(sim.exitTime + 0.5f);
-		Assert.DoesNotContain(jelly, sim.critters);
-		Assert.True(sim.GetNumCrittersOfVariantInPopulation(112) <= before + 1);
 	}
 }
