@@ -110,7 +110,7 @@ public static class Player
 		foreach (GameObject view in views) Add(view, "CinematicCameraMode");
 		((BaseCameraMode)views[0].GetComponent("CinematicCameraMode")).cameraType = CameraType.StaticCamera;
 		new GameObject("Level").AddComponent<LevelCameraData>().cameraOrder = views;
-		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
+		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel", "SignupPanel" }) Add(new GameObject(panel), "WebBrowserView");
 		new GameObject("Sun");
 		new GameObject("CamPlane").tag = "CamPlane";
 		GameObject wod = Rule("WorldOceanDay", null, "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay");
@@ -201,9 +201,10 @@ public static class Player
 		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
 		case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
 		case "page":
-			string[] p = rest.Split(' ');
+			// A JSON argument (from "{" on) runs to the end of the line, spaces and all.
+			string[] p = rest.Split(' ', 3);
 			if (p.Length < 2 || Array.IndexOf(StoreOnly, p[1]) >= 0) Console.WriteLine("[player] refused: " + rest);
-			else UWK.Bridge.Invoke(p[0], p[1], p[2..]);
+			else UWK.Bridge.Invoke(p[0], p[1], p.Length < 3 ? new string[0] : p[2].StartsWith("{") ? new[] { p[2] } : p[2].Split(' '));
 			break;
 		case "quit": Quit(); break;
 		case "": break;

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Log-in and sign-up prompt: e-mail and password fields with log-in and sign-up buttons, drawn
 /// through GUIMasterManager.Render. Log-in goes through UserManager.Login; sign-up opens the web
-/// sign-up panel. A pop-up shows the loading text or the error. Closing with the close button
+/// sign-up panel, and once that reports the new account (UserManager.SignedUp) logs in with the
+/// e-mail and password given here. A pop-up shows the loading text or the error. Closing with the close button
 /// raises GUILoginSignupPanelExitTutorialEarly; any other close raises
 /// GUILoginSignupPanelForTutorialDestroyed (opened for the tutorial) or GUILoginSignupPanelDestroyed.
 /// </summary>
@@ -33,6 +34,7 @@ public class GUILoginSignupPanel : GUIManagerBase {
 	private bool isSignup = false;
 	private bool forTutorial = false;
 	private bool exitedEarly = false;
+	private bool signingUp = false;
 
 	private bool isPopupVisible = false;
 	private bool isLoadingAccount = false;
@@ -50,6 +52,7 @@ public class GUILoginSignupPanel : GUIManagerBase {
 
 	private void Awake() {
 		singleton = this;
+		UserManager.Singleton.SignedUp += SignedUp;
 	}
 
 	public override void FixedUpdate() {
@@ -213,8 +216,30 @@ public class GUILoginSignupPanel : GUIManagerBase {
 	/// Sign-up happens in the web sign-up panel, which reports back through the SignedUp bridge call.
 	/// </summary>
 	private void SignUp() {
+		if(email == string.Empty || password == string.Empty) {
+			ShowError("Signup Data Invalid", "Please fill out your e-mail and password to sign up");
+			return;
+		}
+		signingUp = true;
 		GUIStateManager.CloseLoginSignupView();
 		GUIGraffitiManager.OpenSignupPanel();
+	}
+
+	/// <summary>
+	/// The web sign-up panel made the account: it closes, and the account is taken as a log-in takes it.
+	/// </summary>
+	private void SignedUp(bool isConverted) {
+		if(!signingUp) {
+			return;
+		}
+		signingUp = false;
+		log.Trace("Signed up as " + email + (isConverted ? ", converted from a guest" : string.Empty));
+		GUIStateManager.CloseWebkitView();
+		UserManager.Singleton.Login(email, password, (bool success) => {
+			if(!success) {
+				log.Warning("The new account " + email + " could not log in");
+			}
+		});
 	}
 
 	private void ShowError(string title, string content) {

@@ -1,7 +1,7 @@
 /*
  * Keeps a static registry of named web panels, shows at most one at a time and resizes them to the
  * screen. InitDefaultPanels must run first. It creates or reuses a hidden 256x256 browser view,
- * finds the Global, FishInfo and Utility panel objects in the scene, hooks their show, hide and
+ * finds the Global, FishInfo, Utility and Signup panel objects in the scene, hooks their show, hide and
  * close events, and registers them. LoginAndReload then loads the session URL with the auth token
  * in that hidden view, and when that load finishes, Load is called on every registered panel.
  * WhenPanelIsLoaded polls until a named panel reports itself loaded.
@@ -200,6 +200,7 @@ public class PanelManager
 		defaultPanelURLs["Global"] = NetworkManager.GetAPIURL("panels", "global", null, null);
         defaultPanelURLs["FishInfo"] = NetworkManager.GetAPIURL("panels", "info", null, null);
         defaultPanelURLs["Utility"] = NetworkManager.GetAPIURL("panels", "utility", null, null);
+        defaultPanelURLs["Signup"] = NetworkManager.GetAPIURL("panels", "signup", null, null);
 
         Debug.Log("GLOBAL PANEL URL " + defaultPanelURLs["Global"]);
         Debug.Log("FishInfo PANEL URL " + defaultPanelURLs["FishInfo"]);

@@ -537,6 +537,19 @@ app.MapGet("/api/track", () => Json(new JsonObject { ["total"] = S.Metrics.Count
 
 // --- Web pages, and the web store's billing service, which answers unpaid ---
 app.MapGet("/web/panels/{name}", (string name) => Html("ElneDex " + name + " panel", "<p>Panel page of the stand-in server.</p>"));
+// The sign-up page's form: a new member account from e-mail, password and nickname, answered as the user JSON the page hands to SignedUp.
+app.MapPost("/web/panels/signup", (HttpContext ctx) => {
+    Body b = B(ctx);
+    if (string.IsNullOrWhiteSpace(b.Get("email")) || string.IsNullOrEmpty(b.Get("password")) || string.IsNullOrWhiteSpace(b.Get("nickname"))) return Error(400, "Signup Data Invalid", "Please fill out your e-mail, password and nickname to sign up.");
+    if (S.UserByEmail(b.Get("email")) != null) return Error(409, "Signup Failed", "An account with this e-mail already exists - please log in.");
+    User u = S.NewGuest();
+    u.Guest = false;
+    u.Email = b.Get("email").Trim();
+    u.Password = b.Get("password");
+    u.Nickname = b.Get("nickname").Trim();
+    SetSession(ctx, u);
+    return Json(S.UserJson(u, true));
+});
 app.MapGet("/web/facebook/invite", () => Html("Invite your friends", "<p>Facebook invite page of the stand-in server.</p>"));
 app.MapGet("/web/facebook/auth", () => Html("Connect with Facebook", "<p>Facebook sign-in page of the stand-in server.</p>"));
 app.MapPost("/web/facebook/auth", (HttpContext ctx) => {
@@ -673,7 +686,7 @@ static class Urls {
  ""sideMessages"": ""/api/side-messages"", ""track"": ""/api/track"", ""status"": ""/api/status"", ""scoreActions"": ""/api/score/actions"",
  ""scoreLevels"": ""/api/score/levels"", ""tutorialContent"": ""/api/tutorial"", ""helperMessages"": ""/api/helper-messages"", ""fuedata"": ""/api/fue"",
  ""versionCheck"": ""/api/version-check"", ""facebookInvite"": ""/web/facebook/invite"", ""facebookAuth"": ""/web/facebook/auth"", ""session"": ""/api/session"",
- ""panels"": {""global"": ""/web/panels/global"", ""info"": ""/web/panels/info"", ""utility"": ""/web/panels/utility""},
+ ""panels"": {""global"": ""/web/panels/global"", ""info"": ""/web/panels/info"", ""utility"": ""/web/panels/utility"", ""signup"": ""/web/panels/signup""},
  ""missions"": {""unstartedMissions"": ""/api/users/{userid}/missions?status=unstarted&page="",
    ""completeMissions"": ""/api/users/{userid}/missions?status=complete&page="",
    ""updateMissionProgress"": ""/api/users/{userid}/missions/{missionid}/progress""},
