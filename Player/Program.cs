@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 
@@ -196,6 +197,8 @@ public static class Player
 		case "click": EngineHost.QueueClick(rest); break;
 		case "type":
 			if (rest.StartsWith("@")) EngineHost.QueueType(rest.Split(' ', 2)[0].Substring(1), rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
+			// "#N": the Nth field the last GUI pass drew, named or not.
+			else if (Regex.IsMatch(rest, @"^#\d+( |$)")) EngineHost.QueueType(rest.Split(' ', 2)[0], rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
 			else EngineHost.QueueType(null, rest);
 			break;
 		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
@@ -208,7 +211,7 @@ public static class Player
 			break;
 		case "quit": Quit(); break;
 		case "": break;
-		default: Console.WriteLine("[player] commands: screen, click X, type [@FIELD] X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
+		default: Console.WriteLine("[player] commands: screen, click X, type [@FIELD|#N] X, key K, wait S, page VIEW FUNCTION [ARGS], quit"); break;
 		}
 		return 0;
 	}

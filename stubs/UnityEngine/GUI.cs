@@ -133,7 +133,7 @@ namespace UnityEngine
 		static string click;
 		static List<KeyValuePair<string, string>> typing = new List<KeyValuePair<string, string>>();
 		static HashSet<string> fieldNames = new HashSet<string>(), lastFieldNames = new HashSet<string>();
-		static bool fieldSeen;
+		static int fieldCount;
 		static string nextControlName, focusedControl;
 
 		public static Color color = Color.white;
@@ -169,7 +169,7 @@ namespace UnityEngine
 			typing = new List<KeyValuePair<string, string>>(EngineHost.typing);
 			EngineHost.typing.Clear();
 			fieldNames = new HashSet<string>();
-			fieldSeen = false;
+			fieldCount = 0;
 		}
 		internal static void BeginBehaviour()
 		{
@@ -222,11 +222,11 @@ namespace UnityEngine
 			nextControlName = null;
 			if (recording)
 			{
-				bool first = !fieldSeen;
-				fieldSeen = true;
+				bool first = fieldCount++ == 0;
 				if (controlName != null) fieldNames.Add(controlName);
 				bool focusedHere = focusedControl != null && lastFieldNames.Contains(focusedControl) ? controlName == focusedControl : first;
-				int i = typing.FindIndex(t => t.Key != null ? t.Key == controlName : focusedHere);
+				// Typed text goes to the field of that control name, to the Nth field of the pass ("#N"), or to the focused one.
+				int i = typing.FindIndex(t => t.Key != null ? t.Key == controlName || t.Key == "#" + fieldCount : focusedHere);
 				if (i >= 0 && enabled)
 				{
 					text = typing[i].Value ?? "";
