@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using System.Reflection;
 using CalraTia;
 using HTTP;
@@ -132,6 +135,52 @@ public class StartupAndAccountTests
 		EngineHost.QueueClick("ok");
 		Game.Run(0.3f);
 		Assert.True(UserManager.MyUser.isGuest);
+	}
+
+	// A new player signs up from the log-in panel (an empty field is refused there); the sign-up
+	// page's form makes the account (a second one with that e-mail is refused) and hands it to
+	// SignedUp; the game takes it and the member tutorial starts where the guest's prompt ends.
+	[Fact]
+	public void ANewPlayerSignsUpFromTheLogInPanel()
+	{
+		string email = "wrasse" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+		HttpClient page = new HttpClient();
+		Func<HttpResponseMessage> signUp = () => page.PostAsync("http://127.0.0.1:" + GameFixture.Port + "/web/panels/signup",
+			new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = email, ["password"] = "kelp", ["nickname"] = "Wrasse" })).Result;
+		string user = signUp().Content.ReadAsStringAsync().Result;
+		HttpResponseMessage again = signUp();
+		Assert.Equal(409, (int)again.StatusCode);
+		Assert.NotNull(JsonNode.Parse(again.Content.ReadAsStringAsync().Result)["content"]);
+		// The guest's first dive-in prompt draws fields 1 and 2; the log-in panel's are 3 and 4.
+		string output = Game.RunPlayer("wait 25\npage Global UserRequestedLogin\nwait 3\nclick signup\nwait 1\nscreen\nclick ok\nwait 2\n" +
+			"type #3 " + email + "\ntype #4 kelp\nwait 1\nclick signup\nwait 3\nscreen\npage SignupPanel SignedUp " + user + "\nwait 15\nquit\n", 180);
+		Assert.Contains("Label Signup Data Invalid", output);
+		Assert.Contains("[web view SignupPanel:", output);
+		Assert.Contains("UpdateUserData / " + JsonNode.Parse(user)["userid"] + " / Wrasse", output);
+		Assert.Contains("EmailLogin / LoginSuccess", output);
+		Assert.Contains("Registered - Start", output);
+		Assert.DoesNotContain("No such panel", output);
+	}
+
+	// The profile panel's second text has no control name: typed by its order among the fields
+	// drawn, both texts unlock "next", whose PUT stores them on the player's account.
+	[Fact]
+	public void BothProfileTextsAreTypedAndStored()
+	{
+		GUIUpdateUserInfoPanel.StartDrawingUserPanel();
+		Assert.True(Game.RunUntil(() => EngineHost.LastGui.Count(g => g.kind == "TextArea") == 2, 10));
+		int bio = EngineHost.LastGui.Where(g => g.kind.EndsWith("Field") || g.kind == "TextArea").ToList().FindIndex(g => g.kind == "TextArea") + 1;
+		EngineHost.QueueType("#" + bio, "Reef diver");
+		EngineHost.QueueType("#" + (bio + 1), "It feeds us all");
+		Assert.True(Game.RunUntil(() => Game.Shows("next"), 10));
+		EngineHost.QueueClick("next");
+		HttpClient http = new HttpClient();
+		string url = "http://127.0.0.1:" + GameFixture.Port + "/api/users/" + UserManager.MyUser.userID;
+		Assert.True(Game.RunUntil(() => {
+			Game.Run(0.2f);
+			JsonNode me = JsonNode.Parse(http.GetStringAsync(url).Result);
+			return (string)me["blurb"] == "Reef diver" && (string)me["love_ocean_blurb"] == "It feeds us all";
+		}, 20));
 	}
 
 	[Fact]
