@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 
@@ -113,7 +114,7 @@ public static class Player
 		foreach (GameObject view in views) Add(view, "CinematicCameraMode");
 		((BaseCameraMode)views[0].GetComponent("CinematicCameraMode")).cameraType = CameraType.StaticCamera;
 		new GameObject("Level").AddComponent<LevelCameraData>().cameraOrder = views;
-		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel" }) Add(new GameObject(panel), "WebBrowserView");
+		foreach (string panel in new[] { "GlobalPanel", "FishInfoPanel", "UtilityPanel", "SignupPanel" }) Add(new GameObject(panel), "WebBrowserView");
 		new GameObject("Sun");
 		new GameObject("CamPlane").tag = "CamPlane";
 		GameObject wod = Rule("WorldOceanDay", null, "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay");
@@ -232,19 +233,22 @@ public static class Player
 		case "click": EngineHost.QueueClick(rest); break;
 		case "type":
 			if (rest.StartsWith("@")) EngineHost.QueueType(rest.Split(' ', 2)[0].Substring(1), rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
+			// "#N": the Nth field the last GUI pass drew, named or not.
+			else if (Regex.IsMatch(rest, @"^#\d+( |$)")) EngineHost.QueueType(rest.Split(' ', 2)[0], rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
 			else EngineHost.QueueType(null, rest);
 			break;
 		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
 		case "wait": return double.Parse(rest, CultureInfo.InvariantCulture);
 		case "waitfor": waitFor = rest; return 120;
 		case "page":
-			string[] p = rest.Split(' ');
+			// A JSON argument (from "{" on) runs to the end of the line, spaces and all.
+			string[] p = rest.Split(' ', 3);
 			if (p.Length < 2 || Array.IndexOf(StoreOnly, p[1]) >= 0) Console.WriteLine("[player] refused: " + rest);
-			else UWK.Bridge.Invoke(p[0], p[1], p[2..]);
+			else UWK.Bridge.Invoke(p[0], p[1], p.Length < 3 ? new string[0] : p[2].StartsWith("{") ? new[] { p[2] } : p[2].Split(' '));
 			break;
 		case "quit": Quit(); break;
 		case "": break;
-		default: Console.WriteLine("[player] commands: screen, click X, fish NAME|#N, type [@FIELD] X, key K, wait S, waitfor X, page VIEW FUNCTION [ARGS], quit"); break;
+		default: Console.WriteLine("[player] commands: screen, click X, fish NAME|#N, type [@FIELD|#N] X, key K, wait S, waitfor X, page VIEW FUNCTION [ARGS], quit"); break;
 		}
 		return 0;
 	}
