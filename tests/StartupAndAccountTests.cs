@@ -109,8 +109,8 @@ public class StartupAndAccountTests
 		Assert.Equal(409, (int)again.StatusCode);
 		Assert.NotNull(JsonNode.Parse(again.Content.ReadAsStringAsync().Result)["content"]);
 		// The guest's first dive-in prompt draws fields 1 and 2; the log-in panel's are 3 and 4.
-		string output = Game.RunPlayer("wait 25\npage Global UserRequestedLogin\nwait 3\nclick signup\nwait 1\nscreen\nclick ok\nwait 2\n" +
-			"type #3 " + email + "\ntype #4 kelp\nwait 1\nclick signup\nwait 3\nscreen\npage SignupPanel SignedUp " + user + "\nwait 15\nquit\n", 180);
+		string output = Game.RunPlayer("waitfor login\npage Global UserRequestedLogin\nwaitfor signup\nclick signup\nwaitfor ok\nscreen\nclick ok\nwait 2\n" +
+			"type #3 " + email + "\ntype #4 kelp\nwait 1\nclick signup\nwait 3\nscreen\npage SignupPanel SignedUp " + user + "\nwaitfor nothanks\nquit\n", 400);
 		Assert.Contains("Label Signup Data Invalid", output);
 		Assert.Contains("[web view SignupPanel:", output);
 		Assert.Contains("UpdateUserData / " + JsonNode.Parse(user)["userid"] + " / Wrasse", output);
