@@ -115,6 +115,7 @@ public static class Player
 		new GameObject("CamPlane").tag = "CamPlane";
 		GameObject wod = Rule("WorldOceanDay", null, "WMRRTriggerOncePerSphereLoad", "WMRDateCheck", "WMWorldOceanDay");
 		wod.GetComponent<WMRDateCheck>().dateName = "worldOceanDayDate";
+		wod.GetComponent<WMRRTriggerOncePerSphereLoad>().requiresInitialEvaluate = false;
 		// Habitat 15's missing bundle: the whale cinematic's rule object, fired on arrival, with its intro and outro views.
 		GameObject whale = Rule("sphere-15", null, "WMRRTriggerOncePerSphereLoad", "WMRTrue", "WMWhaleMigrationCinematic");
 		whale.GetComponent<WMRRTriggerOncePerSphereLoad>().requiresInitialEvaluate = false;

@@ -16,14 +16,19 @@ public class GameFixture
 {
 	public static int Port;
 
-	public GameFixture()
+	public GameFixture() : this(new string[0])
+	{
+	}
+
+	// serverArgs follow the port on the stand-in server's command line.
+	protected GameFixture(params string[] serverArgs)
 	{
 		if (Port == 0) {
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			Port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
-			new Thread(() => typeof(State).Assembly.EntryPoint.Invoke(null, new object[] { new[] { Port.ToString() } })) { IsBackground = true }.Start();
+			new Thread(() => typeof(State).Assembly.EntryPoint.Invoke(null, new object[] { new[] { Port.ToString() }.Concat(serverArgs).ToArray() })) { IsBackground = true }.Start();
 			string dir = Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]);
 			string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.txt"));
 			settings = System.Text.RegularExpressions.Regex.Replace(settings, @"127\.0\.0\.1:\d+", "127.0.0.1:" + Port);

@@ -18,13 +18,14 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 int port = 5099;
+string worldPath = Path.Combine(AppContext.BaseDirectory, "world.json");
 for (int i = 0; i < args.Length; i++) {
     int p;
     if (args[i] == "--port" && i + 1 < args.Length) port = int.Parse(args[++i]);
+    else if (args[i] == "--world" && i + 1 < args.Length) worldPath = args[++i];
     else if (int.TryParse(args[i], out p)) port = p;
 }
 
-string worldPath = Path.Combine(AppContext.BaseDirectory, "world.json");
 if (!File.Exists(worldPath)) worldPath = "world.json";
 State S = new State(worldPath);
 JsonSerializerOptions jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };

@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using Xunit;
+
+// The game on World Ocean Day: the stand-in server's world with that day set to today.
+public class WorldOceanDayFixture : GameFixture
+{
+	public WorldOceanDayFixture() : base("--world", TodaysWorld())
+	{
+	}
+
+	static string TodaysWorld()
+	{
+		string world = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "world.json"));
+		string path = Path.Combine(Directory.CreateTempSubdirectory("world").FullName, "world.json");
+		File.WriteAllText(path, System.Text.RegularExpressions.Regex.Replace(world, "\"worldOceanDayDate\": \"[^\"]*\"",
+			"\"worldOceanDayDate\": \"" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "\""));
+		return path;
+	}
+}
+
+[CollectionDefinition("WorldOceanDay")]
+public class WorldOceanDayCollection : ICollectionFixture<WorldOceanDayFixture>
+{
+}
+
+[Collection("WorldOceanDay")]
+public class WorldOceanDayTests
+{
+	// On World Ocean Day the scene's date rule runs its response from the start: a diver past the
+	// tutorial gets the World Ocean Day message on arrival.
+	[Fact]
+	public void OnWorldOceanDayTheMessageShowsFromTheStart()
+	{
+		HttpClient kai = new HttpClient();
+		string server = "http://127.0.0.1:" + GameFixture.Port;
+		Assert.True(kai.PostAsync(server + "/api/session", new StringContent("{\"email\":\"pro@example.com\",\"password\":\"ocean\"}", Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
+		Assert.True(kai.PostAsync(server + "/api/users/2/missions/22/progress", new StringContent("{\"complete\":\"1\"}", Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
+		string output = Game.RunPlayer("wait 20\nscreen\nwait 20\nscreen\n", 120, "",
+			"BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		Assert.Contains("RUN WORLD OCEAN DAY RESPONSE BASE!", output);
+		Assert.Contains("Label World Ocean Day {txt-title}", output);
+	}
+}
