@@ -213,6 +213,22 @@ public class MessagesAndRulesTests
 		}
 	}
 
+	// A notice already waiting at the start (an invite accepted) shows at the side once the diver,
+	// past the tutorial, has dived in, with no error.
+	[Fact]
+	public void ANotificationWaitingAtTheStartShowsWithoutAnError()
+	{
+		HttpClient pro = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+		Send(pro, HttpMethod.Post, "/api/session", "{\"email\":\"pro@example.com\",\"password\":\"ocean\"}");
+		Send(pro, HttpMethod.Post, "/api/users/2/missions/22/progress", "{\"complete\":\"1\"}");
+		Send(pro, HttpMethod.Post, "/api/users/2/invites", "{\"toemail\":\"diver@example.com\"}");
+		Send(new HttpClient(), HttpMethod.Post, "/api/session", "{\"email\":\"diver@example.com\",\"password\":\"ocean\"}");
+		string output = Game.RunPlayer("wait 10\nscreen\nwait 10\nscreen\nwait 10\nscreen\nwait 10\nscreen\n", 120, "",
+			"BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		Assert.Contains("Label Marina accepted your invite. A reward is waiting for you!", output);
+		Assert.DoesNotContain("FATAL", output);
+	}
+
 	static void Send(HttpClient client, HttpMethod method, string path, string json = null)
 	{
 		HttpRequestMessage m = new HttpRequestMessage(method, "http://127.0.0.1:" + GameFixture.Port + path);
