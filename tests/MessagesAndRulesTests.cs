@@ -24,15 +24,12 @@ public class MessagesAndRulesTests
 	[Fact]
 	public void ASecondGiftIsShownAndClaimedAfterTheFirst()
 	{
-		HttpClient diver = LoggedIn("diver@example.com"), pro = LoggedIn("pro@example.com");
-		foreach (JsonNode waiting in JsonNode.Parse(diver.GetStringAsync("/api/users/1/gifts?claimed=0").Result).AsArray())
-			diver.PostAsync((string)waiting["urls"]["claim"], null).Result.EnsureSuccessStatusCode();
+		HttpClient kiosk = LoggedIn("kiosk@example.com"), pro = LoggedIn("pro@example.com");
 		int[] sent = new[] { 112, 105 }.Select(v => (int)JsonNode.Parse(pro.PostAsync("/api/users/2/gifts",
-			new StringContent("{\"touserid\":1,\"itemvariantid\":" + v + "}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["id"]).ToArray();
-		// OK is pressed every 15 seconds: a press while no gift notice is drawn matches nothing.
-		Game.RunPlayer("wait 12\nclick nothanks\nwait 3\nclick skip\nwait 3\nclick skip\nwait 5\nclick buy\nwait 16\nclick done\nwait 8\n" + string.Concat(Enumerable.Repeat("click ok\nwait 15\n", 6)) + "quit\n",
-			200, "", "BLU_FORCE_LOGIN_EMAIL", "diver@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
-		JsonArray claimed = JsonNode.Parse(diver.GetStringAsync("/api/users/1/gifts?claimed=1").Result).AsArray();
+			new StringContent("{\"touserid\":6,\"itemvariantid\":" + v + "}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result)["id"]).ToArray();
+		Game.RunPlayer("waitfor ok\nwait 2\nclick ok\nwait 5\nwaitfor ok\nwait 2\nclick ok\nwait 5\nquit\n",
+			400, "", "BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		JsonArray claimed = JsonNode.Parse(kiosk.GetStringAsync("/api/users/6/gifts?claimed=1").Result).AsArray();
 		Assert.All(sent, id => Assert.Contains(claimed, g => (int)g["id"] == id));
 	}
 
@@ -210,13 +207,11 @@ public class MessagesAndRulesTests
 	[Fact]
 	public void ANotificationWaitingAtTheStartShowsWithoutAnError()
 	{
-		HttpClient pro = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
-		Send(pro, HttpMethod.Post, "/api/session", "{\"email\":\"pro@example.com\",\"password\":\"ocean\"}");
-		Send(pro, HttpMethod.Post, "/api/users/2/missions/22/progress", "{\"complete\":\"1\"}");
-		Send(pro, HttpMethod.Post, "/api/users/2/invites", "{\"toemail\":\"diver@example.com\"}");
-		Send(new HttpClient(), HttpMethod.Post, "/api/session", "{\"email\":\"diver@example.com\",\"password\":\"ocean\"}");
-		string output = Game.RunPlayer("wait 10\nscreen\nwait 10\nscreen\nwait 10\nscreen\nwait 10\nscreen\n", 120, "",
-			"BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		HttpClient kiosk = LoggedIn("kiosk@example.com");
+		Send(kiosk, HttpMethod.Post, "/api/users/6/invites", "{\"toemail\":\"diver@example.com\"}");
+		LoggedIn("diver@example.com");
+		string output = Game.RunPlayer("waitfor Marina accepted your invite. A reward is waiting for you!\nscreen\n", 200, "",
+			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("Label Marina accepted your invite. A reward is waiting for you!", output);
 		Assert.DoesNotContain("FATAL", output);
 	}

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
-using System.Text;
 using Xunit;
 
 // The game on World Ocean Day: the stand-in server's world with that day set to today.
@@ -34,12 +32,8 @@ public class WorldOceanDayTests
 	[Fact]
 	public void OnWorldOceanDayTheMessageShowsFromTheStart()
 	{
-		HttpClient kai = new HttpClient();
-		string server = "http://127.0.0.1:" + GameFixture.Port;
-		Assert.True(kai.PostAsync(server + "/api/session", new StringContent("{\"email\":\"pro@example.com\",\"password\":\"ocean\"}", Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
-		Assert.True(kai.PostAsync(server + "/api/users/2/missions/22/progress", new StringContent("{\"complete\":\"1\"}", Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
-		string output = Game.RunPlayer("wait 20\nscreen\nwait 20\nscreen\n", 120, "",
-			"BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		string output = Game.RunPlayer("waitfor World Ocean Day\nscreen\n", 200, "",
+			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("RUN WORLD OCEAN DAY RESPONSE BASE!", output);
 		Assert.Contains("Label World Ocean Day {txt-title}", output);
 	}
