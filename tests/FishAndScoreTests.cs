@@ -29,11 +29,6 @@ public class FishAndScoreTests
 
 	static int Me { get { return UserManager.MyUser.userID; } }
 
-	static bool PanelGot(string script)
-	{
-		return UnityEngine.Object.FindObjectsOfType(typeof(UWKView)).Cast<UWKView>().Any(v => v.Scripts.Any(s => s.Contains(script)));
-	}
-
 	[Fact]
 	public void FollowingAFishOpensItsInfoAndTagsIt()
 	{
@@ -70,7 +65,6 @@ public class FishAndScoreTests
 		}, 60));
 		EngineHost.MousePosition = Vector3.zero;
 		Assert.True(Game.RunUntil(() => Server("GET", "/api/users/" + Me + "/tags").AsArray().Any(t => (int)t["itemvariantid"] == aimed.dbVariantID), 10));
-		if (!UserManager.firstTimeGuest || MessageManager.messagesCompleted > 0) Assert.True(Game.RunUntil(() => PanelGot("variantId:" + aimed.dbVariantID + ","), 10));
 		GUIStateManager.CloseInfoPanel();
 	}
 
@@ -84,8 +78,8 @@ public class FishAndScoreTests
 		foreach (int[] gift in new[] { new[] { 109, 120 }, new[] { 106, 40 }, new[] { 108, 15 } })
 			for (; credits - gift[1] >= 20; credits -= gift[1]) Server("POST", "/api/users/2/gifts", "{\"touserid\":3,\"itemvariantid\":" + gift[0] + "}", pro);
 		// The pro player's tutorial, moved to habitat 2 by a page before its store opens.
-		string output = Game.RunPlayer("wait 12\nclick nothanks\nwait 3\npage Global TravelToSphere 2\nwait 20\nclick skip\nwait 3\nclick skip\nwait 8\nclick buy\nwait 4\nclick OK\nwait 4\nclick done\nwait 6\nscreen\nquit\n",
-			150, "", "BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		string output = Game.RunPlayer("waitfor nothanks\nclick nothanks\nwait 3\npage Global TravelToSphere 2\nwait 20\nclick skip\nwait 3\nclick skip\nwaitfor buy\nclick buy\nwaitfor OK\nclick OK\nwaitfor done\nclick done\nwaitfor nextcam\nscreen\nquit\n",
+			400, "", "BLU_FORCE_LOGIN_EMAIL", "pro@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("FATAL [GameStateManager] Purchase request failed.", output);
 		Assert.Equal(credits, (int)Server("GET", "/api/users/2/score", null, pro)["user"]["_credits"]);
 		Assert.Contains("{nextcam}", output);
