@@ -20,6 +20,7 @@ public static class Player
 		"LevelingManager", "MouseCursor", "CameraFade", "GlobalOceanShaderAdjust", "HiResScreenShots",
 		"AgentInteractionManager", "FeedEventEmitter", "FeedsManager", "TimingManager", "SimFeedListener",
 	};
+	// The credits start before the logo, so that they lay their avatar rows out below their own text.
 	static readonly string[] Panels = {
 		"GUIMasterManager", "GUIGraffitiManager", "GUIFloatingPanel", "GUIActivityPanel", "GUIPersonalPanel",
 		"GUITopRow", "GUITravelWidget", "GUITravel", "GUIVisitingSphere", "GUIComingSoon", "GUIFeedPanel",
@@ -27,8 +28,8 @@ public static class Player
 		"GUITutorialLevelUpPrompt", "GUITutorialPanel", "GUITutorialRegisterPrompt", "GUITutorialDonePrompt",
 		"GUITutorialStorePrompt", "GUIUpdateUserInfoPanel", "GUICollectPrompt", "GUIClickPrompt",
 		"GUIFacebookConnectPrompt", "GUIGuestDiveInRegPrompt", "GUIHelpMessage", "GUIBundlePurchasePrompt",
-		"GUIWhaleDonationPanel", "GUICinematicInvite", "GUIFullscreenFrame", "GUICountdown", "GUITSLogo",
-		"GUITSCredits", "GUILoginSignupPanel",
+		"GUIWhaleDonationPanel", "GUICinematicInvite", "GUIFullscreenFrame", "GUICountdown", "GUITSCredits",
+		"GUITSLogo", "GUILoginSignupPanel",
 	};
 	static readonly string[] CameraModes = {
 		"RopeAndStickCameraMode", "GraffitiCameraMode", "TravelCameraMode", "CinematicCameraMode",
@@ -102,6 +103,30 @@ public static class Player
 		foreach (string hold in new[] { "timeHoldWebsiteText", "timeHoldThankYouText", "timeHoldFacebook" }) Set("GUITSCredits", hold, 5f);
 		Set("GUITSCredits", "timeHoldTickerAndFacebook", 15f);
 		Set("GUITSCredits", "facebookRowCount", 5);
+		// The screens' rows, sizes, scroll speeds and texts, laid out for a 1024x768 screen.
+		Set("GUIActivityPanel", "feedMessageAppMaxCount", 1);
+		Set("GUIActivityPanel", "feedMessageTimesSquareMaxCount", 3);
+		Set("GUIActivityPanel", "feedGroupObjHeight", 40f);
+		Set("GUIActivityPanel", "feedGroupAnimDelta", 2f);
+		Set("GUIFeedPanel", "colDisplayCount", 8);
+		Set("GUIFeedPanel", "rowDisplayCount", 2);
+		Set("GUIFeedPanel", "messageDisplayCount", 16);
+		Set("GUIFeedPanel", "feedGroupObjHeight", 50f);
+		Set("GUIFeedPanel", "feedGroupAnimDelta", 25f);
+		Set("GUIFeedPanel", "messageHoldInterval", 5f);
+		Set("GUICountdown", "group1Height", 40);
+		Set("GUICountdown", "group1XAnimDelta", 5);
+		Set("GUICountdown", "phoneTxt", "Dive in from your phone and your fish swims here");
+		Set("GUICountdown", "faceTxt", "Dive in on Facebook and your fish swims here");
+		Set("GUITSCredits", "textCredits", "Thank you to everyone who dove in");
+		Set("GUITSCredits", "textThankYou", "Thank you for watching");
+		Set("GUITSCredits", "textScrolling", "Dive in from anywhere and your fish swims here");
+		Set("GUITSCredits", "textScrollingWidthHBuffer", 100);
+		Set("GUITSCredits", "textScrollingAnimDelta", 2f);
+		Set("GUITSCredits", "facebookIconWidth", 40);
+		Set("GUITSCredits", "facebookIconHeight", 40);
+		Set("GUITSCredits", "facebookIconXBuffer", 10);
+		Set("GUITSCredits", "facebookIconYBuffer", 5);
 		new GameObject("ocean_intro").AddComponent<MeshRenderer>();
 		Add(new GameObject("CameraManager"), "CameraManager");
 		foreach (string name in CameraModes) Add(new GameObject(name), name);
