@@ -1,9 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -203,5 +205,20 @@ public class SocialTests
 			Assert.True(Game.RunUntil(() => posts > 0 && !Game.Shows("Post Story to Facebook"), 10));
 		});
 		Facebook.SharedPost = before;
+	}
+
+	// A member past the tutorial sees the ticker move through its lines one at a time (fish
+	// arriving, then an event) on the screen, beside the fish count.
+	[Fact]
+	public void TheTickerMovesThroughTheFeedLinesOnTheScreen()
+	{
+		string output = Game.RunPlayer("wait 8\n" + string.Concat(Enumerable.Repeat("screen\nwait 3\n", 14)) + "quit\n", 150, "",
+			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
+		MatchCollection drawn = Regex.Matches(output, @"\[screen\] Label (.+) \{(txt-activityfeed[a-z-]*|txt-fishpop)\} @\(x:[\d.]+, y:([\d.]+), width:[\d.]+, height:([\d.]+)\)");
+		List<Match> onScreen = drawn.Where(m => float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) > 0 && float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) <= 768).ToList();
+		HashSet<string> lines = onScreen.Where(m => m.Groups[2].Value != "txt-fishpop").Select(m => m.Groups[1].Value).ToHashSet();
+		Assert.Contains("Big Blu has started its migration.", lines);
+		Assert.True(lines.Count >= 3, string.Join(" | ", lines));
+		Assert.Contains(onScreen, m => m.Groups[2].Value == "txt-fishpop");
 	}
 }

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -92,6 +94,16 @@ public class WorldRulesTests
 			t => Assert.True(((Component)Object.FindObjectOfType(t)).GetComponent<WMResponseRuleBase>().markedForRemove));
 		Assert.False(SwimFree.forceMe);
 		TravelTo(1);
+	}
+
+	// A new player in the whale habitat: the divers' wall draws each diver's nickname under the
+	// avatar, on the screen.
+	[Fact]
+	public void TheDiversWallDrawsTheDiversNicknamesOnTheScreen()
+	{
+		string output = Game.RunPlayer("wait 12\npage Global TravelToSphere 15\nwait 15\nscreen\nwait 5\nscreen\nwait 5\nscreen\nwait 5\nscreen\nquit\n", 180);
+		Assert.Contains(Regex.Matches(output, @"\[screen\] Label Sylvia \{txt-tooltip-front\} @\(x:[\d.]+, y:([\d.]+), width:([\d.]+), height:([\d.]+)\)"),
+			m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) <= 768 && float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) > 0);
 	}
 
 	static void Unown15()
