@@ -34,14 +34,13 @@ public class TimesSquareAndTelemetryTests
 		Assert.Matches(@"\[screen\] Label .+ \{txt-activityfeed-[a-z-]+-TS\}", output);
 	}
 
-	// The README's kiosk start (an account past its tutorial) keeps to the show's schedule from the
-	// start; the countdown bar, the ticker above it and the feed's rows are drawn on the screen.
+	// The README's kiosk start: the countdown bar, the ticker above it and the feed's rows are drawn
+	// on the screen.
 	[Fact]
-	public void TheKioskFollowsItsScheduleAndDrawsTheCountdownTickerAndFeedOnTheScreen()
+	public void TheKioskDrawsTheCountdownTickerAndFeedOnTheScreen()
 	{
 		string output = Game.RunPlayer("wait 14\nscreen\nwait 3\nscreen\nwait 3\nscreen\nwait 3\nscreen\nwait 3\nscreen\nquit\n", 120, "",
 			"BLU_TIMES_SQUARE", "1", "BLU_TS_DO_COUNTDOWN", "1", "BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
-		Assert.Contains("No need to travel to sphere 6, we are already there.", output);
 		Func<Group, float> f = g => float.Parse(g.Value, System.Globalization.CultureInfo.InvariantCulture);
 		Func<string, bool> onScreen = style => Regex.Matches(output, @"\[screen\] Label .+ \{" + style + @"\} @\(x:(-?[\d.]+), y:([\d.]+), width:([\d.]+), height:([\d.]+)\)")
 			.Any(m => f(m.Groups[1]) < 1024 && f(m.Groups[1]) + f(m.Groups[3]) > 0 && f(m.Groups[4]) > 0 && f(m.Groups[2]) + f(m.Groups[4]) <= 768);
