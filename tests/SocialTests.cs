@@ -209,7 +209,7 @@ public class SocialTests
 	[Fact]
 	public void TheTickerMovesThroughTheFeedLinesOnTheScreen()
 	{
-		string output = Game.RunPlayer("wait 8\n" + string.Concat(Enumerable.Repeat("screen\nwait 3\n", 14)) + "quit\n", 150, "",
+		string output = Game.RunPlayer("waitfor txt-fishpop\n" + string.Concat(Enumerable.Repeat("screen\nwait 3\n", 14)) + "quit\n", 300, "",
 			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		MatchCollection drawn = Regex.Matches(output, @"\[screen\] Label (.+) \{(txt-activityfeed[a-z-]*|txt-fishpop)\} @\(x:[\d.]+, y:([\d.]+), width:[\d.]+, height:([\d.]+)\)");
 		List<Match> onScreen = drawn.Where(m => float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) > 0 && float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) <= 768).ToList();

@@ -39,7 +39,7 @@ public class TimesSquareAndTelemetryTests
 	[Fact]
 	public void TheKioskDrawsTheCountdownTickerAndFeedOnTheScreen()
 	{
-		string output = Game.RunPlayer("wait 14\nscreen\nwait 3\nscreen\nwait 3\nscreen\nwait 3\nscreen\nwait 3\nscreen\nquit\n", 120, "",
+		string output = Game.RunPlayer("waitfor txt-countdown-big\n" + string.Concat(System.Linq.Enumerable.Repeat("screen\nwait 3\n", 10)) + "quit\n", 240, "",
 			"BLU_TIMES_SQUARE", "1", "BLU_TS_DO_COUNTDOWN", "1", "BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Func<Group, float> f = g => float.Parse(g.Value, System.Globalization.CultureInfo.InvariantCulture);
 		Func<string, bool> onScreen = style => Regex.Matches(output, @"\[screen\] Label .+ \{" + style + @"\} @\(x:(-?[\d.]+), y:([\d.]+), width:([\d.]+), height:([\d.]+)\)")

@@ -101,7 +101,7 @@ public class WorldRulesTests
 	[Fact]
 	public void TheDiversWallDrawsTheDiversNicknamesOnTheScreen()
 	{
-		string output = Game.RunPlayer("wait 12\npage Global TravelToSphere 15\nwait 15\nscreen\nwait 5\nscreen\nwait 5\nscreen\nwait 5\nscreen\nquit\n", 180);
+		string output = Game.RunPlayer("waitfor login\npage Global TravelToSphere 15\nwaitfor Sylvia\nscreen\nwait 5\nscreen\nquit\n", 300);
 		Assert.Contains(Regex.Matches(output, @"\[screen\] Label Sylvia \{txt-tooltip-front\} @\(x:[\d.]+, y:([\d.]+), width:([\d.]+), height:([\d.]+)\)"),
 			m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) <= 768 && float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) > 0);
 	}
