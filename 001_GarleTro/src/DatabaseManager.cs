@@ -2229,7 +2229,7 @@ public class DatabaseManager
                 if (new_owned.userID == UserManager.MyUser.userID)
                 {
                     new_item_count++;
-                    new_owned.newlyAquired = (ownedItemsFirstLoadComplete && !ownershipMomentActive);
+                    new_owned.newlyAquired = !ownershipMomentActive;
                     new_owned.waitingToName = ownershipMomentActive;
                 }
                 else
