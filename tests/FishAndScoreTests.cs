@@ -88,8 +88,6 @@ public class FishAndScoreTests
 	[Fact]
 	public void TheTutorialStoreBuysAStarterFishThatGetsItsOwnershipMomentAndName()
 	{
-		// A fish bought before the first owned-list load counts as already owned, with no moment.
-		Assert.True(Game.RunUntil(() => DatabaseManager.ownedItemsInited, 30));
 		int owned = Server("GET", "/api/users/" + Me + "/owned").AsArray().Count;
 		GUITutorialStorePrompt.StartDrawingTutorialStorePrompt();
 		Assert.True(Game.RunUntil(() => Game.Shows("buy"), 15));

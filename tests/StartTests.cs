@@ -16,14 +16,13 @@ public class StartTests
 	}
 
 	// A member logs in from the first-dive-in prompt, goes through the tutorial by its own buttons
-	// (the store's buy brings the ownership moment, then the done prompt) and reaches the HUD. The
-	// buy waits 32 s of game time after the log-in: the member's owned fish first load with the
-	// owned-fish poll (every 30 s), and a purchase before that load gets no ownership moment.
+	// (the store's buy brings the ownership moment, then the done prompt) and reaches the HUD; the
+	// buy comes before the member's first owned-fish list (the poll is every 30 s).
 	[Fact]
 	public void AMemberLogsInFinishesTheTutorialAndQuitsFromTheTopRow()
 	{
 		string output = Game.RunPlayer("waitfor login\ntype @email diver@example.com\ntype @password ocean\nclick login\nwaitfor nothanks\nclick nothanks\nwaitfor upload\nclick skip\n" +
-			"waitfor Sea Otter\nclick skip\nwait 32\nwaitfor buy\nclick buy\nwaitfor done\nclick done\nwaitfor nextcam\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n", 600);
+			"waitfor Sea Otter\nclick skip\nwaitfor buy\nclick buy\nwaitfor done\nclick done\nwaitfor nextcam\nclick nextcam\nwait 1\nscreen\nclick quit\nwait 10\n", 600);
 		Assert.Contains("MOTutorial - COMPLETE", output);
 		Assert.Contains("{travel-owned}", output);
 		Assert.Contains("{txt-activityfeed", output);
