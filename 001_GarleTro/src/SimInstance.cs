@@ -52,7 +52,7 @@ public class SimInstance : MonoBehaviour
     {
         float dt = Time.deltaTime;
 
-        if (addCritters.Count > 0)
+        if (addCritters.Count > 0 && !SwimFree.forceMe)
         {
             SpawnNextAddCritter();
         }

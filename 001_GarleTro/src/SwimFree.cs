@@ -4,7 +4,7 @@
 public class SwimFree : SteeringBase
 {
     /// <summary>
-    /// While set, every critter stays in free swim: behaviour switches are held off.
+    /// While set (a fishplosion), no critter is added to the sim: the waiting ones come once it is lifted.
     /// </summary>
     public static bool forceMe = false;
 }
