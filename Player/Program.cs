@@ -258,9 +258,9 @@ public static class Player
 			break;
 		case "click": EngineHost.QueueClick(rest); break;
 		case "type":
-			if (rest.StartsWith("@")) EngineHost.QueueType(rest.Split(' ', 2)[0].Substring(1), rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
-			// "#N": the Nth field the last GUI pass drew, named or not.
-			else if (Regex.IsMatch(rest, @"^#\d+( |$)")) EngineHost.QueueType(rest.Split(' ', 2)[0], rest.Contains(' ') ? rest.Split(' ', 2)[1] : "");
+			// "@NAME": the field of that control name; "#N": the Nth field the last GUI pass drew, named or not.
+			string[] field = rest.Split(' ', 2);
+			if (rest.StartsWith("@") || Regex.IsMatch(rest, @"^#\d+( |$)")) EngineHost.QueueType(rest.StartsWith("@") ? field[0].Substring(1) : field[0], field.Length > 1 ? field[1] : "");
 			else EngineHost.QueueType(null, rest);
 			break;
 		case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;

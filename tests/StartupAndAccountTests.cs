@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Text.Json.Nodes;
 using System.Reflection;
 using CalraTia;
-using HTTP;
 using UnityEngine;
 using Xunit;
 
