@@ -20,7 +20,8 @@ public class SphereManager : MonoBehaviour
     public static OwnedMomentTriggeredDelegate ownedMomentTriggered;
 
     /// <summary>
-    /// The sphere last asked for; Update loads it when it differs from the current one.
+    /// The sphere last asked for; Update loads it when it differs from the current one, or when
+    /// a user gallery visit starts from inside a gallery (the same base sphere, another user).
     /// </summary>
     public static int startLoadingSphereID = -1;
     public static float travelFadeTime = 1.0f;
@@ -56,6 +57,16 @@ public class SphereManager : MonoBehaviour
     void Start()
     {
         TravelCameraMode.Singleton.TravelFinished += ReloadSphereRules;
+        TravelCameraMode.Singleton.TravelFinished += EndGalleryVisitStart;
+    }
+
+    /// <summary>
+    /// A trip to a user gallery has ended: its banner, which reads the start flag when the sphere
+    /// image arrives, is gone, so the flag is cleared here rather than on arrival.
+    /// </summary>
+    private void EndGalleryVisitStart()
+    {
+        GUIStateManager.startVisitingUserGallery = false;
     }
 
     /// <summary>
@@ -70,7 +81,8 @@ public class SphereManager : MonoBehaviour
 
     void Update()
     {
-        if (loadingSphere == -1 && startLoadingSphereID > 0 && startLoadingSphereID != currentSphere
+        if (loadingSphere == -1 && startLoadingSphereID > 0
+            && (startLoadingSphereID != currentSphere || GUIStateManager.startVisitingUserGallery && !GUIStateManager.isVisitingUserGallery)
             && SphereDataManager.sphereData != null && SphereDataManager.IsSphereInList(startLoadingSphereID))
         {
             StartLoadingSphere(startLoadingSphereID);
@@ -235,7 +247,6 @@ public class SphereManager : MonoBehaviour
         if (GUIStateManager.startVisitingUserGallery)
         {
             GUIStateManager.isVisitingUserGallery = true;
-            GUIStateManager.startVisitingUserGallery = false;
         }
         if (GUIStateManager.isTravelingToComingSoonSphere)
         {
