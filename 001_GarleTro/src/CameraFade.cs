@@ -88,6 +88,10 @@ public class CameraFade : MonoBehaviour
 			func(fadeFinishedFuncArg);
 			fadeFinishedFuncArg = null;
 		}
+		else
+		{
+			isCameraFading = false;
+		}
 
 		// A fully transparent overlay is not drawn at all.
 		if (m_CurrentScreenOverlayColor.a > 0.0f)
