@@ -2146,9 +2146,8 @@ public class DatabaseManager
         if (jsonObj == null) return;
         foreach (JSONObject owned_item in jsonObj.list)
         {
-            // Only the last element's result is kept, so an earlier new pet does not trigger the
-            // update.
-            update_visitor_visits_panel = UpdateSingularOwnedItem_OLD(owned_item);
+            // Any new pet in the list triggers the update.
+            update_visitor_visits_panel |= UpdateSingularOwnedItem_OLD(owned_item);
         }
         
         if (update_visitor_visits_panel)
@@ -2495,7 +2494,7 @@ public class DatabaseManager
         
         foreach (CollectionSetData data in collectionSets)
         {
-            if (data.unlocked)
+            if (data.unlocked && data.collectionItems.Count > 0)
             {
                 cnt++;
             }
@@ -2508,12 +2507,12 @@ public class DatabaseManager
             
             foreach (CollectionSetData data in collectionSets)
             {
-                if (data.unlocked)
+                if (data.unlocked && data.collectionItems.Count > 0)
                 {
                     if (rndPos == cur_test)
                     {
-                        // Uses the set's first item to pick a sphere. An unlocked set with no
-                        // items throws here.
+                        // Uses the set's first item to pick a sphere. Sets with no items are not
+                        // counted.
                         CollectionItemData item_data = data.collectionItems[0];
                         if (item_data.idIsVariant)
                         {
@@ -2953,13 +2952,13 @@ public class DatabaseManager
 	------------------------------------ */
 	public static int GetCurMaxShareCnt() {
 		// Share cap grows with the owned count, from 10% at 5 owned toward 50%. The divisor is
-		// ownedCntForMax, not (max - min), so t reaches 1 at 105 owned. Example: 55 owned gives t
-		// = 0.5, a share of 0.3, floor(16.5) + 1 = 17. With 0 owned, t clamps to 0 and the result
+		// (max - min), so t reaches 1 at 100 owned. Example: 100 owned gives t
+		// = 1, a share of 0.5, floor(50) + 1 = 51. With 0 owned, t clamps to 0 and the result
 		// is 1.
 		float ownedCount = ownedItems.Count;
 		
 		//FIND % BETWEEN MIN COUNT AND MAX COUNT
-		float t = (ownedCount - ownedCntForMin) / ownedCntForMax;
+		float t = (ownedCount - ownedCntForMin) / (ownedCntForMax - ownedCntForMin);
 		
 		//CLAMP IN THIS VALUE
 		t = Mathf.Clamp01(t);
