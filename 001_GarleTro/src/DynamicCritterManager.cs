@@ -98,6 +98,7 @@ public class DynamicCritterManager : MonoBehaviour
 		lastUpdateTime = Time.time;
 
 		ownedLeaveChance = ownedLeaveChanceBase;
+		ownedAddChance = ownedAddChanceBase;
 		systemLeaveChance = systemLeaveChanceBase;
 
 		// Server settings replace the inspector values once they arrive, and the leave chances are
