@@ -48,13 +48,14 @@ public class FUEDataManager : MonoBehaviour {
         r.Send((request) => {
             if (NetworkManager.Singleton.NetworkError(request, false))
                 return;
-            // Overwrites the bundled data; a non-Hashtable response leaves fueData null.
-            fueData = request.response.Object as Hashtable;
+            // Overwrites the bundled data; a non-Hashtable response keeps the current fueData.
+            Hashtable serverFueData = request.response.Object as Hashtable;
 
-            if(fueData == null) {
+            if(serverFueData == null) {
                 Log.Main.Warning("Could not parse fue data!");
                 return;
             }
+            fueData = serverFueData;
 
             CheckInited();
         });
