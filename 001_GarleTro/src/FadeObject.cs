@@ -66,6 +66,7 @@ public class FadeObject : MonoBehaviour
                 if (fadeValue < fadeTo)
                 {
                     fadeValue = fadeTo;
+                    currentAlpha = fadeTo;
                     objIsFadingDown = false;
                     objIsTransparent = true;
                 }
@@ -116,6 +117,7 @@ public class FadeObject : MonoBehaviour
     public void forceFadeDown()
     {
         objIsOpaque = false;
+        objIsFadingUp = false;
         objIsFadingDown = true;
     }
 }
