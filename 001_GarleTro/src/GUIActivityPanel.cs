@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class GUIActivityPanel : GUIManagerBase
@@ -272,10 +273,11 @@ public class GUIActivityPanel : GUIManagerBase
             if (TimesSquareManager.stockEvents.Count > 0)
             {
                 AddNewMessageToMultiLineFeed((Hashtable)TimesSquareManager.stockEvents[TimesSquareManager.stockEvents.Count - 1]);
-                // Needs at least two stock events, otherwise the index is negative and throws;
-                // nothing is removed from stockEvents here.
-                AddNewMessageToMultiLineFeed((Hashtable)TimesSquareManager.stockEvents[TimesSquareManager.stockEvents.Count - 2]);
-                AddNewMessageToMultiLineFeed((Hashtable)TimesSquareManager.stockEvents[TimesSquareManager.stockEvents.Count - 1]);
+                // Adds up to the three newest stock events; nothing is removed from stockEvents here.
+                if (TimesSquareManager.stockEvents.Count > 1)
+                    AddNewMessageToMultiLineFeed((Hashtable)TimesSquareManager.stockEvents[TimesSquareManager.stockEvents.Count - 2]);
+                if (TimesSquareManager.stockEvents.Count > 2)
+                    AddNewMessageToMultiLineFeed((Hashtable)TimesSquareManager.stockEvents[TimesSquareManager.stockEvents.Count - 3]);
             }
         }
     }
@@ -341,7 +343,7 @@ public class GUIActivityPanel : GUIManagerBase
         DateTime dt = System.DateTime.Parse(event_utc_date_time);
         DateTime localTime = dt.ToLocalTime();
         string _local_time_date_Txt = localTime.ToString("MM/dd/yyyy");
-        string _local_stamp = localTime.ToString("hh:mm:ss tt");
+        string _local_stamp = localTime.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
 
         string _parsedActivityTime = string.Empty;
         // Components are taken by fixed offsets from the "MM/dd/yyyy" and "hh:mm:ss tt" strings,
@@ -351,12 +353,12 @@ public class GUIActivityPanel : GUIManagerBase
         int _dtMSGEventID = Convert.ToInt16(_local_time_date_Txt.Substring(3, 2));
         int _hrMSGEventID = Convert.ToInt16(_local_stamp.Substring(0, 2));
         int _miMSGEventID = Convert.ToInt16(_local_stamp.Substring(3, 2));
-        // Offset 9 assumes a two-character AM/PM designator in the current culture.
+        // Offset 9 relies on the two-character AM/PM designator of the invariant culture.
         string _AMPM_MSGEventID = _local_stamp.Substring(9, 2);
 
         // The age is measured against the server-provided current time, not the local clock.
         DateTime userTime = NetworkManager.Singleton.currentTime.ToLocalTime();
-        string _us_time1 = userTime.ToString("hh:mm:ss tt");
+        string _us_time1 = userTime.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
         string _us_time2 = userTime.ToString("MM/dd/yyyy");
         int _mnt = Convert.ToInt16(_us_time2.Substring(0, 2));
         int _dt = Convert.ToInt16(_us_time2.Substring(3, 2));
@@ -403,7 +405,7 @@ public class GUIActivityPanel : GUIManagerBase
                 {
                     // Event and now fall in different halves of the day; adding 12 bridges them,
                     // e.g. 10 AM to 2 PM gives (2 + 12) - 10 = "4 hr".
-                    _parsedActivityTime = ((_hr + 12) - _hrMSGEventID).ToString() + " hr";
+                    _parsedActivityTime = (((_hr % 12) + 12) - (_hrMSGEventID % 12)).ToString() + " hr";
                 }
             }
             else
@@ -461,16 +463,16 @@ public class GUIActivityPanel : GUIManagerBase
         {
             Texture2D image = (Texture2D)remove_me["Image"];
             UnityEngine.Object.Destroy(image);
-            // Removing the key is the signal pending loads check to discard their result for this
-            // message.
-            remove_me.Remove("Image");
         }
+        // Removing the key is the signal pending loads check to discard their result for this
+        // message.
+        remove_me.Remove("Image");
         if (remove_me["AvatarImg"] != null)
         {
             Texture2D avatar_img = (Texture2D)remove_me["AvatarImg"];
             UnityEngine.Object.Destroy(avatar_img);
-            remove_me.Remove("AvatarImg");
         }
+        remove_me.Remove("AvatarImg");
         feedMessages.RemoveAt(index);
     }
 
@@ -637,9 +639,8 @@ public class GUIActivityPanel : GUIManagerBase
             string value = (string)_newMessage["countrycode"];
             if (value != null && value.Length > 0)
             {
-                // Both comparisons against different codes mean this condition is true for every
-                // non-empty code, so a flag lookup is always attempted.
-                if (value.ToLower() != "us" || value.ToLower() != "um")
+                // The codes "us" and "um" are excluded from the flag lookup.
+                if (value.ToLower() != "us" && value.ToLower() != "um")
                 {
                     _newMessage["CountryFlag"] = ResourceTextures.GetTexture("flags/" + value.ToLower());
                 }
