@@ -75,6 +75,11 @@ public class GUICinematicInvite : GUIManagerBase {
 	/// </summary>
 	private int fbPostRetryCount	= 0;
 
+	/// <summary>
+	/// True while the fade-out timeout is pending.
+	/// </summary>
+	private bool isStopping			= false;
+
 	#endregion
 	
 	#region GETTER / SETTER
@@ -158,6 +163,8 @@ public class GUICinematicInvite : GUIManagerBase {
 
 	public void _StopDrawingInvite () {
 		PelranoLog.Ben("FULLSCREEN FRAME - STOP");
+		if(isStopping) return;
+		isStopping = true;
 		
 		cinematicInviteFader.alpha 		= 1.0f; 
 		cinematicInviteFader.fadeOutTime	= 1.0f; 
@@ -166,6 +173,7 @@ public class GUICinematicInvite : GUIManagerBase {
 		// callback fires.
 		TimingManager.setTimeout(2.0f, delegate() {
 			GUIMasterManager.Render	-= DrawInvite;
+			isStopping = false;
 			if(CinematicInviteDestroyed != null) {
 				CinematicInviteDestroyed();
 			}
@@ -182,6 +190,10 @@ public class GUICinematicInvite : GUIManagerBase {
 			fbPostRetryCount++;
 			if(fbPostRetryCount > 10) {
 				fbPostRetryCount = 0;
+				Debug.LogError("Facebook token unavailable; post not sent.");
+				Metrics.Report(new string[] {"WhaleCinematic", "FacebookPostFailed", 
+					UserManager.MyUser.userID + "-" + (UserManager.MyUser.nickname != null ? UserManager.MyUser.nickname : "") + (UserManager.MyUser.isGuest ? "-guest" : "")});
+				StopDrawingInvite();
 			} else {
 				TimingManager.setTimeout(0.5f, DoFacebookPost);
 			}
