@@ -53,6 +53,7 @@ public class GUIClickPrompt : GUIManagerBase {
 	public float					okXPos				=	0;
 	public float					okYPos				=	0;
 	private GUIStyle				okStyle;
+	private bool					closing				=	false;
 	
 	#endregion
 	
@@ -102,6 +103,7 @@ public class GUIClickPrompt : GUIManagerBase {
 
 		clickPromptFader.alpha 			= 0.0f; 
 		clickPromptFader.fadeInTime	= 		1.0f;
+		closing							= false;
 		
 		GUIMasterManager.Render	+= DrawClickPrompt;
 	}
@@ -112,6 +114,7 @@ public class GUIClickPrompt : GUIManagerBase {
 	
 	public void _StopDrawingClickPrompt () {
 		PelranoLog.Ben("Click Prompt Panel - STOP");
+		closing							= true;
 		
 		clickPromptFader.alpha 			= 1.0f; 
 		clickPromptFader.fadeOutTime	= 		1.0f; 
@@ -162,7 +165,7 @@ public class GUIClickPrompt : GUIManagerBase {
 		GUI.DrawTexture(new Rect(imageXPos, imageYPos, imageWidth, imageHeight), image);
 		GUI.Label(new Rect(subtitleXPos, subtitleYPos, subtitleWidth, subtitleHeight), subtitleTxt, subtitleStyle);
 
-		if(GUI.Button( new Rect( okXPos, okYPos, okWidth, okHeight), "", okStyle)) {
+		if(GUI.Button( new Rect( okXPos, okYPos, okWidth, okHeight), "", okStyle) && !closing) {
 			StopDrawingClickPrompt();
 			// This uses the "Tutorial" category, while "Shown" and "Completed" use
 			// "Tutorial-FUE1".
