@@ -59,6 +59,8 @@ public class GUICollectPrompt : GUIManagerBase
 		public float okYPos;
 		private GUIStyle okStyle;
 		
+		private bool okClicked;
+		
 		void Awake ()
 		{
 				singleton = this;
@@ -106,6 +108,7 @@ public class GUICollectPrompt : GUIManagerBase
 				// Start fully transparent so the panel fades in over half a second.
 				clickPromptFader.alpha=0;
 				clickPromptFader.fadeInTime=.5f;
+				okClicked = false;
 				GUIMasterManager.Render += new RenderDelegate(DrawCollectPrompt);
 		}
 			
@@ -176,13 +179,13 @@ public class GUICollectPrompt : GUIManagerBase
 						GUI.Label(new Rect(subtitleXPos, subtitleYPos, subtitleWidth,subtitleHeight), this.subtitleTxt, this.subtitleStyle);
 						
 						//ok
-						if (GUI.Button(new Rect(okXPos, okYPos, okWidth, okHeight),"", this.okStyle)){
+						if (GUI.Button(new Rect(okXPos, okYPos, okWidth, okHeight),"", this.okStyle) && !okClicked){
+								okClicked = true;
 								PelranoLog.Ben("TUTORIAL COMPLETE");
 								
 
-								// Stop does not hide the button at once, so a second click during
-								// the fade out schedules another teardown and another completion
-								// report.
+								// Stop does not hide the button at once, so further clicks during
+								// the fade out are ignored until the panel is shown again.
 								GUICollectPrompt.StopDrawingCollectPrompt();
 								
 								Metrics.Report(new string[]{"Tutorial","CollectFish","Next"});
