@@ -358,6 +358,7 @@ public class GUIBundlePurchasePrompt : GUIManagerBase {
 			Metrics.Report(new string[] {"LockedHabitatPrompt", "OpenBundle"});
 			// The callback is attached only when the store is opened from here, so purchases made
 			// elsewhere are not reported as coming from this prompt.
+			JSBridge.ProUpgradeCallback -= BundlePurchaseFromPrompt;
 			JSBridge.ProUpgradeCallback += BundlePurchaseFromPrompt;
 		}
 
@@ -365,9 +366,11 @@ public class GUIBundlePurchasePrompt : GUIManagerBase {
 		if(GUI.Button( new Rect(unlockXPos, unlockYPos, unlockWidth, unlockHeight), "", unlockStyle)) {
 			if(GUITravelWidget.singleton.selectedSphere.ID == (int)SphereIndex.WHALE) {
 				GUIStateManager.OpenStoreToDonate();
+				JSBridge.WhaleDonationCallback -= HabitatPurchaseFromPrompt;
 				JSBridge.WhaleDonationCallback += HabitatPurchaseFromPrompt;
 			} else {
 				GUIStateManager.OpenStoreToSphereItem(GUITravelWidget.singleton.selectedSphere.ID);
+				JSBridge.HabitatPurchaseCallback -= HabitatPurchaseFromPrompt;
 				JSBridge.HabitatPurchaseCallback += HabitatPurchaseFromPrompt;
 			}
 			GUIStateManager.CloseBundlePanel();

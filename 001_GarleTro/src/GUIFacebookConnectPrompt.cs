@@ -25,6 +25,7 @@ public class GUIFacebookConnectPrompt : GUIManagerBase
 		/// this instance.
 		/// </summary>
 		private bool isFacebookAccountMerged  = false;
+		private bool isStopping = false;
 		
 		
 		
@@ -121,6 +122,7 @@ public class GUIFacebookConnectPrompt : GUIManagerBase
 
 				facebookConnectPromptFader.alpha=0;
 				facebookConnectPromptFader.fadeInTime=1;
+				isStopping = false;
 				GUIMasterManager.Render += new RenderDelegate(DrawFacebookConnectPrompt);
 				
 		}
@@ -132,6 +134,10 @@ public class GUIFacebookConnectPrompt : GUIManagerBase
 		
 		
 		public void _StopDrawingFacebookConnectPrompt(){
+				if(isStopping)
+						return;
+				isStopping = true;
+				JSBridge.FacebookMergedAccountSuccess -= FacebookMergeSuccess;
 				PelranoLog.Ben("FacebookConnectPrompt Panel - STOP");
 				
 				facebookConnectPromptFader.alpha=1;
@@ -230,9 +236,9 @@ public class GUIFacebookConnectPrompt : GUIManagerBase
 										
 										
 										Metrics.Report(new string[]{"FacebookConnect","TutorialPrompt","Start"});
-										// Subscribed on each connect click and removed only on
-										// merge success, so a denied attempt followed by another
-										// click adds a second handler.
+										// Subscribed on each connect click after removing any
+										// earlier subscription, so only one handler is attached.
+										JSBridge.FacebookMergedAccountSuccess -= FacebookMergeSuccess;
 										JSBridge.FacebookMergedAccountSuccess += FacebookMergeSuccess;
 								 
 
