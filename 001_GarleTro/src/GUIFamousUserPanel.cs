@@ -89,6 +89,7 @@ public class GUIFamousUserPanel : GUIManagerBase
 
     public FamousUserPanelDestroyedDelegate FamousUserPanelDestroyed;
     public FamousUserPanelStartedDelegate FamousUserPanelStarted;
+    private bool isStopping = false;
 
     /**************
      * GETTERS - SETTERS
@@ -276,6 +277,7 @@ public class GUIFamousUserPanel : GUIManagerBase
         // Alpha is reset to 0 before the fade starts so the panel always fades in from fully
         // transparent.
         famousUserPanelFader.fadeInTime = 1f;  // Start Fade
+        isStopping = false;
         // Render is subscribed once per start; starting twice without stopping would draw the
         // panel twice per frame.
         GUIMasterManager.Render += DrawFamousUserPanel;
@@ -289,6 +291,8 @@ public class GUIFamousUserPanel : GUIManagerBase
     public void _StopDrawingFamousUserPanel()
     {
         PelranoLog.Ben("FamousUserPanel - STOP");
+        if (isStopping) return;
+        isStopping = true;
 
         // A fade-out only runs once no fade-in is active, since the fader checks fadeInTime first.
         famousUserPanelFader.alpha = 1f;
@@ -301,6 +305,7 @@ public class GUIFamousUserPanel : GUIManagerBase
             Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 
             GUIMasterManager.Render -= DrawFamousUserPanel;
+            isStopping = false;
 
             if (FamousUserPanelDestroyed != null) FamousUserPanelDestroyed.Invoke();
         });
