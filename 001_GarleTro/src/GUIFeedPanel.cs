@@ -88,6 +88,7 @@ public class GUIFeedPanel : GUIManagerBase {
 	private GUIStyle feedTitleMessageStyle;
 	private bool isFeedRunning;
 	private bool isFeedLoaded;
+	private int moveEventsGeneration;
 	private List<Hashtable> feedMessages = new List<Hashtable>();
 	private List<int> messageMasterAddedList = new List<int>();
 	#endregion
@@ -206,8 +207,10 @@ public class GUIFeedPanel : GUIManagerBase {
 		// twice would register it twice.
 		GUIMasterManager.Render += new RenderDelegate(DrawFeedPanel);
 		
+		moveEventsGeneration++;
+		int generation = moveEventsGeneration;
 		TimingManager.setTimeout( 0.5f, delegate() {
-			MoveEventsUpwards();
+			if (generation == moveEventsGeneration) MoveEventsUpwards();
 		});
 	}
 	
@@ -217,6 +220,7 @@ public class GUIFeedPanel : GUIManagerBase {
 	
 	public void _RemoveFeedPanel() {
 		PelranoLog.Ben("FEED - STOP");
+		moveEventsGeneration++;
 		feedPanelFader.alpha = 1;
 		feedPanelFader.fadeOutTime = 1;
 		
@@ -231,13 +235,20 @@ public class GUIFeedPanel : GUIManagerBase {
 			// FeedPanelDestroyed must be assigned, or invoking it throws.
 			FeedPanelDestroyed();
 			isFeedRunning = false;
+			isFeedLoaded = false;
 			messageMasterListIndex = 0;
+			foreach (Hashtable feedMessage in feedMessages) {
+				if (feedMessage["Image"] != null) { Destroy((Texture2D)feedMessage["Image"]); }
+				if (feedMessage["AvatarImg"] != null) { Destroy((Texture2D)feedMessage["AvatarImg"]); }
+			}
+			topFeedID = masterFeedID + 1;
 			feedMessages.Clear();
 			messageMasterAddedList.Clear();
 		});
 	}
 	
 	private void MoveEventsUpwards() {
+		int generation = moveEventsGeneration;
 		if(!isFeedCulling) {
 			// Scrolling starts only when there are more messages than fit on screen. After a cull
 			// it waits for the next hold interval.
@@ -247,10 +258,14 @@ public class GUIFeedPanel : GUIManagerBase {
 			
 			// This reschedules itself on every call, so the check repeats every
 			// messageHoldInterval seconds.
-			TimingManager.setTimeout(messageHoldInterval, MoveEventsUpwards);
+			TimingManager.setTimeout(messageHoldInterval, delegate() {
+				if (generation == moveEventsGeneration) MoveEventsUpwards();
+			});
 		} else {
 			PelranoLog.Ben("FEED CULLING - DONT START MOVING EVENTS UPWARDS!!" );
-			TimingManager.setTimeout(0.1f, MoveEventsUpwards);
+			TimingManager.setTimeout(0.1f, delegate() {
+				if (generation == moveEventsGeneration) MoveEventsUpwards();
+			});
 		}
 	}
 	
@@ -313,7 +328,7 @@ public class GUIFeedPanel : GUIManagerBase {
 			string countryCode = (string)message["countrycode"];
 			
 			if(countryCode != null && countryCode.Length > 0) {
-				if(countryCode.ToLower() != "us" || countryCode.ToLower() != "um") {
+				if(countryCode.ToLower() != "us" && countryCode.ToLower() != "um") {
 					message["CountryFlag"] = ResourceTextures.GetTexture("flags/" + countryCode.ToLower());
 				}
 			}
