@@ -252,6 +252,7 @@ public class GUIFloatingPanel : GUIManagerBase
         // Both photo text styles come from the skin, so GUISkinRef must be assigned before Start.
         shareTxtSmallStyle = GUISkinRef.FindStyle("txt-photo");
         shareTxtBigStyle = GUISkinRef.FindStyle("txt-photobig");
+        shareTxtStyle = shareTxtSmallStyle;
 	}
 
     /// <summary>
@@ -815,6 +816,10 @@ public class GUIFloatingPanel : GUIManagerBase
         }
         Texture2D avatar = imageBundleRequest.texture;
 
+        if (myInviteRewards == null)
+        {
+            yield break;
+        }
         // Only the first entry with a matching user id receives the avatar.
         foreach (Hashtable inviteReward in myInviteRewards)
         {
@@ -1217,7 +1222,7 @@ public class GUIFloatingPanel : GUIManagerBase
 		GUI.Label(new Rect(photoXPos, photoYPos, photoWidth, photoHeight), PhotoManager.CurrentPhoto());
 
         // Drawn before the branch that picks the style, so the first frame after setup uses the
-        // style from the previous frame, or none.
+        // style from the previous frame, or the small style.
         GUI.Label(new Rect(shareTxtXPos, shareTxtYpos, shareTxtWidth, shareTxtHeight), shareTxt, shareTxtStyle);
 
         if (UserManager.MyUser.FacebookConnected)
