@@ -269,14 +269,14 @@ public class GUIGraffitiManager :
 
     /// <summary>
     /// Scales the transform's x so layouts authored at the 4:3 native ratio fit other aspect
-    /// ratios. This uses += rather than =, so the ratio is added to the existing scale. xScale is
+    /// ratios. The x scale is set to the native ratio divided by the current ratio. xScale is
     /// the screen width relative to a 1280-pixel reference; at 1920 wide it is 1.5.
     /// </summary>
     void Start()
     {
         // native res transform -- scale to keep elements on screen on resolutions other than default
         float currentRatio = (float)(0 + CameraManager.ScreenWidth) / (float)CameraManager.ScreenHeight;
-        transform.localScale += new Vector3(nativeRatio / currentRatio, 1.0f, 1.0f);
+        transform.localScale = new Vector3(nativeRatio / currentRatio, 1.0f, 1.0f);
         xScale = (float)CameraManager.ScreenWidth / 1280.0f;
 
         fadeValue = normalAlpha;

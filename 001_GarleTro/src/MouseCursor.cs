@@ -53,9 +53,8 @@ public class MouseCursor : MonoBehaviour
 
         // Accurately scale and replace the mouse cursor based on the screen resolution
         float screenRatio = ((float)CameraManager.ScreenWidth + (float)0) / (float)CameraManager.ScreenHeight;
-        // On a 1920x1080 screen the ratio is about 1.778, so about 0.75 is added to the x scale
-        // and 1 is added to y and z.
-        transform.localScale += new Vector3(nativeRatio / screenRatio, 1f, 1f);
+        // On a 1920x1080 screen the ratio is about 1.778, so the x scale is set to about 0.75.
+        transform.localScale = new Vector3(nativeRatio / screenRatio, 1f, 1f);
 
         Screen.showCursor = false;
         fadeValue = normalAlpha;
