@@ -78,6 +78,7 @@ public class GUIGuestDiveInRegPrompt : GUIManagerBase
 	public float signupXPos;
 	public float signupYPos;
 	private GUIStyle signupStyle;
+	private bool stopPending;
 
 
 	
@@ -142,6 +143,7 @@ public class GUIGuestDiveInRegPrompt : GUIManagerBase
 			
 			guestDiveInRegPromptFader.alpha = 0f;
 			guestDiveInRegPromptFader.fadeInTime = 1f;
+			stopPending = false;
 			
 			
 			GUIMasterManager.Render += DrawGuestRegPrompt;
@@ -159,6 +161,9 @@ public class GUIGuestDiveInRegPrompt : GUIManagerBase
 	}
 	public void _StopDrawingGuestRegPrompt()
 	{
+		if(stopPending)
+			return;
+		stopPending = true;
 		PelranoLog.Ben("StopDrawingGuestRegPrompt - STOP");
 		// Starts from full opacity so the 0.5s fade-out is visible.
 		guestDiveInRegPromptFader.alpha = 1.0f;
@@ -184,6 +189,7 @@ public class GUIGuestDiveInRegPrompt : GUIManagerBase
 			}
 
 			GUIMasterManager.Render -= DrawGuestRegPrompt;
+			stopPending = false;
 			if(GUIGuestDiveInRegPromptDestroyed != null)
 				GUIGuestDiveInRegPromptDestroyed();
 			
@@ -202,7 +208,10 @@ public class GUIGuestDiveInRegPrompt : GUIManagerBase
 	private void DrawGuestRegPrompt()
 	{
 		if(ClientSettingsDataManager.JSEval("DrawGuestRegPrompt")) //opt out remotely
+		{
+			StopDrawingGuestRegPrompt();
 			return;
+		}
 
 		if(GUIStateManager.isTutorialActive)
 		{
