@@ -205,6 +205,7 @@ public class GUIInvitePanel : GUIManagerBase
 
 	// MISC:
 	public bool firstFrameRender = true;
+	private bool isStopping = false;
 
 	void Start()
 	{
@@ -267,6 +268,7 @@ public class GUIInvitePanel : GUIManagerBase
 		// left it at 1.
 		invitePanelFader.alpha = 0;
 		invitePanelFader.fadeInTime = 1;
+		isStopping = false;
 		GUIMasterManager.Render += DrawInvitePanel;
 	}
 
@@ -277,6 +279,11 @@ public class GUIInvitePanel : GUIManagerBase
 	
 	public void _StopDrawingInvitePanel()
 	{
+		if (isStopping)
+		{
+			return;
+		}
+		isStopping = true;
 		PelranoLog.Ben("INVITE PANEL - STOP");
 		invitePanelFader.alpha = 1;
 		invitePanelFader.fadeOutTime = 1;
@@ -291,6 +298,10 @@ public class GUIInvitePanel : GUIManagerBase
 			AgentInteractionManager.Singleton.clickValidator.RemoveArea(panelRect);
 			UnityEngine.Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 	
+			if (isPopupVisible)
+			{
+				StopDrawingPopUp();
+			}
 			GUIMasterManager.Render -= DrawInvitePanel;
 			if (InvitePanelDestroyed != null)
 			{
@@ -312,6 +323,7 @@ public class GUIInvitePanel : GUIManagerBase
 		textareaMessageNewMessage = textareaMessageMessage.Replace("[n]", " \n\n");
 
 		isPopupVisible = true;
+		firstFrameRender = true;
 		// Half alpha dims the panel behind the popup, because DrawInvitePanel feeds the fader
 		// alpha into GUI.color. DrawPopUp itself draws at full alpha.
 		invitePanelFader.alpha = 0.5f;
@@ -492,7 +504,7 @@ public class GUIInvitePanel : GUIManagerBase
 
 		UnityEngine.GUI.EndGroup();
 
-		if (firstFrameRender) 
+		if (firstFrameRender && !isPopupVisible) 
 		{
 			firstFrameRender = false;
 			UnityEngine.GUI.FocusControl("email");
