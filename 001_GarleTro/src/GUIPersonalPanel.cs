@@ -262,28 +262,39 @@ public class GUIPersonalPanel : GUIManagerBase
 			localNextLevelPoints = next_level_points;
 		}
 		else if (localLevel != level)  // you just levelled up
-		{	//use the rewards from the loop above
-			// level_data is non-null here only if some threshold was reached; a drop to level 0
-			// would dereference null.
-			Hashtable rewards = (Hashtable) level_data["rewards"];
-			int coins = (int) rewards["credits"];
+		{
+			// Sums the rewards of every level above the cached one up to the new one; a drop pays
+			// nothing.
+			int coins = 0;
+			foreach(Hashtable cur_level in ScoreDataManager.levels)
+			{
+				int cur_level_num = (int) cur_level["level"];
+				if (cur_level_num > localLevel && cur_level_num <= level)
+				{
+					Hashtable rewards = (Hashtable) cur_level["rewards"];
+					coins += (int) rewards["credits"];
+				}
+			}
 			
-			Metrics.ReportWithValue
-			(
-				coins,
-				"Credits",
-				string.Empty + UserManager.MyUser.userID + ( UserManager.MyUser.nickname != null ? UserManager.MyUser.nickname : string.Empty ),
-				"Awarded"
-			);
-			
-			SideMessageManager.CreditsReward(coins);
+			if (level > localLevel)
+			{
+				Metrics.ReportWithValue
+				(
+					coins,
+					"Credits",
+					string.Empty + UserManager.MyUser.userID + ( UserManager.MyUser.nickname != null ? UserManager.MyUser.nickname : string.Empty ),
+					"Awarded"
+				);
+				
+				SideMessageManager.CreditsReward(coins);
+			}
 			
 			localLevel = level;
 			localPrevLevelPoints = prev_level_points;
 			localNextLevelPoints = next_level_points;
 			
 			// The delegate fires only for levels above 2, while the credit reward above is
-			// reported for every level change.
+			// reported for every level rise.
 			if (LevelUp != null && level > 2)
 			{
 				LevelUp(level);
