@@ -117,12 +117,12 @@ public class GUIStateManager : MonoBehaviour
             if (is_large)
             {
                 //large webview is almost always visible - except for narrow flows 
-                isSmallMessageVisible = false;
+                isSmallWebviewVisible = false;
                 isLargeWebviewVisible = true;
             }
             else
             {
-                isSmallMessageVisible = true;
+                isSmallWebviewVisible = true;
                 isLargeWebviewVisible = false;
             }
 
@@ -557,6 +557,7 @@ public class GUIStateManager : MonoBehaviour
 
         //moved out of javascript so that the other systems can rely on it...js is buggy....
         isLargeWebviewVisible = false;
+        isSmallWebviewVisible = false;
         isSmallMessageVisible = false;
         isInfoPanelVisible = false;
         isLoginPanelVisible = false;
