@@ -51,6 +51,7 @@ public class GUITSCredits : GUIManagerBase {
 	public int facebookIconXPos;
 	public int facebookIconYPos;
 	private GUIFader facebookFader = new GUIFader();
+	private int facebookPageChain;
 	
 	public float timeHoldWebsiteText;
 	public float timeHoldThankYouText;
@@ -100,6 +101,7 @@ public class GUITSCredits : GUIManagerBase {
 		}
 		
 		
+		facebookAvatarMatrix.Clear();
 		ArrayList pageOneRowArray = new ArrayList();
 		facebookAvatarMatrix.Add( pageOneRowArray );
 		
@@ -316,7 +318,7 @@ public class GUITSCredits : GUIManagerBase {
 	
 	/// <summary>
 	/// Shows the next page, wrapping to page 0, and schedules itself again, so pages keep cycling
-	/// for as long as this object lives.
+	/// until the ticker starts again.
 	/// </summary>
 	private void ChangeFacebookPage() {
 		
@@ -334,11 +336,16 @@ public class GUITSCredits : GUIManagerBase {
 		
 		
 
+		int chain = facebookPageChain;
 		TimingManager.setTimeout( timeHoldFacebook - 1.0f, () => {
-			facebookFader.fadeOutTime = 0.8f;
+			if ( chain == facebookPageChain )
+				facebookFader.fadeOutTime = 0.8f;
 		});
 		
-		TimingManager.setTimeout( timeHoldFacebook, ChangeFacebookPage );
+		TimingManager.setTimeout( timeHoldFacebook, () => {
+			if ( chain == facebookPageChain )
+				ChangeFacebookPage();
+		});
 		
 	}
 	
@@ -353,6 +360,7 @@ public class GUITSCredits : GUIManagerBase {
 		
 		// Set to -1 so the first ChangeFacebookPage call lands on page 0.
 		facebookPageIndex = -1;
+		facebookPageChain++;
 		ChangeFacebookPage( );
 		
 		TimingManager.setTimeout( timeHoldTickerAndFacebook - 1.0f, () => {
