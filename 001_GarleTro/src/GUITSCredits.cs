@@ -64,6 +64,10 @@ public class GUITSCredits : GUIManagerBase {
     void Awake() {
 		
 	}
+	void OnDestroy() {
+		TimesSquareManager.BeginFinale -= new GenericTSEventDelegate(OnBeginFinale);
+		TimesSquareManager.BeginCredits -= new GenericTSEventDelegate(OnBeginCredits);
+	}
 	void Start () {
 		// Reads GUITSLogo's static layout, so this assumes GUITSLogo.Start has already run;
 		// otherwise these statics are still zero.

@@ -13,6 +13,9 @@ public class GUITSLogo : GUIManagerBase {
     void Awake() {
 		
 	}
+	void OnDestroy() {
+		TimesSquareManager.BeginCredits -= new GenericTSEventDelegate( OnBeginCredits );
+	}
 	void Start () {
 
 		// Size in pixels of the logo drawn; GUITSCredits lays out its text below it using these
