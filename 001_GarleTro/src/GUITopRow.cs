@@ -306,7 +306,7 @@ public class GUITopRow : GUIManagerBase {
         GUI.color = thecolor;
     	// Tooltips are registered only while none is already set, so the first hovered button in
     	// the frame wins.
-    	if (!GUIMasterManager.IsTooltipSetup()) GUIMasterManager.SetupToolTip(storeIconXPos, storeIconYPos + storeIconHeight - 2f, storeIconWidth, "Store");
+    	if (GUIStateManager.BluActiveState != BluActiveStateEnum.GuestClickTutorial && !GUIMasterManager.IsTooltipSetup()) GUIMasterManager.SetupToolTip(storeIconXPos, storeIconYPos + storeIconHeight + 2f, storeIconWidth, "Store");
 
 		GUIMasterManager.DrawTooltipForGroup();
     	
@@ -392,7 +392,7 @@ public class GUITopRow : GUIManagerBase {
     			GUIStateManager.TakePhoto();
             }
         }
-		if (!GUIMasterManager.IsTooltipSetup()) GUIMasterManager.SetupToolTip(photoXPos, photoYPos + photoHeight + 2f, photoWidth, "Take Photo");
+		if (GUIStateManager.BluActiveState != BluActiveStateEnum.GuestClickTutorial && !GUIMasterManager.IsTooltipSetup()) GUIMasterManager.SetupToolTip(photoXPos, photoYPos + photoHeight + 2f, photoWidth, "Take Photo");
 		GUIMasterManager.DrawTooltipForGroup();
       	GUI.EndGroup();
 
