@@ -67,6 +67,11 @@ public class FeedsManager : SingletonBehaviour<FeedsManager>
 		MemoryManager.TrackHashtable("FeedsManager.feeds", feeds.Count);
 		MemoryManager.TrackArray("FeedsManager.simEvents", simEvents.Capacity, simEvents.Count);
 	}
+
+	void OnDestroy()
+	{
+		MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
+	}
 #endif
 
 	public void Update()

@@ -199,6 +199,11 @@ public class GUIActivityPanel : GUIManagerBase
         MemoryManager.TrackArray("GUIActivityPanel.fakeAvatarList", fakeAvatarList.Capacity, fakeAvatarList.Count);
     }
 
+    private void OnDestroy()
+    {
+        MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
+    }
+
     private void Update()
     {
         if (!TimesSquareManager.Instance.blockFakeEventFeed)

@@ -73,6 +73,11 @@ public class GUITravelWidget : GUIManagerBase {
     MemoryManager.MemoryTrackingDelegates += MemoryUsageLogging;
   }
 
+  private void OnDestroy() {
+    UserManager.MyUser.OwnedSpheresChanged -= UpdateTravelButtonArray;
+    MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
+  }
+
 
   private void MemoryUsageLogging() {
     MemoryManager.TrackArray("GUITravelWidget.travelButtonDataArray", 

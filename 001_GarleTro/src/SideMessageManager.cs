@@ -136,6 +136,11 @@ public class SideMessageManager : MonoBehaviour
 		MemoryManager.TrackArray("SideMessageManager.currentSideMessageArray", currentSideMessageArray.Capacity, currentSideMessageArray.Count);
 	}
 
+	void OnDestroy()
+	{
+		MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
+	}
+
 	// Load Side Messages
 	static public void LoadSideMessages()
 	{

@@ -141,6 +141,11 @@ public class WaldoManager : MonoBehaviour
 		MemoryManager.TrackArray("WaldoManager.waldos", waldos.Capacity, waldos.Count);
 	}
 
+	void OnDestroy()
+	{
+		MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
+	}
+
 	void UniqueMigratorMessageClicked()
 	{
 		// Travel starts only if the whale sphere is neither current nor already loading, so
