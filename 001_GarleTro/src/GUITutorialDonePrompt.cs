@@ -58,6 +58,7 @@ public class GUITutorialDonePrompt : GUIManagerBase
     private GUIStyle titleStyle;
     private GUIStyle subtitleStyle;
     private GUIStyle doneStyle;
+    private bool stopping;
 
     private void Awake() {
         singleton = this;
@@ -100,6 +101,7 @@ public class GUITutorialDonePrompt : GUIManagerBase
 
         clickPromptFader.alpha = 0;
         clickPromptFader.fadeInTime = 1.0f;
+        stopping = false;
         // Drawing happens through the GUIMasterManager.Render event. Calling this twice subscribes
         // the draw method twice.
         GUIMasterManager.Render += DrawTutorialDonePrompt;
@@ -116,6 +118,7 @@ public class GUITutorialDonePrompt : GUIManagerBase
         // callback are only torn down 2 s later, after the fade has finished.
         clickPromptFader.alpha = 1;
         clickPromptFader.fadeOutTime = 1.0f;
+        stopping = true;
         TimingManager.setTimeout(2, delegate() {
             // Removes the click area by the rect added in _StartDrawingTutorialDonePrompt.
             AgentInteractionManager.Singleton.clickValidator.RemoveArea(panelRect);
@@ -166,7 +169,7 @@ public class GUITutorialDonePrompt : GUIManagerBase
         GUI.Label(new Rect(footnoteXPos, footnoteYPos, footnoteWidth, footnoteHeight), footnoteTxt, subtitleStyle);
 
         //**** BUTTON
-        if (GUI.Button(new Rect(doneXPos, doneYPos, doneWidth, doneHeight), string.Empty, doneStyle)) {
+        if (GUI.Button(new Rect(doneXPos, doneYPos, doneWidth, doneHeight), string.Empty, doneStyle) && !stopping) {
             StopDrawingTutorialDonePrompt();
         }
         GUI.EndGroup();
