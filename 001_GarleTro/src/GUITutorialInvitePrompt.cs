@@ -158,6 +158,7 @@ public class GUITutorialInvitePrompt : GUIManagerBase
 	private GUIStyle closeStyle;
 
 	private bool fishImageAssigned = false;
+	private bool isStopping = false;
 
 	static Log log = Log.GetLog(typeof(GUITutorialInvitePrompt).FullName);
 
@@ -270,6 +271,10 @@ public class GUITutorialInvitePrompt : GUIManagerBase
 
 	public void _StopDrawingTutorialInvitePrompt()
 	{
+		if (isStopping) {
+			return;
+		}
+		isStopping = true;
 		PelranoLog.Ben("TutorialInvite Prompt Panel - STOP");
 		clickPromptFader.alpha = 1F;
 		clickPromptFader.fadeOutTime = 1F;
@@ -287,6 +292,7 @@ public class GUITutorialInvitePrompt : GUIManagerBase
 			Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 			
 			GUIMasterManager.Render -= DrawTutorialInvitePrompt;
+			isStopping = false;
 
 			if (GUITutorialInvitePromptDestroyed != null) {
 				GUITutorialInvitePromptDestroyed(); // Notifies the listeners
@@ -417,7 +423,7 @@ public class GUITutorialInvitePrompt : GUIManagerBase
 		GUI.Label(new Rect(subtitleXPos, subtitleYPos, subtitleWidth, subtitleHeight), subtitleTxt, subtitleStyle);
 
 		//STOP SHOWING TUTORIAL INVITE
-		if (!isPopupVisible)
+		if (!isPopupVisible && !isStopping)
 		{
 			if (GUI.Button(new Rect(skipXPos, skipYPos, skipWidth, skipHeight), string.Empty, skipStyle))
 			{
