@@ -93,6 +93,9 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 	public float nothanksXPos;
 	public float nothanksYPos;
 	private GUIStyle nothanksStyle;
+
+	private bool isDrawing;
+	private bool isStopping;
 	
 	private new void Start()
 	{
@@ -118,6 +121,7 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 	void OnDestroy()
 	{
 		GUIPersonalPanel.Singleton.LevelUp -= StartDrawingTutorialLevelUpPrompt;
+		NetworkManager.LoadedAPI -= LoadInviteRewards;
 	}
 
 	/// <summary>
@@ -131,7 +135,6 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 		// loses them on level-up.
 		GUIStateManager.CloseAllFloatingAndWebviewUI();
 
-		Metrics.Report("GuestLevelUpPrompt", "Shown", "Level: " + level);
 		playerLevel = level;
 		
 		singleton._StartDrawingTutorialLevelUpPrompt();
@@ -148,6 +151,14 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 		{
 			return;
 		}
+
+		if (isDrawing)
+		{
+			return;
+		}
+		isDrawing = true;
+
+		Metrics.Report("GuestLevelUpPrompt", "Shown", "Level: " + playerLevel);
 		
 		bgXPos = CameraManager.ScreenWidth / 2 - bgWidth / 2;
 		bgYPos = CameraManager.ScreenHeight / 2 - bgHeight / 2;
@@ -162,8 +173,8 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 		levelUpPromptFader.alpha = 0f;
 		levelUpPromptFader.fadeInTime = 1f;
 		
-		// Each call adds another Render subscription, so two level-ups before a stop draw the
-		// prompt twice and need two stops.
+		// Only one Render subscription is added while the prompt is up; further level-ups are
+		// ignored until the stop completes.
 		GUIMasterManager.Render += DrawTutorialLevelUpPrompt;
 	}
 	
@@ -175,6 +186,12 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 	public void _StopDrawingTutorialLevelUpPrompt()
 	{
 		PelranoLog.Ben("TutorialLevelUp Prompt Panel - STOP");
+
+		if (isStopping)
+		{
+			return;
+		}
+		isStopping = true;
 		
 		levelUpPromptFader.alpha = 1f;
 		levelUpPromptFader.fadeOutTime = 1f;
@@ -187,6 +204,8 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 			Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator);
 			
 			GUIMasterManager.Render -= DrawTutorialLevelUpPrompt;
+			isDrawing = false;
+			isStopping = false;
 			if(GUITutorialLevelUpPromptDestroyed != null){
 				GUITutorialLevelUpPromptDestroyed();
 			}
@@ -263,15 +282,15 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 			GUI.DrawTexture(new Rect(bulletXPos, line4 + (subtitleHeight / 2), bulletWidth, bulletHeight), bulletImage);
 		}
 		
-		if(GUI.Button(new Rect(signupXPos, signupYPos, signupWidth, signupHeight),string.Empty, signupStyle))
+		if(GUI.Button(new Rect(signupXPos, signupYPos, signupWidth, signupHeight),string.Empty, signupStyle) && !isStopping)
 		{
             // SignUp has no null check, so it must be assigned before the prompt can be clicked.
             SignUp();
 			Metrics.Report("GuestLevelUpPrompt", "RegisterStart", "Level: " + playerLevel);
 
 			StopDrawingTutorialLevelUpPrompt();
-			// Subscribed after each sign-up click, and RegisterComplete unsubscribes one copy, so
-			// repeated clicks before completion report success more than once.
+			// Subscribed after a sign-up click, and RegisterComplete unsubscribes it; clicks during
+			// the fade-out are ignored.
 			MessageManager.Singleton.NewAccountLoginComplete += RegisterComplete;
 		}
 		
@@ -301,13 +320,13 @@ public class GUITutorialLevelUpPrompt : GUIManagerBase
 			}
 			
 			ArrayList response = request.response.Array;
-			if( response == null )
+			if( response == null || response.Count == 0 )
 			{
 				Debug.LogWarning( "Could not parse global invite rewards!" );
 				return;
 			}
 
-			// Only the first reward in the response is used; an empty array throws here.
+			// Only the first reward in the response is used.
 			inviteReward = (Hashtable)response[0];
 
 			StartCoroutine(LoadInviteRewardVariantImages());
