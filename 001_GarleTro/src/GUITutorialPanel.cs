@@ -70,6 +70,8 @@ public class GUITutorialPanel : GUIManagerBase
 	public float nextPageYPos;
 	public float nextPageXPos;
 
+	private bool stopping;
+
 	private new void Start()
 	{
 		bgStyle = GUISkinRef.FindStyle("border");
@@ -117,9 +119,9 @@ public class GUITutorialPanel : GUIManagerBase
 				// keep null content and draw nothing.
 				item.Add("content", null);
 				
-				// With ||, an item that has only one of filename or page still reaches the casts
-				// below, and the missing one throws.
-				if(item["filename"] != null || item["page"] != null)
+				// With &&, an item that lacks filename or page is skipped instead of reaching the
+				// casts below.
+				if(item["filename"] != null && item["page"] != null)
 				{
 					PelranoLog.Ben("TUTORIAL PAGE FILENAME = " + (string)item["filename"]);
 					PelranoLog.Ben("TUTORIAL PAGE PAGENUM = " + (int)item["page"]);
@@ -155,7 +157,7 @@ public class GUITutorialPanel : GUIManagerBase
 		
 		foreach(Hashtable tutorial in tutorialContentArray)
 		{
-			if((int)tutorial["page"] == page)
+			if(tutorial["page"] != null && (int)tutorial["page"] == page)
 			{
 				PelranoLog.Ben("FOUND CORRECT TUTORIAL PAGE TO UPDATE! = " + (int)tutorial["page"]);
 				tutorial["content"] = tutorial_img;
@@ -205,7 +207,7 @@ public class GUITutorialPanel : GUIManagerBase
 		LoadNewTutorialPage();
 		
 		nextPageYPos = panelHeight - nextPageHeight - 3; 		// 3 pixels up from bottom
-		prevPageYPos = panelHeight - nextPageHeight - 3; 		// 3 pixels up from bottom
+		prevPageYPos = panelHeight - prevPageHeight - 3; 		// 3 pixels up from bottom
 		
 		// Next and previous arrows sit 20 px either side of the page centre, e.g. pageXPos 50 and
 		// pageWidth 300 give nextPageXPos 220.
@@ -218,6 +220,7 @@ public class GUITutorialPanel : GUIManagerBase
 
 		tutorialPanelFader.alpha = 0f;
 		tutorialPanelFader.fadeInTime = 1f;
+		stopping = false;
 		
 		GUIMasterManager.Render += DrawTutorialPanel;
 	}
@@ -233,6 +236,7 @@ public class GUITutorialPanel : GUIManagerBase
 		
 		tutorialPanelFader.alpha = 1f;
 		tutorialPanelFader.fadeOutTime = 1f;
+		stopping = true;
 		
 		TimingManager.setTimeout(2f, (System.Action)delegate
 		{
@@ -273,7 +277,7 @@ public class GUITutorialPanel : GUIManagerBase
 			GUIMasterManager.SetupToolTip( 0, panelHeight, panelWidth, "NO HOVER" );
 		}
 		
-		if( GUI.Button( new Rect(closeXPos,closeYPos,closeWidth,closeHeight), new GUIContent( string.Empty, "NO HOVER" ), closeBtnStyle ) ) 
+		if( GUI.Button( new Rect(closeXPos,closeYPos,closeWidth,closeHeight), new GUIContent( string.Empty, "NO HOVER" ), closeBtnStyle ) && !stopping ) 
 		{
 			StopDrawingTutorial();
 		}
@@ -295,14 +299,14 @@ public class GUITutorialPanel : GUIManagerBase
 			}
 		}
 		
-		if( GUI.Button( new Rect(nextPageXPos,nextPageYPos,nextPageWidth,nextPageHeight), nextPage, GUIStyle.none) ) //next page btn
+		if( GUI.Button( new Rect(nextPageXPos,nextPageYPos,nextPageWidth,nextPageHeight), nextPage, GUIStyle.none) && !stopping ) //next page btn
 		{
 			PelranoLog.Ben("NEXT PAGE!");
 			
 			currentIndex++;
 			
 			// Stepping past the last page closes the panel instead of indexing beyond the array.
-			if(currentIndex == tutorialLength){
+			if(currentIndex >= tutorialLength){
 				PelranoLog.Ben("LOAD INVITE PANEL!");
 
 				StopDrawingTutorial();
