@@ -82,6 +82,8 @@ public class GUITutorialRegisterPrompt : GUIManagerBase
 	/// </summary>
 	private bool userChoseGuest;
 
+	private bool choiceMade;
+
 	private new void Start()
 	{
 		bgStyle = GUIGraffitiManager.Singleton.GUITutorialSkinRef.FindStyle("border");
@@ -121,6 +123,7 @@ public class GUITutorialRegisterPrompt : GUIManagerBase
 		
 		clickPromptFader.alpha = 0f;
 		clickPromptFader.fadeInTime = 1f;
+		choiceMade = false;
 		
 		GUIMasterManager.Render += DrawTutorialRegisterPrompt;
 	}
@@ -244,15 +247,17 @@ public class GUITutorialRegisterPrompt : GUIManagerBase
 		GUI.DrawTexture(new Rect(imageXPos, imageYPos, imageWidth, imageHeight), image);
 		GUI.Label(new Rect(subtitleXPos, subtitleYPos, subtitleWidth, subtitleHeight), subtitleTxt, subtitleStyle);
 
-		if(GUI.Button(new Rect(nothanksXPos, nothanksYPos, nothanksWidth, nothanksHeight),string.Empty, nothanksStyle))
+		if(GUI.Button(new Rect(nothanksXPos, nothanksYPos, nothanksWidth, nothanksHeight),string.Empty, nothanksStyle) && !choiceMade)
 		{
+			choiceMade = true;
 			Metrics.Report("Tutorial-FUE1", "TutorialRegisterFish", "Guest");
 			userChoseGuest = true;
 			StopDrawingTutorialRegisterPrompt();;
 		}
 		
-		if(GUI.Button(new Rect(okXPos, okYPos, okWidth, okHeight),string.Empty, okStyle))
+		if(GUI.Button(new Rect(okXPos, okYPos, okWidth, okHeight),string.Empty, okStyle) && !choiceMade)
 		{
+			choiceMade = true;
 			Metrics.Report("Tutorial-FUE1", "TutorialRegisterFish", "Next");
 
 			userChoseGuest = false;
