@@ -277,7 +277,7 @@ public class GlobalOceanShaderAdjust : MonoBehaviour {
 			// tweenVal rises from 0 as lerpTimeLeft runs down, and each frame lerps the remaining
 			// gap. With lerpTime 2 and half of it left, dist moves half of the way left. Once
 			// lerpTimeLeft reaches 0, Mathf.Lerp clamps tweenVal to 1 and dist lands on newDist.
-			float tweenVal = 1-(lerpTimeLeft/lerpTime);
+			float tweenVal = lerpTime > 0.0f ? 1-(lerpTimeLeft/lerpTime) : 1.0f;
 			dist = Mathf.Lerp (dist, newDist, tweenVal);
 			AdjustToParams(true);
 			lerpTimeLeft -= Time.deltaTime;
