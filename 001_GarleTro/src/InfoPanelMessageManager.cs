@@ -151,8 +151,8 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
 	private void MemoryUsageLogging() {
 		MemoryManager.TrackArray("InfoPanelMessageManager.futureSideMessageArray", futureSideMessageArray.Capacity, futureSideMessageArray.Count);
-		MemoryManager.TrackArray("InfoPanelMessageManager.futureSideMessageArray", deleteSideMessageArray.Capacity, deleteSideMessageArray.Count);
-		MemoryManager.TrackArray("InfoPanelMessageManager.futureSideMessageArray", currentSideMessageArray.Capacity, currentSideMessageArray.Count);
+		MemoryManager.TrackArray("InfoPanelMessageManager.deleteSideMessageArray", deleteSideMessageArray.Capacity, deleteSideMessageArray.Count);
+		MemoryManager.TrackArray("InfoPanelMessageManager.currentSideMessageArray", currentSideMessageArray.Capacity, currentSideMessageArray.Count);
 	}
 
     public static void LoadSideMessages(){
@@ -571,6 +571,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
     }
 
     public void OnDestroy(){
+        MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
         
     }
 
