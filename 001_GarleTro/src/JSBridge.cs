@@ -45,7 +45,7 @@ public class JSBridge
         foreach (Panel panel in panels.Values)
         {
 
-            if( (!panel.view.View.Valid) || (panel.view.View == senderAsView) )
+            if( (panel == null) || (panel.view == null) || (panel.view.View == null) || (!panel.view.View.Valid) || (panel.view.View == senderAsView) )
             {
                 continue;
             }
