@@ -137,6 +137,7 @@ public class MOClickTutorial : MessageObjectBase {
                     GUIHelpMessage.StartDrawingHelpMessage();
                     SideMessageManager.Singleton.RemoveMessages();
                     // The help message hides itself on the next points reward.
+                    InfoPanelMessageManager.Singleton.ConnectionPointsRewardMessageCreated -= GUIHelpMessage.StopDrawingHelpMessage;
                     InfoPanelMessageManager.Singleton.ConnectionPointsRewardMessageCreated += GUIHelpMessage.StopDrawingHelpMessage;
                 } else {
                     PelranoLog.Ben("SetupUserInactivityHelperMessage FAIL");
