@@ -182,8 +182,8 @@ public class MOFacebookStory : MessageObjectBase
 	{
 		this.smallMessageXPos = CameraManager.ScreenWidth - this.smallMessageWidth - 10f;
 		// Keeps the small notice 30 px above the personal panel buttons at the bottom of the
-		// visible screen. It subtracts the text height (60), not the notice height (80).
-		this.smallMessageYPos = (CameraManager.ScreenVOffset + CameraManager.ScreenHeight) - GUIPersonalPanel.btnHeight - 30.0f - smallMessageTxtHeight;
+		// visible screen. It subtracts the notice height (80).
+		this.smallMessageYPos = (CameraManager.ScreenVOffset + CameraManager.ScreenHeight) - GUIPersonalPanel.btnHeight - 30.0f - smallMessageHeight;
 		
 		GUI.BeginGroup(new Rect(smallMessageXPos, smallMessageYPos, smallMessageWidth, smallMessageHeight));
 				

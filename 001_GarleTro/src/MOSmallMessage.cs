@@ -82,9 +82,8 @@ public class MOSmallMessage : MessageObjectBase {
 
     public override void DrawSmallMessage() {
         smallMessageXPos = (CameraManager.ScreenWidth - smallMessageWidth) - 10f;
-        // Anchored above the personal panel button row, raised by the text height so it does not
-        // sit under that row.
-        smallMessageYPos = (CameraManager.ScreenVOffset + CameraManager.ScreenHeight) - GUIPersonalPanel.btnHeight - 30f - smallMessageTxtHeight;
+        // Anchored 30 px above the personal panel button row.
+        smallMessageYPos = (CameraManager.ScreenVOffset + CameraManager.ScreenHeight) - GUIPersonalPanel.btnHeight - 30f - smallMessageHeight;
         GUI.BeginGroup(new Rect(smallMessageXPos, smallMessageYPos, smallMessageWidth, smallMessageHeight));
         GUI.Label(new Rect(0f, 0f, smallMessageWidth, smallMessageHeight), string.Empty, "notificationSmallBorder");
         GUI.Label(new Rect(smallMessageIconXPos, smallMessageIconYPos, smallMessageIconWidth, smallMessageIconHeight), smallMessageIcon);
