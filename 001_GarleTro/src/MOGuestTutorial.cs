@@ -158,6 +158,7 @@ public class MOGuestTutorial : MessageObjectBase
     public override void OnRemoval()
     {
         PelranoLog.Ben("MOGuestTutorial - OnRemoval");
+        ElneDexApp.FirstDiveInStart -= OnStart;
        
         // The null check stops a removal without message info from throwing; the handlers below
         // are still detached in that case.

@@ -94,6 +94,7 @@ public class MOTutorial : MessageObjectBase {
 
     public override void OnRemoval() {
         PelranoLog.Ben("MOTutorial - OnRemoval");
+        ElneDexApp.FirstDiveInStart -= new FirstDiveInStartDelegate(OnStart);
         if (messageInfo != null) {
             PelranoLog.Ben("MOTutorial - COMPLETE");
             MessageManager.MessageCompleted(messageInfo.ID);
