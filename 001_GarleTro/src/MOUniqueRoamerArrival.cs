@@ -133,7 +133,10 @@ public class MOUniqueRoamerArrival : MessageObjectBase
             // Forcing the fade-out before the callback so the notice starts closing even if the
             // callback opens something else.
             MessageDisplayManager.forceMessageFadingOut = true;
-            messageInfo.MessageCallback();
+            if (!isMessageBeingRemoved)
+            {
+                messageInfo.MessageCallback();
+            }
 
             OnClick();
         }
