@@ -49,6 +49,7 @@ public class MOWorldOceanDay : MessageObjectBase
 
     private bool userTraveledToWhale;
     private bool toDelay;
+    private bool delayScheduled;
 
     /// <summary>
     /// Computes layout, caches styles and content once, then loads the icon; display waits for
@@ -134,6 +135,11 @@ public class MOWorldOceanDay : MessageObjectBase
         if (GUIStateManager.isTutorialActive)
         {
             PelranoLog.Ben("MOWORLDOCEANDAY - SEND MESSAGE TO DISPLAY STOPPED");
+            MOTutorial.TutorialFinish -= this.SendMessageToDisplay;
+            GUILoginSignupPanel.Singleton.GUILoginSignupPanelExitTutorialEarly -= this.SendMessageToDisplay;
+            GUILoginSignupPanel.Singleton.GUILoginSignupPanelDestroyed -= this.SendMessageToDisplay;
+            GUIFirstDiveInPrompt.StartTutorialGuest -= this.SendMessageToDisplay;
+            GUILoginSignupPanel.Singleton.CompleteLoginTutorialPreviouslyCompleted -= this.SendMessageToDisplay;
             MOTutorial.TutorialFinish += this.SendMessageToDisplay;
             GUILoginSignupPanel.Singleton.GUILoginSignupPanelExitTutorialEarly += this.SendMessageToDisplay;
             GUILoginSignupPanel.Singleton.GUILoginSignupPanelDestroyed += this.SendMessageToDisplay;
@@ -144,10 +150,16 @@ public class MOWorldOceanDay : MessageObjectBase
         else if(this.toDelay)
         {
             PelranoLog.Ben("MOWORLDOCEANDAY - DELAY MSG");
+            if (this.delayScheduled)
+            {
+                return;
+            }
+            this.delayScheduled = true;
             // After the tutorial ends the message waits a further 30 before showing, then reruns
             // this check with the delay cleared.
             TimingManager.setTimeout(30, () =>
             {
+                this.delayScheduled = false;
                 this.toDelay = false;
                 SendMessageToDisplay();     
             });
