@@ -64,13 +64,13 @@ public class MakersManager
         
         JSONObject avatarObject = maker_json.GetField("avatar");
         string avatarUrlTemplate = null;
-        if( avatarObject.type == JSONObject.Type.OBJECT )
+        if( avatarObject != null && avatarObject.type == JSONObject.Type.OBJECT )
         {
             avatarUrlTemplate = JSONObject.Lookup( avatarObject, "small" );
             data.avatarSmallIconUrl = avatarUrlTemplate.Replace("\\", string.Empty);
         }
         else
-        if( avatarObject.type == JSONObject.Type.NULL )
+        if( avatarObject != null && avatarObject.type == JSONObject.Type.STRING )
         {
             avatarUrlTemplate = JSONObject.Lookup(maker_json, "avatar");
             avatarUrlTemplate = avatarUrlTemplate.Replace("%s", "small");
