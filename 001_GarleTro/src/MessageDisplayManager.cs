@@ -123,9 +123,9 @@ public class MessageDisplayManager
             loadingUserMessageArray.Add(new_message);
             return;
         }
-        else if(currentUserMessageObject == null)
+        else if(currentUserMessageObject == null && !activeUserMessageArray.Contains(new_message) && !completedUserMessageArray.Contains(new_message))
         {
-            // With no current message the message is added without the duplicate checks below.
+            // With no current message the message is added once it is neither active nor completed.
             activeUserMessageArray.Add(new_message);
         }
         else
