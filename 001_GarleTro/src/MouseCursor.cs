@@ -73,6 +73,8 @@ public class MouseCursor : MonoBehaviour
         {
             lastPosition = newPosition;
             cursorIsMoving = true;
+            StopAllCoroutines();
+            fadeTimerStart = false;
             // If the cursor is faded from lack of movement, this makes it unfade
             if(cursorIsFadingDown || cursorIsFaded)
             {
@@ -135,8 +137,8 @@ public class MouseCursor : MonoBehaviour
         // Make sure that the user didn't move the mouse before the fade timer finished
         if(!cursorIsMoving)
         {
-            // cursorIsMoving reflects only the latest Update, which clears it on any still frame,
-            // so the fade begins unless the mouse moved on the last frame before the timer ended.
+            // Any movement stops this timer, so reaching here means the mouse rested for the
+            // whole wait.
             cursorIsFadingDown = true;
         }
 

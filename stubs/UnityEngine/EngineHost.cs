@@ -190,6 +190,12 @@ namespace UnityEngine
 			return c;
 		}
 
+		internal static void StopCoroutines(MonoBehaviour owner)
+		{
+			foreach (Coroutine c in coroutines.ToArray())
+				if (c.owner == owner) { c.done = true; coroutines.Remove(c); }
+		}
+
 		static void Step(Coroutine c)
 		{
 			object y;

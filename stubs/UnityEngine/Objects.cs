@@ -116,6 +116,7 @@ namespace UnityEngine
 		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 	}
 
 	public sealed class GameObject : Object
