@@ -34,6 +34,7 @@ public class NetworkMonitor : MonoBehaviour
     void OnDestroy()
     {
         log.Trace("destroying");
+        NetworkManager.LoadedAPI -= StartUpMonitor;
     }
 
 	void Update()
