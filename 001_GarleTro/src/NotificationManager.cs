@@ -23,7 +23,7 @@ public class NotificationManager : MonoBehaviour
 	/// <summary>
 	/// Shared result slot for every Import* coroutine. Each download writes here, and the caller
 	/// copies it right after its yield, before the next download can overwrite it. If a download
-	/// fails, the field is left untouched, so the caller copies whatever texture was loaded last.
+	/// fails, the field is cleared, so the caller copies no texture rather than a stale one.
 	/// </summary>
 	public Texture2D		SUPERHACKtexture;
 	
@@ -222,7 +222,7 @@ public class NotificationManager : MonoBehaviour
         }
         else if (timesClicked > 1)
         {
-            newClickReturningRoamingSuccessNotification.DescriptionText = user_info + " connected with your " + returnedRoamerSpeciesName + " and " + timesClicked + " other people as it roamed " + environmentName + "!";
+            newClickReturningRoamingSuccessNotification.DescriptionText = user_info + " connected with your " + returnedRoamerSpeciesName + " and " + (timesClicked - 1) + " other people as it roamed " + environmentName + "!";
         }
 
         DebugDisplay.AddDebugText("ENVIRONMENT TEXT IMAGE FILE PATH = " + environmentFilePath);
@@ -741,8 +741,8 @@ public class NotificationManager : MonoBehaviour
         // Vertically centred with a 20 offset: (189 - 100) / 2 + 20 = 64.5.
         newAgentCollectedNotInSetNotification.primIconrecOriginY = (newAgentCollectedNotInSetNotification.recHeight - newAgentCollectedNotInSetNotification.primIconrecHeight) / 2 + 20;
 
-        newAgentCollectedNotInSetNotification.descripTextrecOriginX = newAgentCollectedNotInSetNotification.primIconrecWidth - 10;
-        // The description runs from x 90: 557 - 90 - 40 = 427 wide.
+        newAgentCollectedNotInSetNotification.descripTextrecOriginX = newAgentCollectedNotInSetNotification.primIconrecOriginX + newAgentCollectedNotInSetNotification.primIconrecWidth + 10;
+        // The description runs from x 135: 557 - 135 - 40 = 382 wide.
         newAgentCollectedNotInSetNotification.descripTextrecWidth = newAgentCollectedNotInSetNotification.recWidth - newAgentCollectedNotInSetNotification.descripTextrecOriginX - 40;
         newAgentCollectedNotInSetNotification.descripTextrecOriginY = newAgentCollectedNotInSetNotification.titleTextrecHeight;
         newAgentCollectedNotInSetNotification.descripTextrecHeight = newAgentCollectedNotInSetNotification.recHeight - newAgentCollectedNotInSetNotification.titleTextrecHeight;
@@ -910,7 +910,7 @@ public class NotificationManager : MonoBehaviour
         yield return imageBundleRequest;
 
         // verify network and avatar data
-        if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) yield break;
+        if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) { SUPERHACKtexture = null; yield break; }
 
         // save to texture library
         SUPERHACKtexture = imageBundleRequest.texture;
@@ -931,7 +931,7 @@ public class NotificationManager : MonoBehaviour
         yield return imageBundleRequest;
 
         // verify network and avatar data
-        if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) yield break;
+        if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) { SUPERHACKtexture = null; yield break; }
 
         // save to texture library
         SUPERHACKtexture = imageBundleRequest.texture;
@@ -951,7 +951,7 @@ public class NotificationManager : MonoBehaviour
         yield return imageBundleRequest;
 
         // verify network and avatar data
-        if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) yield break;
+        if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath)) { SUPERHACKtexture = null; yield break; }
 
         // save to texture library
         SUPERHACKtexture = imageBundleRequest.texture;
