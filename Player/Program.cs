@@ -64,7 +64,7 @@ public static class Player
 			if (t == typeof(Texture2D) || t == typeof(Texture)) art = new Texture2D(4, 4) { name = f.Name };
 			else if (t == typeof(GUISkin)) art = new GUISkin { name = f.Name };
 			else if (t == typeof(Material)) art = new Material((Shader)null) { name = f.Name };
-			else if (t == typeof(Font)) art = new Font { name = f.Name };
+			else if (t == typeof(Font)) art = new Font { name = f.Name, material = new Material((Shader)null) };
 			else if (t == typeof(string)) art = "";
 			else if (t.IsArray) art = Array.CreateInstance(t.GetElementType(), 0);
 			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) art = Activator.CreateInstance(t);

@@ -75,7 +75,7 @@ public class OwnedFishNameObject {
 		critterNameObject.guiText.anchor = TextAnchor.LowerCenter;
 		critterNameObject.guiText.text = critter_name;
 		Material criterNameTextMat = new Material(GUIGraffitiManager.GetGUITextMaterial());
-		critterNameObject.guiText.font.material = criterNameTextMat; //Create new instance of material to change for individual names.
+		critterNameObject.guiText.material = criterNameTextMat; //Create new instance of material to change for individual names.
 		
 		//A game objet with a guiTexture component the background label png of the fish name
 		critterNameLabel = new GameObject();
@@ -187,12 +187,16 @@ public class OwnedFishNameObject {
 		 Vector3 camSpacePos = CameraManager.GetCurrentCameraTransform().InverseTransformPoint(pos);
 		 // Depth in camera space is clamped to at least 1, so a point behind the camera is
 		 // projected as if it were 1 unit ahead instead of flipping or blowing up.
+		 float camDepth = camSpacePos.z;
 		 camSpacePos.z = Mathf.Max(camSpacePos.z, 1.0f);
 		
 		 // The one-unit offset is added in camera space, so the tag rises along the screen's up
 		 // direction. WorldToViewportPoint then gives x and y across the view, with z as depth.
 		 projPos = CameraManager.GetCurrentCamera().WorldToViewportPoint(
 			 			  CameraManager.GetCurrentCamera().transform.TransformPoint(camSpacePos + offsetV));
+		 if(camDepth < 0.0f){
+			 projPos.z = camDepth;
+		 }
 		
 		//Smooth the Y
 		if(init){
@@ -218,15 +222,15 @@ public class OwnedFishNameObject {
 		   
 		// The text sits 0.1 further in z than the label and the dot. GUI layering therefore draws
 		// it over its backing label.
-		critterNameObject.transform.position = new Vector3(projPos.x, projPos.y, projPos.z+0.1f);
+		critterNameObject.transform.position = new Vector3(projPos.x, yActual, projPos.z+0.1f);
 		
-		critterNameLabel.transform.position = new Vector3(projPos.x , projPos.y, projPos.z);
+		critterNameLabel.transform.position = new Vector3(projPos.x , yActual, projPos.z);
 		// With zero scale, pixelInset alone sets the on-screen size. Here that is labelWidth by 16
 		// pixels, shifted left by half the width.
 		critterNameLabel.guiTexture.transform.localScale=Vector3.zero;
 		critterNameLabel.guiTexture.pixelInset = new Rect(critterNameLabel.transform.position.x-labelWidth/2f, critterNameLabel.transform.position.y,labelWidth,labelHeight);
 		
-		critterOwnedDot.transform.position = new Vector3(projPos.x, projPos.y, projPos.z);
+		critterOwnedDot.transform.position = new Vector3(projPos.x, yActual, projPos.z);
 		critterOwnedDot.guiTexture.transform.localScale=Vector3.zero;
 		critterOwnedDot.guiTexture.pixelInset = new Rect(critterOwnedDot.transform.position.x-dotWith/2f, critterOwnedDot.transform.position.y,dotWith,dotHeight);
 		
@@ -267,9 +271,9 @@ public class OwnedFishNameObject {
 			// Another user's creature is tinted green once clicked and red otherwise. A user's own
 			// creature keeps the font material's colour and only takes the new alpha.
 			if(critter.clickedOn){
-				critterNameObject.guiText.material.color = new Color(0, 220.0f, 0, alpha_value);
+				critterNameObject.guiText.material.color = new Color(0, 220.0f / 255.0f, 0, alpha_value);
 			}else{
-				critterNameObject.guiText.material.color = new Color(250.0f, 20.0f, 0, alpha_value);
+				critterNameObject.guiText.material.color = new Color(250.0f / 255.0f, 20.0f / 255.0f, 0, alpha_value);
 			}
 		}else{
 			critterNameObject.guiText.material.color = new Color(critterNameObject.guiText.font.material.color.r, 
