@@ -101,7 +101,10 @@ public class PanelManager
         {
 
             p.view.Visible = false;
-            p.view.View.Active = false;
+            if (p.Loaded)
+            {
+                p.view.View.Active = false;
+            }
         }
     }
 
