@@ -70,6 +70,7 @@ public class PhotoManager : MonoBehaviour {
 		yield return 0;
 
 		photo_bytes= new_texture.EncodeToPNG();
+		Destroy(new_texture);
     	
 		
 		// LoadImage resizes the 1x1 placeholder to the PNG's size. photo_bytes is kept for
@@ -147,6 +148,7 @@ public class PhotoManager : MonoBehaviour {
 	/// </summary>
 	public static void ResetPhotoVars(){
 		DebugDisplay.AddDebugText("DELETE PHOTO - PHOTO TEXTURE RESET");
+		Destroy(singleton.photoTexture);
 		singleton.photoTexture = null;
 		singleton.photoTexture = new Texture2D(1,1);
 	}
