@@ -210,6 +210,8 @@ public class ScoreDataManager : MonoBehaviour
             if (NetworkManager.Singleton.NetworkError(reward_request, false))
             {
                 Log.Main.Error("Network Error checking for the daily reward.");
+                yield return new WaitForSeconds(poll_time);
+                continue;
             }
             Hashtable reward_hash = reward_request.response.Object as Hashtable;
             give_reward = false;
@@ -232,12 +234,12 @@ public class ScoreDataManager : MonoBehaviour
                         // like with like.
                         DateTime local_server_time = StartupObject.ServerTime.ToLocalTime();
                         TimeSpan ts = local_server_time.Subtract(last_reward);
-                        // A positive override switches to a minute-based test against ts.Minutes.
+                        // A positive override switches to a minute-based test against ts.TotalMinutes.
                         // Otherwise the reward needs ts.Days above 0, meaning at least 24 hours
                         // since the last claim.
                         if (reward_override_minutes > 0)
                         {
-                            if (ts.Minutes >= reward_override_minutes)
+                            if (ts.TotalMinutes >= reward_override_minutes)
                             {
                                 give_reward = true;
                             }
