@@ -181,8 +181,8 @@ public class InfoPanelMessageManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Icons load one at a time, in list order. A network error stops the whole loop, so later
-    /// templates keep a null "iconImg" and draw with the default icon.
+    /// Icons load one at a time, in list order. A template whose icon fails to load keeps a null
+    /// "iconImg" and draws with the default icon.
     /// </summary>
     private IEnumerator LoadSideMessageImages(){
         PelranoLog.Ben("LOAD INFO PANEL SIDE MESSAGE IMAGES ENTERED");
@@ -200,7 +200,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
 
             if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath, false)) { 
                 PelranoLog.Ben("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
-                yield break;
+                continue;
             }
             Texture2D temp = imageBundleRequest.texture;
             msg["iconImg"] = temp;

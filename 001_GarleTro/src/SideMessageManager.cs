@@ -230,7 +230,7 @@ public class SideMessageManager : MonoBehaviour
 			if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullFilePath))
 			{
 				PelranoLog.Ben("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
-				yield break;
+				continue;
 			}
 
 			Texture2D temp = imageBundleRequest.texture;
@@ -428,7 +428,7 @@ public class SideMessageManager : MonoBehaviour
 	//ONLY DISPLAYS WHEN DAILY REWARD IS AVAILABLE
 	static public void DailyReward()
 	{
-		if (singleton.IsMessageInCurrentArray("dailyreward"))
+		if (Singleton.IsMessageInCurrentArray("dailyreward"))
 		{
 			return;
 		}
@@ -475,11 +475,13 @@ public class SideMessageManager : MonoBehaviour
 
 		Singleton.lockSideMessageList = true;
 		//SPECIAL 2 STEP QUEUEING IS NECESSARY - FIRST TO ADD USER NOTIFICATION TO THE MESSAGE LIST, THEN AS AN OPTION ADD IT TO THE SIDE MESSAGE QUEUE
+		if (Singleton.sideMessageList == null)
+			Singleton.sideMessageList = new ArrayList();
 		Singleton.sideMessageList.Add(user_side_message_data);
 		Singleton.lockSideMessageList = false;
 
 	
-		Hashtable side_msg_data = Singleton.GetUserNotificationMessageData((string)user_side_message_data["guid"]);
+		Hashtable side_msg_data = (user_side_message_data["guid"] != null) ? Singleton.GetUserNotificationMessageData((string)user_side_message_data["guid"]) : new Hashtable(user_side_message_data);
 		side_msg_data = Singleton.AddDefaultData(side_msg_data);
 		if (side_msg_data == null)
 		{
