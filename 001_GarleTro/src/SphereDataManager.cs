@@ -201,7 +201,7 @@ public class SphereDataManager
         {
            //this is sorta screwy, but bundle name is not in our sphere data
             //this really will work for now since all asset bundle URLs are the asset bundle name
-            if (sphere.bundleURL.Contains(name))
+            if ((sphere.bundleURL != null) && sphere.bundleURL.Contains(name))
             {
                 return sphere.sphereID;
             }
@@ -416,7 +416,7 @@ public class SphereDataManager
             // Id 15 is never a candidate for automatic travel.
             if (id == 15) continue;
             SphereData sphere_data = GetData(id);
-            if (!sphere_data.traveledTo)
+            if ((sphere_data != null) && !sphere_data.traveledTo)
             {
                 available.Add(id);
             }
@@ -433,6 +433,10 @@ public class SphereDataManager
             }
         }
         //---
+        if (available.Count <= 0)
+        {
+            return SphereManager.GetCurrentSphere();
+        }
         int index = UnityEngine.Random.Range( 0, available.Count);
         // The current sphere is avoided by moving to the next index with wraparound. For example,
         // with [3, 8], current 8 and a pick of 1, the index moves to 2 and wraps to 0, giving 3.
