@@ -83,11 +83,6 @@ public class StartupObject: MonoBehaviour
 	/// Synchronize the server time to client time, so that we have time syced from the server to client.
 	/// </summary>
 	public void SyncServerTimeToStatusResponse(Request request, long roundTripTime){
-		//reset timer
-		elapsedSinceServerLastContactTime.Reset();
-		// Restarting this clock here is what makes ServerTime count from this sync.
-		elapsedSinceServerLastContactTime.Start();
-		
         JSONObject response = new JSONObject(request.response.Text);
         // An unparseable body gives a NULL-type object, and the sync ends without updating any
         // times.
@@ -103,6 +98,10 @@ public class StartupObject: MonoBehaviour
                 // Stored as UTC. DateTime.Parse turns a string carrying an offset or Z into local
                 // time, and ToUniversalTime brings it back.
                 serverLastContactTime = serverNow.ToUniversalTime();
+                //reset timer
+                elapsedSinceServerLastContactTime.Reset();
+                // Restarting this clock here is what makes ServerTime count from this sync.
+                elapsedSinceServerLastContactTime.Start();
                 
                 // Only the first successful sync sets the initial time, and from then on
                 // HaveEstabledServerTime is true. The metric records the placeholder clock value
@@ -448,8 +447,10 @@ public class StartupObject: MonoBehaviour
 	/// </param>
     public static string SafelyEnhash(string input) {
 		
-		MD5 md5 = MD5.Create();
-        byte[] result = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(input));
+        byte[] result;
+		using (MD5 md5 = MD5.Create()) {
+            result = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(input));
+        }
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < result.Length; i++) {
             // "x2" writes each byte as two lowercase hex digits, so the 16-byte MD5 hash becomes
@@ -464,7 +465,7 @@ public class StartupObject: MonoBehaviour
 	/// </summary>
 	void Start ()
 	{
-		if (AppBase.Instance.RunningAsPreview()) {
+		if (singleton != this || AppBase.Instance.RunningAsPreview()) {
 			return;
 		}
 		
