@@ -335,6 +335,7 @@ public class JSBridge
                 break;
 
             case ImageUploadResult.Failure:
+            case ImageUploadResult.NonImageFile:
                 ExecuteJavascript(" if ( typeof( elneDex ) != 'undefined' && elneDex ) { elneDex.AvatarUploadFailed.Raise(); }", null);
                 break;
 

@@ -95,7 +95,10 @@ public class SyncManager : MonoBehaviour {
 	{
 		byte[] bytes = File.ReadAllBytes(path_and_file);
 		Texture2D loadTexture = new Texture2D(4, 4);
-		loadTexture.LoadImage(bytes);
+		if(!loadTexture.LoadImage(bytes)){
+			if(UploadImageCompleted != null) UploadImageCompleted(ImageUploadResult.NonImageFile);
+			return;
+		}
 		if(loadTexture.width > 512 || loadTexture.height > 512){
 			int width = 512, height = 512;
 			// Keeps the aspect ratio with integer math; 1024x768 becomes 512x384, and 768x1024
