@@ -326,10 +326,12 @@ public class GUITutorialInvitePrompt : GUIManagerBase
 		yield return imageBundleRequest;
 		if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath, false)) {
 			Debug.Log("GUITutorialStorePrompt - Variant img load - NETWORK ERROR");
+			imageBundleRequest.Dispose();
 			yield break;
 		}
 		
 		fishPic = imageBundleRequest.texture;
+		imageBundleRequest.Dispose();
 	}
 
 	public void StartDrawingPopUp() {

@@ -157,9 +157,11 @@ public class GUITutorialRegisterPrompt : GUIManagerBase
 		if( NetworkManager.Singleton.NetworkError( imageBundleRequest.error, fullImageFilePath ) )
 		{
 			Debug.Log("GUITutorialStorePrompt - Variant img load - NETWORK ERROR");
+			imageBundleRequest.Dispose();
 			yield break;
 		}
 		fishPic = imageBundleRequest.texture;
+		imageBundleRequest.Dispose();
 	}
 	
 	public static void StopDrawingTutorialRegisterPrompt()

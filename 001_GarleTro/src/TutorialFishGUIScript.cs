@@ -176,6 +176,12 @@ public class GUITutorialStorePrompt : GUIManagerBase
             if (NetworkManager.Singleton.NetworkError(imageBundleRequest.error, fullImageFilePath, false))
             {
                 Debug.Log("GUITutorialStorePrompt - Variant img load - NETWORK ERROR");
+                imageBundleRequest.Dispose();
+                foreach (VariantImageData loaded in variantImageList)
+                {
+                    Destroy(loaded.variantImage);
+                }
+                variantImageList.Clear();
                 // One failed image ends the whole load, so TutorialStoreLoaded never runs and the
                 // panel is never shown for this call.
                 yield break;
@@ -185,6 +191,7 @@ public class GUITutorialStorePrompt : GUIManagerBase
             vd.variantID = variant_id;
             vd.price = item_data.purchasePrice;
             vd.variantImage = imageBundleRequest.texture;
+            imageBundleRequest.Dispose();
             variantImageList.Add(vd);
         }
 
@@ -223,6 +230,7 @@ public class GUITutorialStorePrompt : GUIManagerBase
 		
 		clickPromptFader.alpha = 0;
 		clickPromptFader.fadeInTime = 1.0f;
+		selectionMade = false;
 	
 		GUIMasterManager.Render += new RenderDelegate(DrawTutorialStorePrompt);	
 
@@ -330,7 +338,11 @@ public class GUITutorialStorePrompt : GUIManagerBase
 					// selectionMade makes sure only one purchase is sent even if a click gets
 					// through again during the 2 second fade-out.
 					if (selectionMade)
+					{
+						GUI.EndGroup();
+						GUI.EndGroup();
 						return;
+					}
 			
 					selectionMade = true;
 
@@ -378,7 +390,11 @@ public class GUITutorialStorePrompt : GUIManagerBase
 				if (GUI.Button(new Rect (buyXPos, buyYPos, buyWidth, buyHeight), "", buyStyle))
 				{
 					if (selectionMade)
+					{
+						GUI.EndGroup();
+						GUI.EndGroup();
 						return;
+					}
 			
 					selectionMade = true;
 
@@ -423,7 +439,11 @@ public class GUITutorialStorePrompt : GUIManagerBase
 				if (GUI.Button(new Rect (buyXPos, buyYPos, buyWidth, buyHeight), "", buyStyle))
 				{
 					if (selectionMade)
+					{
+						GUI.EndGroup();
+						GUI.EndGroup();
 						return;
+					}
 			
 					selectionMade = true;
 

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate }) { Timeout = TimeSpan.FromSeconds(60) };
 
@@ -79,6 +79,9 @@ namespace UnityEngine
 		public byte[] bytes { get { return done ? data : new byte[0]; } }
 
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
+
+		// Drops the downloaded bytes.
+		public void Dispose() { data = new byte[0]; }
 
 		// A new texture decoded from the bytes on each read.
 		public Texture2D texture
