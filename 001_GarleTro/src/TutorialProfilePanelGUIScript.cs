@@ -13,6 +13,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase
 	private static GUIUpdateUserInfoPanel singleton;
     public GUISkin GUISkinRef;
 	public bool firstFrameRender = true;
+	private bool isStopping = false;
     public UpdateUserInfoPanelDestroyedDelegate UpdateUserInfoPanelDestroyed;
 
 	#region General
@@ -140,6 +141,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase
 		if(ClientSettingsDataManager.JSEval("_StartDrawingUserPanel")) return;		
 
 		PelranoLog.Ben("Update User Info Panel - START");
+		isStopping = false;
 		Metrics.Report("Tutorial-FUE1", "UpdateUserInfo", "Shown");
 		
 		// Each edit starts from its default text; next stays locked until both text areas differ
@@ -168,6 +170,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase
 	public void _StopDrawingUserPanel()
 	{
 		PelranoLog.Ben("UpdateUserInfoPanel - STOP");
+		isStopping = true;
 
         updateUserInfoPanelFader.alpha = 1.0f;
         updateUserInfoPanelFader.fadeOutTime = 1.0f;
@@ -276,7 +279,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase
 		
 		GUI.BeginGroup(new Rect(controlGroupXPos, controlGroupYPos, controlGroupWidth, controlGroupHeight));
 			
-			if (GUI.Button(new Rect (skipXPos, skipYPos, skipWidth, skipHeight), "", skipStyle)) 
+			if (GUI.Button(new Rect (skipXPos, skipYPos, skipWidth, skipHeight), "", skipStyle) && !isStopping) 
 			{
 				PelranoLog.Ben("GUIUpdateUserInfoPanel - SKIP THIS PANEL!");
 			
@@ -286,7 +289,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase
 			
 			if (isDataEntered)
 			{
-				if (GUI.Button (new Rect (nextXPos, nextYPos, nextWidth, nextHeight), "", nextStyle))
+				if (GUI.Button (new Rect (nextXPos, nextYPos, nextWidth, nextHeight), "", nextStyle) && !isStopping)
 				{ 
 					PelranoLog.Ben("GUIUpdateUserInfoPanel - DATA ENTERED!!! NEXT PANEL PLEASE!!");
 					// The upload coroutine is started before the panel stops, and its callback
