@@ -139,6 +139,10 @@ public class UserManager : MonoBehaviour {
 		MemoryManager.TrackHashtable("UserManager.userInfoCache", userInfoCache.Count);
 	}
 
+	void OnDestroy() {
+		MemoryManager.MemoryTrackingDelegates -= MemoryUsageLogging;
+	}
+
 	public bool FUEActive(){
 		// A guest with no owned items, or a registered user with three or fewer, counts as FUE
 		// active.
@@ -210,6 +214,7 @@ public class UserManager : MonoBehaviour {
 		// ends at 0 and 2 are reported.
 		if(myUserData.pointsPurgatory > 0) {
 			myUserData.pointsPurgatory -= new_points;
+			addedPoints = 0;
 		
 				if(myUserData.pointsPurgatory < 0) {
 					addedPoints = -myUserData.pointsPurgatory;
@@ -261,7 +266,7 @@ public class UserManager : MonoBehaviour {
 		// Skips the single-call guard and has no retry, so it can run alongside GetPoints.
 		Request pointsRequest = new Request("get", NetworkManager.GetAPIURL("user", "score"));
 		pointsRequest.Send((Request request) => {
-		
+			if(NetworkManager.Singleton.NetworkError(request, false)) { return; }
 			JSONObject jsonPoints = new JSONObject(request.response.Text);
 			if(jsonPoints == null) {  return; }
 			ProcessPoints(jsonPoints);
@@ -341,7 +346,7 @@ public class UserManager : MonoBehaviour {
 	//tag ids
 	//tag creds
 	public void LoadTagData(JSONObject  json){
-		PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadTagData - "+json.print(false));
+		PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadTagData - "+(json != null ? json.print(false) : "null"));
 		// The list is replaced entirely by the server list, not merged with it.
 		if(MyUser.taggedVariantIDs.Count > 0) MyUser.taggedVariantIDs.Clear();
 		
@@ -357,7 +362,7 @@ public class UserManager : MonoBehaviour {
 	//tag social ids
 	//tag creds
 	public void LoadSocialTagData(JSONObject  json){
-		PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadSocialTagData - "+json.print(false));
+		PelranoLog.Ben("UserManager - JSONReceivedFunc - LoadSocialTagData - "+(json != null ? json.print(false) : "null"));
 		if(MyUser.taggedOwnedIDs.Count > 0) MyUser.taggedOwnedIDs.Clear();
 
 		if(json != null && json.type != JSONObject.Type.NULL && json.print(false) != string.Empty){
@@ -484,7 +489,7 @@ public class UserManager : MonoBehaviour {
 		SetUserIcon(myUserData.avatarSmallIconUrl);
 		DebugDisplay.AddDebugText("my user id : " + myUserData.userID + " name " + myUserData.nickname + " avatar " + myUserData.avatarSmallIconUrl 
 		                         +" sphereid "+myUserData.sphereID); 
-		Metrics.Report("UpdateUserData",  ""+myUserData.userID, myUserData.nickname, myUserData.facebooktoken, myUserData.facebookuserid.ToString());
+		Metrics.Report("UpdateUserData",  ""+myUserData.userID, myUserData.nickname, "", myUserData.facebookuserid.ToString());
 
 		if(httpAuth) {
 			log.Trace("Logging in with HTTP library.");
