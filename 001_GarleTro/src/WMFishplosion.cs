@@ -109,14 +109,13 @@ public class WMFishplosion : WMResponseBase
 	private void TornadoTheCritters ()
 	{
 		// Runs once per update tick, so rates are scaled by updateTimer; with defaults, radius
-		// falls 2.5 units a tick and reaches zero after 4 s, then goes negative and mirrors the
-		// ring.
+		// falls 2.5 units a tick and reaches zero after 4 s, then holds there.
 		radialSpeed += (radialSpeedAccel * updateTimer);
 		radialOffset += (radialSpeed * updateTimer);
 		
 		radialOffset = MathfExt.WrapAngle(radialOffset);
 		
-		radius -= (radiusSpeed * updateTimer);
+		radius = Mathf.Max(radius - (radiusSpeed * updateTimer), 0.0f);
 		
 		for (int i = 0; i < SimInstance.Instance.crittersInPopulation; i++)
 		{
