@@ -30,12 +30,16 @@ public class WMRDateCheck : WMRuleBase
         // cached for later evaluations.
         if (!isEventDateGathered)
         {
+            isEventDateFailed = false;
             HTTP.Request event_date_request = new HTTP.Request("get", NetworkManager.GetAPIURL("clientSettings"));
 
             event_date_request.Send(request =>
             {
                 if (NetworkManager.Singleton.NetworkError(request))
+                {
+                    isEventDateFailed = true;
                     return;
+                }
 
                 Hashtable ht = request.response.Object;
 
@@ -66,8 +70,7 @@ public class WMRDateCheck : WMRuleBase
             });
         }
 
-        // Polls every 0.1 s; if the request gives a network error, neither flag is set and this
-        // waits forever.
+        // Polls every 0.1 s; a network error sets the failed flag and ends the wait with false.
         while (!isEventDateGathered)
         {
             if (isEventDateFailed)
