@@ -23,11 +23,11 @@ public class WMRRRepeating : WMResponseRuleBase
 	void EvaluatedResult(bool result)
 	{
 		// The response fires on true only after an earlier result has been seen. The flag then
-		// clears, so the next result is swallowed again.
+		// stays set, so every later true result fires it again.
 		if ((result == true) && (initialResultSet == true))
 		{
 			theResponse.Run();
-			initialResultSet = false;
+			initialResultSet = true;
 		}
 		else if (initialResultSet == false)
 		{
