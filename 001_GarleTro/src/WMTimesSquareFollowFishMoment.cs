@@ -39,9 +39,10 @@ public class WMTimesSquareFollowFishMoment : WMResponseBase
 	{
 		GameObject startObj = SimManager.GetClosestCameraTarget(true);
 		
-		// On either early return the screen stays black and switches stay blocked.
+		// On either early return the screen fades back in and switches are unblocked.
 		if (startObj == null)
 		{
+			RecoverView();
 			return;
 		}
 		
@@ -49,6 +50,7 @@ public class WMTimesSquareFollowFishMoment : WMResponseBase
 		
 		if (theCritter == null)
 		{
+			RecoverView();
 			return;
 		}
 		
@@ -61,6 +63,16 @@ public class WMTimesSquareFollowFishMoment : WMResponseBase
 		StartCoroutine(_InternalUpdate());
 		
 		GUIMasterManager.StartCameraFadeFromBlack(0.5f, SecondFadeFinished, false);
+	}
+	
+	private void RecoverView ()
+	{
+		GraffitiCameraMode.blockSwitches = false;
+		GUIMasterManager.StartCameraFadeFromBlack(0.5f, RecoverFadeFinished, false);
+	}
+	
+	private void RecoverFadeFinished (object arg)
+	{
 	}
 	
 	private void SecondFadeFinished (object arg)
