@@ -246,9 +246,9 @@ public class WebBrowserView : MonoBehaviour
 		}
 		
 		if (visibilityChanged && View.Visible && WindowShown != null) { WindowShown(windowRect); }
-		else if (visibilityChanged && View.Visible == false && WindowHidden != null)
+		else if (visibilityChanged && View.Visible == false)
 		{
-			WindowHidden(windowRect);
+			if (WindowHidden != null) { WindowHidden(windowRect); }
 			GUIMasterManager.Render -= Draw;
 		}
 		
