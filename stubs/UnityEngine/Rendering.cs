@@ -324,6 +324,7 @@ namespace UnityEngine
 	{
 		public bool isGrounded { get; private set; }
 		public bool SimpleMove(Vector3 speed) { transform.position += speed * Time.deltaTime; return isGrounded; }
+		public void Move(Vector3 motion) { transform.position += motion; }
 	}
 
 	public sealed class AudioClip : Object
