@@ -13,8 +13,8 @@ namespace Galnenix
         {
             var log = "Collection(Count: " + collection.Count;
             foreach (var obj in collection) {
-                // Every element has ToString called on it, so each one must be non-null.
-                log += ", " + obj.ToString ();
+                // Every non-null element has ToString called on it; a null element is shown as "null".
+                log += ", " + (obj == null ? "null" : obj.ToString ());
             }
             log += ")";
             return log;
