@@ -14,7 +14,7 @@ public static class CharacterControllerExtension
 	
 	public static void LerpPosition(this CharacterController character, Vector3 positionFrom, Vector3 positionTo, float time)
 	{
-		Debug.Log("lerping: (" + (positionFrom - positionTo) + "): " + Galnenix.Math.Vector3Lerp(positionFrom, positionTo, time).DebugLog());
+		Debug.Log("lerping: (" + (positionTo - positionFrom) + "): " + Galnenix.Math.Vector3Lerp(positionFrom, positionTo, time).DebugLog());
 		// Move reads its argument as an offset, so step from the current position to the blended point.
 		character.Move(Galnenix.Math.Vector3Lerp(positionFrom, positionTo, time) - character.transform.position);
 	}

@@ -16,9 +16,9 @@ namespace Galnenix
         /// </summary>
         public static IEnumerator LerpCharacterController (CharacterController character, Vector3 startPosition, Vector3 endPosition, float time)
         {
-            // The logged vector is start minus end, which points opposite to the direction of
+            // The logged vector is end minus start, which points in the direction of
             // travel.
-            Debug.Log ("Move (" + (startPosition - endPosition) + ") over time: " + time);
+            Debug.Log ("Move (" + (endPosition - startPosition) + ") over time: " + time);
             float timer = 0.0f;
             // The rate converts seconds into timer units per second. For example, time = 2 gives
             // rate = 0.5, so at a deltaTime of 0.02 the timer grows by 0.01 per frame and the move
