@@ -99,6 +99,12 @@ public class FishAndScoreTests
 		UWK.Bridge.Invoke("Global", "UserNamedVariant", "{\"userownedvariantid\":" + id + ",\"name\":\"Bubbles\"}");
 		Assert.Equal("Bubbles", DatabaseManager.GetOwnedItemData(id).name);
 		Game.RunUntil(() => !DatabaseManager.IsOwnershipMomentActive(), 30);
+		// The store shown again sells again.
+		GUITutorialStorePrompt.StartDrawingTutorialStorePrompt();
+		Assert.True(Game.RunUntil(() => Game.Shows("buy"), 15));
+		EngineHost.QueueClick("buy");
+		Assert.True(Game.RunUntil(() => Server("GET", "/api/users/" + Me + "/owned").AsArray().Count == owned + 2, 10));
+		Game.RunUntil(() => !DatabaseManager.IsOwnershipMomentActive(), 60);
 	}
 
 	[Fact]
@@ -157,6 +163,12 @@ public class FishAndScoreTests
 			// and behind the ownership moment, about 12 s, that each of the fish gets after the owned-fish poll, every 30 s).
 			int reward = (int)((Hashtable)next["rewards"])["credits"];
 			Assert.True(Game.RunUntil(() => { lock (sync) return log.ToString().Contains(" / Awarded / " + reward); }, 60 + fish * 15));
+			// Points that pass two levels at once pay the credits of both (the toast waits as the first one did).
+			int total = UserManager.MyUser.points + UserManager.MyUser.addedPoints;
+			Hashtable[] above = ScoreDataManager.levels.Cast<Hashtable>().Where(l => (int)l["points"] > total).Take(2).ToArray();
+			int both = above.Sum(l => (int)((Hashtable)l["rewards"])["credits"]);
+			UWK.Bridge.Invoke("Global", "UserGotPoints", ((int)above[1]["points"] - total).ToString());
+			Assert.True(Game.RunUntil(() => { lock (sync) return log.ToString().Contains(" / Awarded / " + both); }, 60 + fish * 15));
 		} finally {
 			Console.SetOut(console);
 		}

@@ -40,6 +40,14 @@ public class GameFixture
 		if (!Game.RunUntil(() => AppBase.doveIn, 120)) throw new TimeoutException("The game did not dive in.");
 	}
 
+	// A copy of the stand-in server's world, changed by edit, for a fixture's --world.
+	protected static string World(Func<string, string> edit)
+	{
+		string path = Path.Combine(Directory.CreateTempSubdirectory("world").FullName, "world.json");
+		File.WriteAllText(path, edit(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "world.json"))));
+		return path;
+	}
+
 	static bool Listening()
 	{
 		try { using (new TcpClient("127.0.0.1", Port)) return true; } catch (SocketException) { return false; }

@@ -1,21 +1,12 @@
 using System;
-using System.IO;
 using Xunit;
 
 // The game on World Ocean Day: the stand-in server's world with that day set to today.
 public class WorldOceanDayFixture : GameFixture
 {
-	public WorldOceanDayFixture() : base("--world", TodaysWorld())
+	public WorldOceanDayFixture() : base("--world", World(world => System.Text.RegularExpressions.Regex.Replace(world, "\"worldOceanDayDate\": \"[^\"]*\"",
+		"\"worldOceanDayDate\": \"" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "\"")))
 	{
-	}
-
-	static string TodaysWorld()
-	{
-		string world = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "world.json"));
-		string path = Path.Combine(Directory.CreateTempSubdirectory("world").FullName, "world.json");
-		File.WriteAllText(path, System.Text.RegularExpressions.Regex.Replace(world, "\"worldOceanDayDate\": \"[^\"]*\"",
-			"\"worldOceanDayDate\": \"" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "\""));
-		return path;
 	}
 }
 
