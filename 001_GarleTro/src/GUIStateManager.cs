@@ -688,7 +688,7 @@ public class GUIStateManager : MonoBehaviour
             {
                 GUIComingSoon.StopDrawingFrame();
             }
-            else if(sphere_id == 15)
+            else if(sphere_id == (int)SphereIndex.WHALE)
             {
                 //because when traveling to whale sphere is not owned, instead show the cinematic
                 if (!SphereDataManager.GetOwned(sphere_id) || forceCinematic ) 

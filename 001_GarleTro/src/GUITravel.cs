@@ -142,7 +142,7 @@ public class GUITravel : GUIManagerBase {
 
         if ( GUIStateManager.startVisitingUserGallery == true) {
             destinationTxt = "Traveling to " + GUIVisitingSphere.singleton.username + "'s Habitat";
-        } else if (sphereDestinationID == 15) {
+        } else if (sphereDestinationID == (int)SphereIndex.WHALE) {
             destinationTxt = "Traveling to Whale located in " + WaldoManager.GetWhaleGeolocation();
         } else {
 			destinationTxt = "Traveling to " + SphereDataManager.GetName(sphereDestinationID);

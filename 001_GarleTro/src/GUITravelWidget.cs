@@ -163,7 +163,7 @@ public class GUITravelWidget : GUIManagerBase {
               GUIBundlePurchasePrompt.habitatID = selectedSphere.ID;
             }
             else {
-              if (ti.ID == 15) { // blue whale
+              if (ti.ID == (int)SphereIndex.WHALE) { // blue whale
                 GUIStateManager.OpenStoreToDonate();
               }
               else {
@@ -340,7 +340,7 @@ public class GUITravelWidget : GUIManagerBase {
       if (b.ID == sphere_id) {
         // Traveling to sphere 15 does not mark it owned unless the user really owns it. Any other
         // visited sphere is marked owned locally and counted.
-        if (b.ID == 15 && !UserManager.MyUser.OwnsSphere(15) && !b.isOwned) {
+        if (b.ID == (int)SphereIndex.WHALE && !UserManager.MyUser.OwnsSphere((int)SphereIndex.WHALE) && !b.isOwned) {
           b.isOwned = false;
         }
         else if (!b.isOwned) {

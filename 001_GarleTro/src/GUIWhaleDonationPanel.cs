@@ -228,7 +228,7 @@ public class GUIWhaleDonationPanel : GUIManagerBase
                 (UserManager.MyUser.isGuest ? "-guest" : string.Empty)
             });
 
-            if (!UserManager.MyUser.OwnsSphere(15)) // 2- sphere, 15, whale sphere
+            if (!UserManager.MyUser.OwnsSphere((int)SphereIndex.WHALE)) // 2- sphere, 15, whale sphere
             {
                 PelranoLog.Ben("WHALE DONATION - QUIT - USER DIDNT DONATE :( :(");
                 // should send user to another sphere perhaps sphere they were currently in or sphere index 1

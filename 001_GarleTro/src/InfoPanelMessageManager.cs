@@ -517,10 +517,10 @@ public class InfoPanelMessageManager : MonoBehaviour {
                 int sphere_id = (int)side_msg["travel"];
                 PelranoLog.Ben("SIDEMESSAGE - TRAVEL TO SPHERE = " + sphere_id);
                 bool go_there = true;
-                // Travel to sphere 15 is skipped when the player is already there or is loading
+                // Travel to the whale sphere is skipped when the player is already there or is loading
                 // it. Otherwise it is forced through the cinematic.
-                if(sphere_id == 15){
-                    if (SphereManager.GetCurrentSphere() == 15 || SphereManager.GetLoadingSphere() == 15){
+                if(sphere_id == (int)SphereIndex.WHALE){
+                    if (SphereManager.GetCurrentSphere() == (int)SphereIndex.WHALE || SphereManager.GetLoadingSphere() == (int)SphereIndex.WHALE){
                        go_there = false;
                     } else {
                         GUIStateManager.forceCinematic = true;

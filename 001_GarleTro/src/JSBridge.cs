@@ -215,7 +215,7 @@ public class JSBridge
 
 		GUIStateManager.forceCinematic = true;
 
-		GUIStateManager.TravelToSphere(15);
+		GUIStateManager.TravelToSphere((int)SphereIndex.WHALE);
     }
 
     public static void OnOwnedVariantsLoaded(System.Object sender, BridgeEventArgs args)
@@ -423,7 +423,7 @@ public class JSBridge
 
     public static void OnUserDonated(System.Object sender, BridgeEventArgs args)
     {
-		if( UserDonated != null && SphereManager.GetCurrentSphere() == 15 )
+		if( UserDonated != null && SphereManager.GetCurrentSphere() == (int)SphereIndex.WHALE )
 		{
 			PelranoLog.Ben("JSBRIDGE - USER DONATED - SUCCESS!!!");
 			PelranoLog.Ben("JSBRIDGE - USER DONATED - SUCCESS!!!");
@@ -439,8 +439,8 @@ public class JSBridge
 
     		GUIStateManager.forceCinematic = true;
 
-    		SphereDataManager.SetOwned(15);
-            GUIStateManager.TravelToSphere(15);
+    		SphereDataManager.SetOwned((int)SphereIndex.WHALE);
+            GUIStateManager.TravelToSphere((int)SphereIndex.WHALE);
 
             ExecuteJavascript(" if ( typeof( elneDex ) != 'undefined' && elneDex ) { elneDex.SpherePurchased.Raise( " + 15 + " ); }", sender);
 		}

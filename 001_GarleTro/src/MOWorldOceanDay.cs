@@ -213,7 +213,7 @@ public class MOWorldOceanDay : MessageObjectBase
         }
 
         // Whale sphere
-        GUITravelWidget.LocalUnlockSphere(15);
+        GUITravelWidget.LocalUnlockSphere(WhaleSphereID);
 
         base.OnRemoval();
     }

@@ -413,8 +413,8 @@ public class SphereDataManager
         List<int> available = new List<int>();
         foreach (int id in UserManager.MyUser.OwnedSphereIds)
         {
-            // Id 15 is never a candidate for automatic travel.
-            if (id == 15) continue;
+            // The whale sphere is never a candidate for automatic travel.
+            if (id == (int)SphereIndex.WHALE) continue;
             SphereData sphere_data = GetData(id);
             if ((sphere_data != null) && !sphere_data.traveledTo)
             {
@@ -422,13 +422,13 @@ public class SphereDataManager
             }
         }
         // When every owned sphere has been visited, only the non-coming-soon flags are reset. Then
-        // all owned ids except 15 are used.
+        // all owned ids except the whale sphere are used.
         if (available.Count <= 0)
         {
             ResetTraveledTo( false );
             foreach (int id in UserManager.MyUser.OwnedSphereIds)
             {
-                if (id == 15) continue;
+                if (id == (int)SphereIndex.WHALE) continue;
                 available.Add(id);
             }
         }

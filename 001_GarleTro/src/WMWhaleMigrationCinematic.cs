@@ -37,10 +37,10 @@ public class WMWhaleMigrationCinematic : WMCritterSphereCinematic
     	}
     	
     	//when we're about to really give this to the user, turn this to false
-    	if (playCinematic || !UserManager.MyUser.OwnsSphere(15))
+    	if (playCinematic || !UserManager.MyUser.OwnsSphere((int)SphereIndex.WHALE))
     	{
     		PelranoLog.Ben("PLAY CINEMATIC - playCinematic var = " + playCinematic);
-    		PelranoLog.Ben("PLAY CINEMATIC - IS SPHERE OWNED = " + UserManager.MyUser.OwnsSphere(15));
+    		PelranoLog.Ben("PLAY CINEMATIC - IS SPHERE OWNED = " + UserManager.MyUser.OwnsSphere((int)SphereIndex.WHALE));
     		
     		base.Run();
     		
@@ -114,7 +114,7 @@ public class WMWhaleMigrationCinematic : WMCritterSphereCinematic
     	GUIWhaleDonationPanel.StopDrawingPanel();
 		
 		// Marks sphere 15 owned, so later runs take the plain-whale branch.
-		SphereDataManager.SetOwned(15);
+		SphereDataManager.SetOwned((int)SphereIndex.WHALE);
 		
 		//start the messaging - in theory this is supposed to come after all the migration screens; but we leave the cinematic and return to the gallery
 		MessageManager.TextMessageGeneric("whalehabitat", DonationMessagingComplete);

@@ -26,7 +26,7 @@ public class WMWorldOceanDay : WMResponseBase
     	GetFeedEvents();
     	
     	//unlock the whale sphere
-    	GUITravelWidget.LocalUnlockSphere(15);
+    	GUITravelWidget.LocalUnlockSphere((int)SphereIndex.WHALE);
     	
     	//start the messaging - in theory this is supposed to come after all the migration screens; but we leave the cinematic and return to the gallery
 		MessageManager.StartWorldOceanDay();
