@@ -116,8 +116,7 @@ public class ClientSettingsDataManager
 	{
 		if(!inited || settings == null)
 		{
-			Hashtable h = new Hashtable();
-			return h;
+			return new Hashtable();
 		}
 
 		// Returns whatever is stored under "notifications", which may be null if the key is

@@ -396,8 +396,7 @@ public class EventStreamManager
 
     public static int GetEventStreamArrayCount()
     {
-        int ret_count = activeEventStreamArray.Count;
-        return ret_count;
+        return activeEventStreamArray.Count;
     }
 
     public static float GetEventStreamObjectAlpha()

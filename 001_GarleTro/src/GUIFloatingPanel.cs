@@ -863,8 +863,7 @@ public class GUIFloatingPanel : GUIManagerBase
                 // default image.
                 break;
             }
-            Texture2D temp = imageBundleRequest.texture;
-            inviteReward["variantImg"] = temp;
+            inviteReward["variantImg"] = imageBundleRequest.texture;
             PelranoLog.Ben("inviteReward TEXTURE PROPERLY SET = " + fileName);
 
         }

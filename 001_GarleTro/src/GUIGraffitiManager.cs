@@ -275,7 +275,7 @@ public class GUIGraffitiManager :
     void Start()
     {
         // native res transform -- scale to keep elements on screen on resolutions other than default
-        float currentRatio = (float)(0 + CameraManager.ScreenWidth) / (float)CameraManager.ScreenHeight;
+        float currentRatio = (float)CameraManager.ScreenWidth / (float)CameraManager.ScreenHeight;
         transform.localScale = new Vector3(nativeRatio / currentRatio, 1.0f, 1.0f);
         xScale = (float)CameraManager.ScreenWidth / 1280.0f;
 

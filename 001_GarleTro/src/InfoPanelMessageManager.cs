@@ -202,8 +202,7 @@ public class InfoPanelMessageManager : MonoBehaviour {
                 PelranoLog.Ben("SIDE MESSAGE MANAGER - message icon img load - NETWORK ERROR");
                 continue;
             }
-            Texture2D temp = imageBundleRequest.texture;
-            msg["iconImg"] = temp;
+            msg["iconImg"] = imageBundleRequest.texture;
         }
         AllMessagesLoaded();
     }

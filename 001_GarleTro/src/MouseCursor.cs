@@ -52,7 +52,7 @@ public class MouseCursor : MonoBehaviour
         currentAlpha = normalAlpha;
 
         // Accurately scale and replace the mouse cursor based on the screen resolution
-        float screenRatio = ((float)CameraManager.ScreenWidth + (float)0) / (float)CameraManager.ScreenHeight;
+        float screenRatio = (float)CameraManager.ScreenWidth / (float)CameraManager.ScreenHeight;
         // On a 1920x1080 screen the ratio is about 1.778, so the x scale is set to about 0.75.
         transform.localScale = new Vector3(nativeRatio / screenRatio, 1f, 1f);
 

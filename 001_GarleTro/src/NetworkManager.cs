@@ -173,8 +173,7 @@ public class NetworkManager : MonoBehaviour {
                     }
                 }
 
-                var to_return = url_template.Resolve();
-                return to_return;
+                return url_template.Resolve();
             } else {
                 return result;
             }

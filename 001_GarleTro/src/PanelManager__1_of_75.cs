@@ -355,7 +355,7 @@ public class PanelManager
         else
         {
             // Retries every 0.1 seconds with no limit until the panel reports Loaded.
-            TimingManager.setTimeout((float)0.1, () => { WhenPanelIsLoaded(panelname, callback); });
+            TimingManager.setTimeout(0.1f, () => { WhenPanelIsLoaded(panelname, callback); });
         }
     }
 }

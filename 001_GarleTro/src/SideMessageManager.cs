@@ -233,9 +233,7 @@ public class SideMessageManager : MonoBehaviour
 				continue;
 			}
 
-			Texture2D temp = imageBundleRequest.texture;
-
-			msg["iconImg"] = temp;
+			msg["iconImg"] = imageBundleRequest.texture;
 		}
 
 		//ALL SIDE MESSAGES HAVE BEEN LOADED

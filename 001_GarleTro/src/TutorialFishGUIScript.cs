@@ -225,7 +225,7 @@ public class GUITutorialStorePrompt : GUIManagerBase
 		bgXPos = (CameraManager.ScreenWidth/2) - (bgWidth/2);
 		bgYPos = (CameraManager.ScreenHeight/2) - (bgHeight/2);
 		panelRect = new Rect(bgXPos, bgYPos, bgWidth, bgHeight);
-		AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, (int)0, panelRect));
+		AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, 0, panelRect));
 		Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 		
 		clickPromptFader.alpha = 0;

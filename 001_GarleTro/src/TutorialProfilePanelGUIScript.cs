@@ -157,7 +157,7 @@ public class GUIUpdateUserInfoPanel : GUIManagerBase
 		// Unlike the store panel, this one adds ScreenVOffset to its vertical center.
 		bgYPos = (CameraManager.ScreenHeight/2) - (bgHeight/2) + CameraManager.ScreenVOffset;
 		panelRect = new Rect(bgXPos, bgYPos, bgWidth, bgHeight);
-		AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, (int)0, panelRect));
+		AgentInteractionManager.Singleton.clickValidator.AddArea(new ClickArea(false, 0, panelRect));
 		Debug.LogWarning(AgentInteractionManager.Singleton.clickValidator.ToString());
 		
 		updateUserInfoPanelFader.alpha = 0;
