@@ -2318,10 +2318,9 @@ public class DatabaseManager
     }
 
     /// <summary>
-    /// Despite the name, the first argument is an index into playlists, not a playlist id.
-    /// Out-of-range indexes return 0.
+    /// The first argument is an index into playlists. Out-of-range indexes return 0.
     /// </summary>
-    public static int GetItemAmountInPlaylistID(int playlist_index, int variant_id)
+    public static int GetItemAmountInPlaylistIndex(int playlist_index, int variant_id)
     {
         if (playlist_index >= 0 && playlist_index < playlists.Count)
         {

@@ -88,39 +88,35 @@ namespace Galnenix
             } while (timer < 1.0f);
         }
         
-        /// <summary>
-        /// The parameter is a Transform despite its name. This coroutine moves the Transform, not a
-        /// physics body.
-        /// </summary>
-        public static IEnumerator BerpTransform (Transform rigidbodyToMove, Vector3 startPosition, Vector3 endPosition, float time)
+        public static IEnumerator BerpTransform (Transform transformToMove, Vector3 startPosition, Vector3 endPosition, float time)
         {
             float timer = 0.0f;
             float rate = 1 / time;
             do {
                 timer += Time.deltaTime * rate;
-                rigidbodyToMove.BerpPosition (startPosition, endPosition, timer);
+                transformToMove.BerpPosition (startPosition, endPosition, timer);
                 yield return null;
             } while (timer < 1.0f);
         }
 
-        public static IEnumerator ClerpTransform (Transform rigidbodyToMove, Vector3 startPosition, Vector3 endPosition, float time)
+        public static IEnumerator ClerpTransform (Transform transformToMove, Vector3 startPosition, Vector3 endPosition, float time)
         {
             float timer = 0.0f;
             float rate = 1 / time;
             do {
                 timer += Time.deltaTime * rate;
-                rigidbodyToMove.ClerpPosition (startPosition, endPosition, timer);
+                transformToMove.ClerpPosition (startPosition, endPosition, timer);
                 yield return null;
             } while (timer < 1.0f);
         }
         
-        public static IEnumerator SmoothStepTransform (Transform rigidbodyToMove, Vector3 startPosition, Vector3 endPosition, float time)
+        public static IEnumerator SmoothStepTransform (Transform transformToMove, Vector3 startPosition, Vector3 endPosition, float time)
         {
             float timer = 0.0f;
             float rate = 1 / time;
             do {
                 timer += Time.deltaTime * rate;
-                rigidbodyToMove.SmoothStepPosition (startPosition, endPosition, timer);
+                transformToMove.SmoothStepPosition (startPosition, endPosition, timer);
                 yield return null;
             } while (timer < 1.0f);
         }
