@@ -13,7 +13,7 @@ using Xunit;
 public class MessagesAndRulesTests
 {
 	// Logs a client in as the account with this e-mail; its requests then carry that account's session.
-	static HttpClient LoggedIn(string email)
+	internal static HttpClient LoggedIn(string email)
 	{
 		HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new System.Uri("http://127.0.0.1:" + GameFixture.Port) };
 		client.PostAsync("/api/session", new StringContent("{\"email\":\"" + email + "\",\"password\":\"ocean\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
@@ -216,7 +216,7 @@ public class MessagesAndRulesTests
 		Assert.DoesNotContain("FATAL", output);
 	}
 
-	static void Send(HttpClient client, HttpMethod method, string path, string json = null)
+	internal static void Send(HttpClient client, HttpMethod method, string path, string json = null)
 	{
 		HttpRequestMessage m = new HttpRequestMessage(method, "http://127.0.0.1:" + GameFixture.Port + path);
 		if (json != null) m.Content = new StringContent(json, Encoding.UTF8, "application/json");

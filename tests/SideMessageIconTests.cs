@@ -1,7 +1,4 @@
-using System;
-using System.Net;
 using System.Net.Http;
-using System.Text;
 using Xunit;
 
 // The game with a side message whose icon cannot be downloaded (nothing listens on port 1).
@@ -25,10 +22,9 @@ public class SideMessageIconTests
 	[Fact]
 	public void ANotificationShowsWhenASideMessageIconFailsToLoad()
 	{
-		HttpClient kiosk = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri("http://127.0.0.1:" + GameFixture.Port) };
-		kiosk.PostAsync("/api/session", new StringContent("{\"email\":\"kiosk@example.com\",\"password\":\"ocean\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-		kiosk.PostAsync("/api/users/6/invites", new StringContent("{\"toemail\":\"diver@example.com\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-		new HttpClient().PostAsync("http://127.0.0.1:" + GameFixture.Port + "/api/session", new StringContent("{\"email\":\"diver@example.com\",\"password\":\"ocean\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+		HttpClient kiosk = MessagesAndRulesTests.LoggedIn("kiosk@example.com");
+		MessagesAndRulesTests.Send(kiosk, HttpMethod.Post, "/api/users/6/invites", "{\"toemail\":\"diver@example.com\"}");
+		MessagesAndRulesTests.LoggedIn("diver@example.com");
 		string output = Game.RunPlayer("waitfor Marina accepted your invite. A reward is waiting for you!\nscreen\n", 200, "",
 			"BLU_FORCE_LOGIN_EMAIL", "kiosk@example.com", "BLU_FORCE_LOGIN_PASSWORD", "ocean");
 		Assert.Contains("Label Marina accepted your invite. A reward is waiting for you!", output);
