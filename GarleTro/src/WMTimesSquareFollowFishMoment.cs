@@ -68,11 +68,7 @@ public class WMTimesSquareFollowFishMoment : WMResponseBase
 	private void RecoverView ()
 	{
 		GraffitiCameraMode.blockSwitches = false;
-		GUIMasterManager.StartCameraFadeFromBlack(0.5f, RecoverFadeFinished, false);
-	}
-	
-	private void RecoverFadeFinished (object arg)
-	{
+		GUIMasterManager.StartCameraFadeFromBlack(0.5f);
 	}
 	
 	private void SecondFadeFinished (object arg)
