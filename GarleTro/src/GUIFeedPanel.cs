@@ -208,10 +208,7 @@ public class GUIFeedPanel : GUIManagerBase {
 		GUIMasterManager.Render += new RenderDelegate(DrawFeedPanel);
 		
 		moveEventsGeneration++;
-		int generation = moveEventsGeneration;
-		TimingManager.setTimeout( 0.5f, delegate() {
-			if (generation == moveEventsGeneration) MoveEventsUpwards();
-		});
+		MoveEventsUpwardsAfter(0.5f);
 	}
 	
 	public static void RemoveFeedPanel() {
@@ -248,7 +245,6 @@ public class GUIFeedPanel : GUIManagerBase {
 	}
 	
 	private void MoveEventsUpwards() {
-		int generation = moveEventsGeneration;
 		if(!isFeedCulling) {
 			// Scrolling starts only when there are more messages than fit on screen. After a cull
 			// it waits for the next hold interval.
@@ -258,15 +254,19 @@ public class GUIFeedPanel : GUIManagerBase {
 			
 			// This reschedules itself on every call, so the check repeats every
 			// messageHoldInterval seconds.
-			TimingManager.setTimeout(messageHoldInterval, delegate() {
-				if (generation == moveEventsGeneration) MoveEventsUpwards();
-			});
+			MoveEventsUpwardsAfter(messageHoldInterval);
 		} else {
 			PelranoLog.Ben("FEED CULLING - DONT START MOVING EVENTS UPWARDS!!" );
-			TimingManager.setTimeout(0.1f, delegate() {
-				if (generation == moveEventsGeneration) MoveEventsUpwards();
-			});
+			MoveEventsUpwardsAfter(0.1f);
 		}
+	}
+	
+	// Runs MoveEventsUpwards after the delay, unless the panel was shown or removed in between.
+	private void MoveEventsUpwardsAfter(float seconds) {
+		int generation = moveEventsGeneration;
+		TimingManager.setTimeout(seconds, delegate() {
+			if (generation == moveEventsGeneration) MoveEventsUpwards();
+		});
 	}
 	
 	public void LoadMessageAndAddToFeed( Hashtable messageToAdd ) {
