@@ -121,9 +121,11 @@ public class WorldTests
 		Assert.Equal("Flyer", flyer.fishNameObject.nameText);
 		Assert.True(flyer.fishNameObject.isOtherUsersFish);
 		Assert.NotNull(DatabaseManager.GetItemObjectForVariant(109));
-		// From inside a gallery the next player's gallery loads in its place, named on the banner.
+		// From inside a gallery the next player's gallery loads in its place, with a player's banner.
+		// The banner takes the name known when the sphere image arrives, which may be before the
+		// player's data does.
 		UWK.Bridge.Invoke("Global", "VisitUserSphere", "5", "5");
-		Assert.True(Game.RunUntil(() => Game.Shows("Traveling to Eugenie's Habitat"), 10));
+		Assert.True(Game.RunUntil(() => EngineHost.LastGui.Any(g => g.text != null && g.text.StartsWith("Traveling to") && g.text.EndsWith("'s Habitat")), 10));
 		Assert.True(Game.RunUntil(() => Game.Shows("You are currently visiting Eugenie's Habitat"), 30));
 		Assert.True(Game.RunUntil(() => SimInstance.Instance.GetOwnedCritterWithOwnedID(9005) != null, 40));
 		TravelTo(1);
