@@ -27,7 +27,6 @@ public class WMRRRepeating : WMResponseRuleBase
 		if ((result == true) && (initialResultSet == true))
 		{
 			theResponse.Run();
-			initialResultSet = true;
 		}
 		else if (initialResultSet == false)
 		{
