@@ -78,16 +78,25 @@ public class WorldRulesTests
 	public void TheOpenOceanAnnouncesItsMigrationAndTheTimesSquareMomentsStayOut()
 	{
 		bool tutorial = GUIStateManager.isTutorialActive, firstTime = UserManager.firstTimeGuest;
-		TravelTo(6);
-		GUIStateManager.isTutorialActive = UserManager.firstTimeGuest = false;
-		// No director's cut meanwhile: its fade, while pending, would drop the migration's fade.
-		GraffitiCameraMode.blockSwitches = true;
-		Assert.True(Game.RunUntil(() => Game.Shows("A Global Migration is occurring!! Click to view the migration!!") && Game.Shows("eventStreamButton"), 120));
-		EngineHost.QueueClick("eventStreamButton");
-		Assert.True(Game.RunUntil(CameraManager.IsInMigrationCamMode, 10));
-		Game.Run(0.1f);
-		Assert.Contains(EngineHost.LastGui, g => g.texture == "migrationFrame");
-		Assert.True(Game.RunUntil(() => !CameraManager.IsInMigrationCamMode() && !EngineHost.LastGui.Any(g => g.texture == "migrationFrame"), 60));
+		// Two visits: the second migration starts while the habitat's own ocean shading is current.
+		for (int visit = 0; visit < 2; visit++) {
+			if (visit > 0) TravelTo(1);
+			TravelTo(6);
+			GUIStateManager.isTutorialActive = UserManager.firstTimeGuest = false;
+			// No director's cut meanwhile: its fade, while pending, would drop the migration's fade.
+			GraffitiCameraMode.blockSwitches = true;
+			Assert.True(Game.RunUntil(() => Game.Shows("A Global Migration is occurring!! Click to view the migration!!") && Game.Shows("eventStreamButton"), 120));
+			EngineHost.QueueClick("eventStreamButton");
+			Assert.True(Game.RunUntil(CameraManager.IsInMigrationCamMode, 10));
+			Game.Run(0.1f);
+			Assert.Contains(EngineHost.LastGui, g => g.texture == "migrationFrame");
+			Assert.True(Game.RunUntil(() => !CameraManager.IsInMigrationCamMode() && !EngineHost.LastGui.Any(g => g.texture == "migrationFrame"), 60));
+		}
+		// The habitat's own ocean shading is back and still eases its sphere out.
+		float dist = GlobalOceanShaderAdjust.CurrentDistance();
+		GlobalOceanShaderAdjust.ExpandSphere(100, 1);
+		Game.Run(2);
+		Assert.Equal(dist + 100, GlobalOceanShaderAdjust.CurrentDistance());
 		GUIStateManager.isTutorialActive = tutorial;
 		UserManager.firstTimeGuest = firstTime;
 		Assert.All(new[] { typeof(WMFishplosion), typeof(WMTimesSquareFollowFishMoment) },

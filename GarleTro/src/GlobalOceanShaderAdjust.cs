@@ -104,11 +104,14 @@ public class GlobalOceanShaderAdjust : MonoBehaviour {
 
 	static public void ResetToOG()
 	{
-		// Switches only when the original is not already current; the replaced component is
-		// destroyed and the original's values are pushed again.
+		// Switches only when the original is not already current, and the original's values are
+		// pushed again. The level instance is kept, because ResetToLevel switches back to it.
 		if(instance != ogInstance)
 		{
-			DestroyImmediate(instance);
+			if(instance != levelInstance)
+			{
+				DestroyImmediate(instance);
+			}
 			instance = ogInstance;
 			instance.AdjustToParams(true);
 		}
@@ -215,7 +218,7 @@ public class GlobalOceanShaderAdjust : MonoBehaviour {
 
 		// Starting far from any real height makes the first Update always recolour the fog.
 		camYB = 10000.0f;
-		if(instance == null)
+		if(ogInstance == null)
 		{
 			set = true;
 			instance = this;
