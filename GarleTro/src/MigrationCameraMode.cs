@@ -131,7 +131,7 @@ public class MigrationCameraMode : BaseCameraMode
 
     /// <summary>
     /// The lead creature chosen in SpawnCritters. UpdateCameraMode reads its live transform every
-    /// frame.
+    /// frame, and holds the route until a deferred spawn has chosen it.
     /// </summary>
     CritterInfo currentFollowCritterInfo = null;
 
@@ -181,6 +181,7 @@ public class MigrationCameraMode : BaseCameraMode
         }
 
         SpawnCritters(critterToAdd);
+        GlobalOceanShaderAdjust.SetDist(20 * spaceDistance);
     }
 
     /// <summary>
@@ -298,6 +299,7 @@ public class MigrationCameraMode : BaseCameraMode
                     if (foundMyX == xx && foundMyY == yy && foundMyZ == zz)
                     {
                         currentFollowCritterInfo = critterInfo;
+                        target = critterInfo.critterObject;
                         // A position snapshot. The route target stays fixed until the next cut
                         // refreshes it.
                         initialFollowCritterPosition = currentFollowCritterInfo.critterTransform.position;
@@ -321,7 +323,7 @@ public class MigrationCameraMode : BaseCameraMode
 
     /// <summary>
     /// When spawning runs synchronously here, spaceDistance is already set before SetDist, so the
-    /// fog distance is twenty times the creature's box height.
+    /// fog distance is twenty times the creature's box height. A deferred spawn sets it again.
     /// </summary>
     public override void StartCameraMode()
     {
@@ -342,6 +344,8 @@ public class MigrationCameraMode : BaseCameraMode
         CameraManager.UpdateCurrentCameraTransform();
         fadeTriggered = false;
         travelTime = 0.0f;
+        currentFollowCritterInfo = null;
+        target = null;
 
         Object critterToAdd = DatabaseManager.GetOrLoadItemObject(varientIDToLoad);
         if (critterToAdd == null)
@@ -435,7 +439,7 @@ public class MigrationCameraMode : BaseCameraMode
         
         accuTime += delta;
 
-        if(!stopCameraMoving)
+        if(!stopCameraMoving && currentFollowCritterInfo != null)
         {
             // Example: with spaceDistance 5, the target is 30 units from the snapshot along the
             // current route direction.
@@ -475,7 +479,7 @@ public class MigrationCameraMode : BaseCameraMode
                 }
             }
         }
-        else
+        else if(stopCameraMoving)
         {
             // Once parked, the camera only turns slowly toward this fixed world direction.
             Vector3 lookAwayForward = new Vector3(-1.0f, 0.0f, 0.5f);
