@@ -586,7 +586,7 @@ public class NetworkManager : MonoBehaviour {
     }
 
     public void LoadMyUserSocialTagData(UserData oldUser, UserData user) {
-        _LoadMyUserTagData(UserManager.Singleton.LoadSocialTagData);
+        _LoadMyUserSocialTagData(UserManager.Singleton.LoadSocialTagData);
     }
     public void _LoadMyUserSocialTagData(JSONReceivedFunc func) {
         string url = GetAPIURL("passport", "MyOwnedTags");
