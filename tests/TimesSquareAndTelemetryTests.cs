@@ -49,6 +49,22 @@ public class TimesSquareAndTelemetryTests
 		Assert.True(onScreen("txt-activityfeed[a-z-]*-TS"));
 	}
 
+	// The push of the time left to the finale is sent again after it fails, and stops once it is taken.
+	[Fact]
+	public void AFailedTimeoutPushIsSentAgainUntilTaken()
+	{
+		TimesSquareManager manager = (TimesSquareManager)UnityEngine.Object.FindObjectOfType(typeof(TimesSquareManager));
+		int loads = 0;
+		GenericTSEventDelegate loaded = () => { if (++loads == 1) ((Hashtable)TimesSquareManager.currentExperience["urls"])["url"] = "/api/shared-experience/0"; };
+		TimesSquareManager.ExperienceLoaded += loaded;
+		manager.StartCoroutine((IEnumerator)typeof(TimesSquareManager).GetMethod("_UpdateTimeout", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null));
+		Assert.True(Game.RunUntil(() => loads == 2, 10));
+		Game.Run(1);
+		TimesSquareManager.ExperienceLoaded -= loaded;
+		TimesSquareManager.currentExperience = null;
+		Assert.Equal(2, loads);
+	}
+
 	[Fact]
 	public void CreditsRollWithTheDiversOrTheStockAvatars()
 	{

@@ -613,11 +613,6 @@ public class TimesSquareManager : MonoBehaviour
 					inFlight = false;
 					keepTrying = false;
 				});
-
-				// This runs before the update request has answered, so the loop stops whether or
-				// not the update succeeds.
-				inFlight = false;
-				keepTrying = false;
 			});
 		}
 	}
