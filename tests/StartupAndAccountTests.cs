@@ -152,6 +152,11 @@ public class StartupAndAccountTests
 		GUIStateManager.OpenFAQ();
 		Assert.Contains("panel.faq();", PanelManager.GetPanel("Global").view.View.Scripts);
 		Assert.False(PanelManager.IsVisible("Utility"));
+		// Shown while it reloads, a panel stays active once the load has finished.
+		PanelManager.GetPanel("Utility").Load();
+		GUIStateManager.OpenUtility();
+		Assert.True(Game.RunUntil(() => PanelManager.GetPanel("Utility").Loaded, 5));
+		Assert.True(PanelManager.GetPanel("Utility").view.View.Active);
 		GUIStateManager.CloseWebkitView();
 		Assert.False(PanelManager.PanelIsVisible());
 	}

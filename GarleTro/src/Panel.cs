@@ -17,14 +17,14 @@ public class Panel {
 	
 	void LoadFinished(UWKView theView) {
 		if(theView != view.View) Debug.LogError("Mismatched view objects.");
-		view.View.Active = previousActiveState;
+		view.View.Active = previousActiveState || view.Visible;
 		view.View.LoadFinished -= LoadFinished;
 		Loaded = true;
 	}
 	
 	public void Load() {
-		// The view must be active during a load; LoadFinished restores the earlier state and then
-		// detaches itself, so each Load handles only one finish.
+		// The view must be active during a load; LoadFinished restores the earlier state, or keeps a
+		// panel shown meanwhile active, and then detaches itself, so each Load handles only one finish.
 		previousActiveState = view.View.Active;
 		view.View.Active = true;
 		Loaded = false;
