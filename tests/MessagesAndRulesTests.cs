@@ -91,8 +91,8 @@ public class MessagesAndRulesTests
 		Assert.False(GUIMasterManager.IsCameraFadeActive());
 	}
 
-	// A mission from the server shows as a centred message, fades out on a click, runs its callback
-	// and is completed, so it is not shown again.
+	// A mission from the server shows as a centred message, once when asked for twice in a frame,
+	// fades out on a click, runs its callback and is completed, so it is not shown again.
 	[Fact]
 	public void TextMessageShowsFadesOutOnClickAndIsCompleted()
 	{
@@ -100,7 +100,9 @@ public class MessagesAndRulesTests
 		bool called = false;
 		Assert.True(Game.RunUntil(() => !MessageManager.Singleton.messagesLoading && MessageDisplayManager.currentUserMessageObject == null, 30));
 		MessageManager.TextMessageGeneric("whalehabitat", () => called = true);
+		MessageManager.TextMessageGeneric("whalehabitat", null);
 		Assert.True(Game.RunUntil(() => Game.Shows("Whale waters"), 20));
+		Assert.Single(Object.FindObjectsOfType(typeof(MessageObjectBase)).Cast<MessageObjectBase>(), m => m.MessageInfo.ID == 21);
 		Assert.True(Game.Shows("Welcome to Big Blu's waters."));
 		EngineHost.QueueClick("NO HOVER");
 		Assert.True(Game.RunUntil(() => !Game.Shows("Whale waters") && MessageDisplayManager.currentUserMessageObject == null, 10));

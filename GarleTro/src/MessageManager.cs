@@ -701,7 +701,7 @@ public class MessageManager : MonoBehaviour
     {
         DebugDisplay.AddDebugText("_INIT NEW message: " + new_message.Title);
         // A message that already has a live object is never created twice, even if several
-        // Initialize calls match it.
+        // Initialize calls match it; the check is made again after the wait below.
         if (IsMessageCurrent(new_message.ID))
         {
             yield break;
@@ -718,6 +718,10 @@ public class MessageManager : MonoBehaviour
         {
             yield return new WaitForSeconds(0.25f);
             DebugDisplay.AddDebugText("WAITING TO Create MESSAGE - " + new_message.Title);
+        }
+        if (IsMessageCurrent(new_message.ID))
+        {
+            yield break;
         }
 
         // Set before the object is created. CreateCurrentMissionObject clears it again once the
